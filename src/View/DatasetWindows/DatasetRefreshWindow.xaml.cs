@@ -1,0 +1,10 @@
+namespace Workstation.View.DatasetWindows
+{
+    public partial class DatasetRefreshWindow
+    {
+        public DatasetRefreshWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

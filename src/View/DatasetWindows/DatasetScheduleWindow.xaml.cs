@@ -1,0 +1,10 @@
+namespace Workstation.View.DatasetWindows
+{
+    public partial class DatasetScheduleWindow
+    {
+        public DatasetScheduleWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Windows;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using Workstation.View;
+using Workstation.View.Messages;
+using Workstation.View.Widgets;
+using Workstation.ViewModel;
+using Workstation.ViewModel.Interfaces;
+using Workstation.ViewModel.Services;
+
+namespace Workstation.View
+{
+    /// <summary>
+    /// Interaction logic for RowLevelFilterEditorWindow.xaml
+    /// </summary>
+    public partial class RowLevelFilterEditorWindow : WorkStationWindowBase
+    {
+        #region Constructors
+
+        public RowLevelFilterEditorWindow()
+        {
+            // Builds the visual tree from XAML; bindings and behavior come from the markup and the
+            // base window class.
+            this.InitializeComponent();
+        }
+        #endregion
+    }
+}

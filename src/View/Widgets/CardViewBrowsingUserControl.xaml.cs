@@ -1,0 +1,17 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows.Controls;
+
+namespace Workstation.View.Widgets
+{
+    [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
+    public partial class CardViewBrowsingUserControl : UserControl 
+    {
+        /// <summary>
+        /// View only. Its behavior comes from the XAML and its data context.
+        /// </summary>
+        public CardViewBrowsingUserControl()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

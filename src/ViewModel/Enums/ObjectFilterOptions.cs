@@ -1,0 +1,12 @@
+namespace Workstation.ViewModel.Enums
+{
+    /// <summary>
+    /// Narrows object lists to attributes or metrics.
+    /// </summary>
+    public enum ObjectFilterOptions
+    {
+        All,
+        Attributes,
+        Metrics,
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows.Data;
+using Microsoft.Practices.ServiceLocation;
+using GalaSoft.MvvmLight.Messaging;
+using Workstation.Model.Domain;
+using Workstation.ViewModel.Classes;
+using Workstation.ViewModel.Enums;
+using Workstation.ViewModel.Extensions;
+using Workstation.ViewModel.ViewExtensions;
+
+namespace Workstation.ViewModel.Services
+{
+    /// <summary>
+    /// Provides the view of a folder's objects laid out in the current view style.
+    /// </summary>
+    public interface IViewStyleService
+    {     
+        /// <summary>
+        /// Browsing Object View
+        /// </summary>
+        ListCollectionView GetData(SmartFolder smartFolder, IWorkstationObject parentBrowsingNode);
+    }
+}

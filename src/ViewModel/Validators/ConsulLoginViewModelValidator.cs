@@ -1,0 +1,15 @@
+using FluentValidation;
+using Workstation.Utils;
+
+namespace Workstation.ViewModel.Validators
+{
+    public class ConsulLoginViewModelValidator : AbstractValidator<ConsulLoginDialogViewModel>
+    {
+        public ConsulLoginViewModelValidator()
+        {
+            // Only the user name is required here.
+            CascadeMode = CascadeMode.StopOnFirstFailure;
+            RuleFor(cvm => cvm.UserName).NotEmpty().WithMessage(Constants.USER_NAME_INVALID_MESSAGE);
+        }
+    }
+}
