@@ -3,9 +3,7 @@ namespace Workstation.View
     using System.Windows;
     using CefSharp.WinForms;
     using Utils;
-    using View.Layouts;
     using ViewModel;
-    using VMHostControl;
 
     /// <summary>
     /// Interaction logic for DossierEditorWindow.xaml

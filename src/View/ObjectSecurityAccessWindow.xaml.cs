@@ -2,7 +2,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Workstation.View;
-using Workstation.View.Messages;
 using Workstation.View.Widgets;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Interfaces;

@@ -2,8 +2,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.ServiceModel.Ecosystem.Encryption;
-using Workstation.View.Messages;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Interfaces;
 using Workstation.ViewModel.Services;

@@ -7,10 +7,8 @@ using System.Linq;
 using Workstation.Model.Domain;
 using Workstation.Model.Domain.Local;
 using Workstation.Utils;
-using Workstation.Utils.Collections;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
-using Workstation.ViewModel.Helpers;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Messages;
 

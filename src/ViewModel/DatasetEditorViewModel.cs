@@ -25,7 +25,6 @@ namespace Workstation.ViewModel
     using Workstation.ViewModel.Utils;
     using Workstation.ViewModel.Enums;
     using Workstation.ViewModel.Services.OneTierAPIs;
-    using Workstation.Model.Services.Exceptions;
 
     /// <summary>
     /// Hosts the data import window for a REST dataset: it builds the launch options, forwards

@@ -28,8 +28,6 @@ using Workstation.Model.Utils;
 using Workstation.View.Services;
 using Workstation.ViewModel.Services.Messages;
 using Workstation.ViewModel.Widgets.Menus;
-using Workstation.ViewModel.Widgets.Common;
-using Workstation.ViewModel.CallaViaObjects;
 using Workstation.ViewModel.Utils;
 using Workstation.ViewModel.Extensions;
 using Workstation.Utils.Extensions;

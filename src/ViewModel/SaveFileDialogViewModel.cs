@@ -22,7 +22,6 @@ using Workstation.ViewModel.Widgets;
 using Workstation.ViewModel.Widgets.Menus;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.ViewModel.Helpers;
 using ViewMode = Workstation.ViewModel.Enums.ViewMode;
 using System.IO;
 

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json.Linq;
 using Workstation.Model.DTO;
-using Workstation.Model.ApiDataMapper;
-using Workstation.Model.ApiDataMapper.UserManagement;
 using System.Windows;
 using Workstation.Utils;
 

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.Helpers;
 using Workstation.View.Services;
 using Workstation.ViewModel;
 using System.Threading.Tasks;

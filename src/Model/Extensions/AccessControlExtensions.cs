@@ -1,4 +1,3 @@
-using GongSolutions.Wpf.DragDrop.Utilities;
 using Workstation.Model.Enums;
 
 namespace Workstation.Model.Extensions

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 using CefSharp;
-using CefSharp.WinForms;
 using Workstation.Model.Infrastructures;
 using Workstation.Utils;
 

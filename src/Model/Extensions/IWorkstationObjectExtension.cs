@@ -1,7 +1,6 @@
 using System.Windows;
 using Workstation.Model.Domain;
 using Workstation.Model.Enums;
-using Workstation.Model.Security;
 using Workstation.Utils;
 
 namespace Workstation.Model.Extensions

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using CefSharp;
-using CefSharp.Event;
 using Common.Logging;
 using GalaSoft.MvvmLight.Messaging;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Extensions;
-using Workstation.Model.Interfaces.RestServer;
 using Workstation.Utils;
 using Workstation.Utils.Extensions;
 

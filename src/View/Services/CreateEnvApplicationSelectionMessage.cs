@@ -2,10 +2,7 @@ using System;
 using Workstation;
 using Workstation.Model.Domain;
 using Workstation.Model.Infrastructures;
-using Workstation.Utils.Exceptions;
 using Workstation.Utils.Extensions;
-using Workstation.ViewModel.Interfaces.PluginModel;
-using Workstation.Model.Domain.Dossier;
 using Workstation.Model.Domain.RestServer;
 
 namespace Workstation.View.Services

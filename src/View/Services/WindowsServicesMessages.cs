@@ -9,7 +9,6 @@ using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Enums;
 using Workstation.Utils;
 using Workstation.View.Interfaces;
-using Workstation.View.Windows;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
 using Workstation_Integration;

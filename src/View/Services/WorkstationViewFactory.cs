@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Workstation.View.Interfaces;
 using Workstation.View.PropertiesWindows;
-using Workstation.View.Windows;
 
 namespace Workstation.View.Services
 {

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Workstation.CustomEventArgs;
-using Workstation.ServiceDiscovery.Config;
 using Workstation.ViewModel;
 
 namespace Workstation.View.Widgets

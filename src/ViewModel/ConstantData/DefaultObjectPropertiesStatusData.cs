@@ -1,7 +1,6 @@
 using System;
 using Workstation.ViewModel.Interfaces;
 using Workstation.Model.Domain;
-using Workstation.Model.Domain.EnvironmentChildren;
 
 namespace Workstation.ViewModel.ConstantData
 {

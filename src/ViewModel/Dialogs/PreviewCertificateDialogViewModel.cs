@@ -12,7 +12,6 @@ using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
 using Workstation.Model.Extensions;
 using Workstation.Model.Services;
-using Workstation.Model.Services.Workstation.Model.Services;
 using Workstation.View.Services;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Utils;

@@ -9,7 +9,6 @@ using Workstation.Model.Enums;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Widgets;
-using Workstation.ViewModel.Widgets.Interfaces;
 using Workstation.ViewModel.Widgets.Menus;
 
 namespace Workstation.ViewModel.Interfaces

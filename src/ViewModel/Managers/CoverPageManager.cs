@@ -1,7 +1,6 @@
 using Common.Logging;
 using System;
 using System.Threading.Tasks;
-using Workstation.Model.Classes.PreviewObject;
 using Workstation.Model.Domain;
 using Workstation.Model.Domain.Local;
 using Workstation.Model.Services;

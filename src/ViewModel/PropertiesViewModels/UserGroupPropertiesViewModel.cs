@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.Model.DTO.UserManagement.Enums;
 using Workstation.Model.DTO;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Enums;

@@ -28,15 +28,11 @@ using Workstation.Model.Services.Cloud;
 using Workstation.Model.Services.DB;
 using Workstation.Model.Services.Local;
 using Workstation.Model.Services.Rest;
-using Workstation.Model.Services.Rest.Core;
-using Workstation.Model.Services.Version;
 using Workstation.Utils;
-using Workstation.Utils.Debug;
 using Workstation.Utils.Extensions;
 using Workstation.View.Services;
 using Workstation.ViewModel.Extensions;
 using Workstation.ViewModel.Utils;
-using Workstation.ViewModel.Utils.Guards;
 
 namespace Workstation.ViewModel.Services
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Workstation.Model.Enums;
-using Workstation.Model.Services.Events;
 using Workstation.Model.Domain;
 using Workstation.Model.Domain.Local;
 using Workstation.Model.Domain.RestServer;

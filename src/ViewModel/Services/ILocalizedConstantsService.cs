@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Markup;
-using Common.Extensions;
 using Workstation.i18N;
-using Workstation.i18N.Attributes;
 using Workstation.Model;
-using Workstation.RESTServices.Models;
 using Workstation.ViewModel.Managers;
 using Newtonsoft.Json;
 using Workstation.Model.Enums;

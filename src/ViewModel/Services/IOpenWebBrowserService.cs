@@ -1,16 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Workstation.ServiceModel.Ava;
-using Workstation.ViewModel.Misc;
-using Workstation.ViewModel.Services.Rest;
-using Workstation.ViewModel.Services.Rest.Interfaces;
 using Workstation.Model.DTO;
-using Workstation.Model.Constants;
 using Workstation.Model.Domain.Local;
 using Workstation.Model.Enums;
 using Workstation.Model.Extensions;
-using Workstation.UIInfrastructure.Services;
-using Workstation.ViewModel.Views;
 
 namespace Workstation.ViewModel.Services
 {

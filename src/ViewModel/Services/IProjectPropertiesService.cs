@@ -3,16 +3,10 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Workstation.ServiceModel.Ava;
 using Workstation.ViewModel.Extensions;
-using Workstation.ViewModel.Services.Rest;
-using Workstation.ViewModel.Services.Rest.Interfaces;
-using Workstation.Model.Constants;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Extensions;
-using Workstation.Model.Network;
-using Workstation.UIInfrastructure.Services;
 using Workstation.Model.Enums;
 using Workstation.ViewModel.Classes;
 

@@ -8,19 +8,9 @@ using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Extensions;
-using Workstation.ServiceModel.Ava;
-using Workstation.ServiceModel.Dispatch;
-using Workstation.UIInfrastructure.Services;
-using Workstation.UIInfrastructure.Views;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Extensions;
-using Workstation.ViewModel.Services.Rest;
-using Workstation.ViewModel.Services.Rest.Interfaces;
-using Workstation.ViewModel.StateManagement;
-using Workstation.ViewModel.ViewExtensions;
-using Workstation.ViewModel.Views;
 using Workstation_Integration;
-using IInstanceContext = Workstation.Model.Domain.Local.IInstanceContext;
 
 namespace Workstation.ViewModel.Services
 {

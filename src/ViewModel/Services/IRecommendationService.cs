@@ -3,12 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Workstation.Model.Constants;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Extensions;
-using Workstation.Model.Network;
-using Workstation.ServiceModel.Ava;
-using Workstation.ViewModel.Services.Rest.Interfaces;
 
 namespace Workstation.ViewModel.Services
 {

@@ -4,12 +4,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using Workstation.Model.Domain.RestServer;
-using Workstation.Model.Network;
-using Workstation.ServiceModel.Ava;
-using Workstation.ServiceModel.Dispatch;
-using Workstation.UIInfrastructure.Services;
-using Workstation.ViewModel.Services.Rest;
-using Workstation.ViewModel.Services.Rest.Interfaces;
 using System.Threading;
 
 namespace Workstation.ViewModel.Services

@@ -1,22 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Workstation.ViewModel.Services.Rest;
-using Workstation.ViewModel.Services.Rest.Interfaces;
 using GalaSoft.MvvmLight;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.DTO.UserManagement;
 using Workstation.Model.Services.Rest;
-using Workstation.Model.Network;
-using Workstation.ServiceModel.Dispatch;
-using Workstation.ServiceModel.Ava;
-using Workstation.UIInfrastructure.Services;
 using System.Net.NetworkInformation;
 using Newtonsoft.Json;
 using System.Threading;
 using Workstation.Model.Domain;
-using Workstation.ViewModel.Services.Application;
 
 namespace Workstation.ViewModel.Services
 {

@@ -1,11 +1,9 @@
 using System.Windows.Data;
-using Microsoft.Practices.ServiceLocation;
 using GalaSoft.MvvmLight.Messaging;
 using Workstation.Model.Domain;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Extensions;
-using Workstation.ViewModel.ViewExtensions;
 
 namespace Workstation.ViewModel.Services
 {

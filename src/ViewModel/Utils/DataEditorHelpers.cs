@@ -7,7 +7,6 @@ using System.Windows.Interop;
 using Common.Logging;
 using GalaSoft.MvvmLight.Messaging;
 using Workstation.Model.Domain;
-using Workstation.Model.Domain.R;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO.Plugin;
 using Workstation.Model.Enums;
@@ -17,9 +16,7 @@ using Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel.Extensions;
 using Workstation.ViewModel.Services;
 using Workstation_Integration;
-using WorkstationInternal.Exceptions.PB;
 using Workstation.ViewModel.Enums;
-using Workstation.ViewModel.Messages;
 
 namespace Workstation.ViewModel.Utils
 {

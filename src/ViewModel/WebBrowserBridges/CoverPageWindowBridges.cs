@@ -1,9 +1,7 @@
-using CefSharp;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using Workstation.Model.DTO.Rest;
-using Workstation.ViewModel.ViewExtensions.CefSharp;
 
 namespace Workstation.ViewModel.WebBrowserBridges
 {

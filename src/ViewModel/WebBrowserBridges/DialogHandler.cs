@@ -14,7 +14,6 @@ using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Enums;
 using Workstation.Model.Extensions;
 using Workstation.Model.Infrastructures;
-using Workstation.Model.Settings;
 using Workstation.View.Services;
 using Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel.Enums;

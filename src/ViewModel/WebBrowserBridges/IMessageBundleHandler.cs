@@ -1,4 +1,3 @@
-using CefSharp;
 using Newtonsoft.Json;
 
 namespace Workstation.ViewModel.WebBrowserBridges

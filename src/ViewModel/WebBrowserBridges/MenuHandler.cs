@@ -10,7 +10,6 @@ using Workstation.ViewModel.Services.Menu;
 using CefSharp;
 using Workstation.Utils;
 using Workstation.ViewModel.Extensions;
-using Workstation.Model.DTO.Admin;
 
 namespace Workstation.ViewModel.WebBrowserBridges
 {

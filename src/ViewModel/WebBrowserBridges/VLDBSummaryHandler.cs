@@ -2,7 +2,6 @@ namespace Workstation.ViewModel.WebBrowserBridges
 {
     using Model.Infrastructures;
 
-    using Platform.Infrastructures;
 
     /// <summary>
     /// Calls from the embedded page are forwarded to the data context, tagged with the window id

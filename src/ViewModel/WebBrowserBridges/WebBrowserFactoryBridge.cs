@@ -8,7 +8,6 @@ using System.IO;
 using Workstation.Model.Domain;
 using Workstation.Model.DTO;
 using Workstation.Model.Infrastructures;
-using Workstation.Model.Messages;
 using Workstation.Utils;
 using System.Reflection;
 using Workstation.Model.Services;

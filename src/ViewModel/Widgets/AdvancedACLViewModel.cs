@@ -13,11 +13,7 @@ using Workstation.Model.Services.RestServer;
 using Workstation.Utils;
 using Workstation.View.Services;
 using Workstation.ViewModel.Classes;
-using Workstation.ViewModel.Managers.Security;
-using Workstation.ViewModel.Models;
 using Workstation.ViewModel.Services;
-using Workstation.ViewModel.Services.Managers;
-using SortDescription = Workstation.ViewModel.Classes.SortDescription;
 using WorkstationDispatcher = Workstation.Utils.WorkstationDispatcher;
 
 namespace Workstation.ViewModel.Widgets

@@ -6,7 +6,6 @@ using Workstation.Model.Services.RestServer;
 using Workstation.Utils;
 using Workstation.View.Services;
 using Workstation_Integration;
-using Workstation.ViewModel.BrowserBridges;
 using MessageBoxHelpers = Workstation.ViewModel.Utils.MessageBoxHelpers;
 using Workstation.ViewModel.WebBrowserBridges;
 using Workstation.Model.Domain.RestServer;

@@ -1,16 +1,11 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
-using Microsoft.Practices.ServiceLocation;
 using Workstation.ViewModel.Classes;
 using Workstation.Model.Extensions;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services;
-using Workstation.ViewModel.Services.Rest.Interfaces;
-using Workstation.ServiceModel.Dispatch;
 using Workstation.Model.DTO;
-using Workstation.UIInfrastructure.Services;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.UIInfrastructure.Views;
 
 namespace Workstation.ViewModel.Widgets
 {

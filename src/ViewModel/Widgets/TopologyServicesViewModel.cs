@@ -16,7 +16,6 @@ using Workstation.Model.DTO.Consul;
 using Workstation.Utils;
 using Workstation.ViewModel.Interfaces;
 using Workstation.ViewModel.Widgets.Menus;
-using Workstation.Messages;
 
 namespace Workstation.ViewModel.Widgets
 {

@@ -1,4 +1,3 @@
-using OneTierDashboardWindow.ViewModel;
 
 namespace Workstation.Desktop.View.PropertiesWindows
 {

@@ -1,4 +1,3 @@
-using Workstation.ServiceContracts;
 using System.Security;
 
 namespace Workstation.Model.DTO.Consul

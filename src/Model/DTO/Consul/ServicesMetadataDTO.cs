@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
-using Workstation.ServiceContracts;
 using Workstation.Utils;
 
 namespace Workstation.Model.DTO.Consul

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Workstation.ServiceContracts;
 using Workstation.Utils;
 
 namespace Workstation.Model.DTO.Consul

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using Workstation.ServiceContracts;
 
 namespace Workstation.Model.DTO.Consul
 {

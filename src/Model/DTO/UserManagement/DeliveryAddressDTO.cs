@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Workstation.Model.Enums;
-using Workstation.ServiceContracts;
 
 namespace Workstation.Model.DTO.UserManagement
 {

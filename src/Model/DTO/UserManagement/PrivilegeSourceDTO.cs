@@ -1,4 +1,3 @@
-using Workstation.ServiceContracts;
 
 namespace Workstation.Model.DTO.UserManagement
 {

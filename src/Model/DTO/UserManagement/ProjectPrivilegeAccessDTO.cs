@@ -1,5 +1,4 @@
 using Workstation.Model.Enums;
-using Workstation.ServiceContracts;
 using Workstation.Utils;
 
 namespace Workstation.Model.DTO.UserManagement

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Workstation.ServiceContracts;
 using System.Collections.Generic;
 
 namespace Workstation.Model.DTO.UserManagement

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json;
-using Workstation.ServiceContracts;
 using Workstation.Utils;
 using static System.String;
 

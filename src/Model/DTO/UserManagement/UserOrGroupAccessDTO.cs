@@ -1,4 +1,3 @@
-using Workstation.ServiceContracts;
 using Newtonsoft.Json;
 using Workstation.Utils;
 

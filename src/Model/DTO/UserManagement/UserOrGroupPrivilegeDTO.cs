@@ -1,4 +1,3 @@
-using Workstation.ServiceContracts;
 using System.Collections.Generic;
 using Workstation.Utils;
 

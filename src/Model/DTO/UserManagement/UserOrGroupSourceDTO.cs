@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Workstation.ServiceContracts;
 using Workstation.ViewModel.Enums;
 using System.Collections.Generic;
 using Workstation.Utils;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Workstation.Model.Enums;
-using Workstation.ServiceContracts;
 using System.Collections.Generic;
 using System.Linq;
 using Workstation.Utils;

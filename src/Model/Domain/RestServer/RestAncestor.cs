@@ -8,7 +8,6 @@ using Workstation.Model.Common;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Utils.Extensions;
-using static Workstation.ServiceModel.Messages.WorkstationConstants;
 
 #endregion
 

@@ -1,5 +1,4 @@
 using Workstation.Model.DTO;
-using Workstation.ServiceModel.Messages;
 
 
 namespace Workstation.Model.Domain.RestServer

@@ -1,6 +1,5 @@
 using System;
 using Workstation.Model.DTO;
-using Workstation.ServiceModel.Messages;
 
 
 namespace Workstation.Model.Domain.RestServer

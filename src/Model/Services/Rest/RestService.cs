@@ -1,13 +1,11 @@
 using Common.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Workstation.CustomControls;
 using Workstation.Model.DTO;
 using Workstation.Model.Exceptions;
 using Workstation.Model.Extensions;
 using Workstation.Model.Services.Converters;
 using Workstation.Model.Services.Infrastructures;
-using Workstation.Model.Services.IntelligenceServer;
 using Workstation.Utils;
 using Workstation.Utils.Extensions;
 using Workstation.Utils.Secure;

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Workstation.Model.Domain;
-using Workstation.Model.Domain.PlatformConfiguration;
-using Workstation.Model.Domain.PlatformConfiguration.Menu;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO.Plugin;
 using Workstation.Utils;
@@ -15,9 +13,7 @@ using Workstation.Utils.Extensions;
 using Workstation.View.Services;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Enums.Plugin;
-using Workstation.ViewModel.Resources;
 using Workstation.ViewModel.Services;
-using Workstation.ViewModel.ServicesInterfaces;
 using Workstation.ViewModel.Utils;
 using Workstation.ViewModel.Widgets.Menus;
 

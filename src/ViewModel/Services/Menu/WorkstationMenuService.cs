@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Workstation.ServiceModel.RestObjects;
 using Workstation.Model.Enums;
 using Workstation.View.Services;
 using Workstation.ViewModel.Managers;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Common.Logging;
 using GalaSoft.MvvmLight.Messaging;
 using Workstation.Model.DTO;
-using Workstation.Model.Response;
 using Workstation.Model.Enums;
 using Workstation.Model.Services;
 using Workstation.Utils.Extensions;
@@ -19,8 +18,6 @@ using Workstation.Model.Domain;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Utils;
 using Workstation.View.Services.BrowsingDialogMessages;
-using Workstation.Model.Request;
-using Workstation.ViewModel.Services.Misc;
 
 
 namespace Workstation.ViewModel.Services.Operations

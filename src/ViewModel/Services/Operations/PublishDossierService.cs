@@ -10,7 +10,6 @@ using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Services;
-using Workstation.Model.Services.Authentication;
 using Workstation.Model.Services.RestServer;
 using Workstation.Utils;
 using Workstation.View.Services;

@@ -6,7 +6,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.Common;
 using Workstation.Model.Domain;
 using Workstation.Model.DTO;
 using Workstation.Model.Domain.RestServer;

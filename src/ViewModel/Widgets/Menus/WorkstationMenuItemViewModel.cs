@@ -16,11 +16,7 @@ using Workstation.Model.DTO;
 using Workstation.Model.DTO.Plugin;
 using Workstation.Model.Enums;
 using Workstation.Model.Extensions;
-using Workstation.Model.Interface;
 using Workstation.Model.Services.Local;
-using Workstation.Model.Services.Navigation;
-using Workstation.Plugin.Framework.Customization;
-using Workstation.Plugin.Framework.Services;
 using Workstation.Utils;
 using Workstation.View.Services;
 using Workstation.View.Utils;
@@ -32,7 +28,6 @@ using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Menu;
 using Workstation.ViewModel.Services.Messages;
 using Workstation.ViewModel.Utils;
-using Workstation.ViewModel.Widgets.Files;
 using Workstation_Integration;
 
 namespace Workstation.ViewModel.Widgets.Menus

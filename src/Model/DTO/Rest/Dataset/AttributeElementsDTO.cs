@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Workstation.Model.DTO.Rest.Base;
 
 namespace Workstation.Model.DTO.Rest.Dataset
 {

@@ -5,10 +5,8 @@ using System.Windows.Input;
 using Workstation.Model.Domain;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
-using Workstation.ServiceModel.Dispatch;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services.Menu.MenuFactories;
-using Workstation.ViewModel.Services.Rest;
 using Workstation.ViewModel.Widgets.Menus;
 
 namespace Workstation.ViewModel.Services.Menu.Interfaces

@@ -1,14 +1,10 @@
 using System.Globalization;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.Logging;
-using Workstation.Model.Chef;
 using Workstation.Model.Domain;
 using Workstation.Model.DTO.Plugin;
 using Workstation.Model.Enums;
-using Workstation.Services;
 using Workstation.Utils;
-using Workstation.View.Resources;
 using Workstation.View.Services;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Enums.Plugin;

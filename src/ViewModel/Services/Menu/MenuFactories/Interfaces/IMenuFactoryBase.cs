@@ -5,7 +5,6 @@ using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Interfaces;
 using Workstation.ViewModel.Services.Menu.Interfaces;
-using Workstation.ViewModel.Services.Rest.Interfaces;
 
 namespace Workstation.ViewModel.Services.Menu.MenuFactories.Interfaces
 {
