@@ -563,7 +563,7 @@ namespace Workstation.ViewModel
             var createWindowRequest = new CreateMainWindowMessage();
             
 
-            createWindowRequest.InitialStatus = new MainViewModelStatus() { BrowseObjectKey = View.Enums.SmartFolder.Environments };
+            createWindowRequest.InitialStatus = new MainViewModelStatus() { BrowseObjectKey = Enums.SmartFolder.Environments };
             MessengerInstance.Send(createWindowRequest);
         }
 

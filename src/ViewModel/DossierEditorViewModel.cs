@@ -26,6 +26,7 @@ using Workstation.Model.Services.RestServer;
 using GalaSoft.MvvmLight.Messaging;
 using Workstation.Model.Utils;
 using Workstation.View.Services;
+using BrowsingDialogMessages = Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel.Services.Messages;
 using Workstation.ViewModel.Widgets.Menus;
 using Workstation.ViewModel.Utils;
@@ -34,7 +35,7 @@ using Workstation.Utils.Extensions;
 using Workstation.Model.DTO;
 using Workstation.Model.Exceptions;
 using Workstation.Utils;
-using Workstation.Utils.Constants;
+using static Workstation.Utils.Constants;
 using Workstation.ViewModel.Widgets;
 
 namespace Workstation.ViewModel

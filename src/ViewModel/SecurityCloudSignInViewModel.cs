@@ -15,6 +15,7 @@ namespace Workstation.ViewModel
     using Workstation.ViewModel.Services;
     using Workstation.Utils;
     using Workstation.ViewModel.Extensions;
+    using Workstation.ViewModel.Enums;
 
     /// <summary>
     /// Sign-in dialog; it validates on every edit so the sign-in command's enabled state follows

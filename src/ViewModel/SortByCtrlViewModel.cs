@@ -24,7 +24,7 @@ namespace Workstation.ViewModel {
         private SmartFolder _smartFolder;
         private Workstation.Model.Domain.IWorkstationObject _parentBrowsingNode;
         private bool _isEnabled = true;
-        private string _controlName = Utils.Constants.SORTBY_CONTROL_NAME;
+        private string _controlName = Workstation.Utils.Constants.SORTBY_CONTROL_NAME;
         #endregion Member Variables
 
         #region Constructor

@@ -35,6 +35,7 @@ using Workstation.ViewModel.Dialogs;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Extensions;
 using Workstation.ViewModel.Interfaces;
+using Workstation.ViewModel.MainMenu;
 using Workstation.ViewModel.PropertiesViewModels;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Utils;

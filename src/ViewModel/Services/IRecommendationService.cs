@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Workstation.Model.Domain;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Extensions;
 

@@ -12,6 +12,7 @@ using Workstation.ViewModel.Managers;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Enums;
 using Workstation.View.Services;
+using BrowsingDialogMessages = Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel.Extensions;
 using System.Windows;
 using Workstation.Model.Extensions;

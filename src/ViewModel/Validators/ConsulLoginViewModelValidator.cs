@@ -1,5 +1,6 @@
 using FluentValidation;
 using Workstation.Utils;
+using Workstation.ViewModel.MainMenu;
 
 namespace Workstation.ViewModel.Validators
 {

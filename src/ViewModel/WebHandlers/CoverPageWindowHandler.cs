@@ -1,6 +1,7 @@
 using Workstation.Model.Domain;
 using Workstation.Model.Infrastructures;
 using Workstation.Model.DTO;
+using Workstation.ViewModel.WebBrowserBridges;
 using System.Runtime.CompilerServices;
 
 namespace Workstation.ViewModel.WebHandlers

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Web;
 using Workstation.Model.Domain;
+using RestServer = Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Infrastructures;
 using Workstation.ViewModel.Services;

@@ -13,7 +13,7 @@ namespace Workstation.Model.Domain.Consul
     /// A certificate leaf in the topology tree. It is read-only: every value comes from the DTO
     /// given at construction, and its status is always Default.
     /// </summary>
-    public class ConsulTopologyCertificate : Common.NotifyPropertyChangedBase, ITopologyObject
+    public class ConsulTopologyCertificate : Workstation.Model.Common.NotifyPropertyChangedBase, ITopologyObject
     {
         private CertificateDTO _certificateDTO;
 

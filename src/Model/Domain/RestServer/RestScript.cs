@@ -24,7 +24,7 @@ namespace Workstation.Model.Domain.RestServer
         }
     }
 
-    public class CertificationObject : Common.NotifyPropertyChangedBase, ICertificationObject
+    public class CertificationObject : Workstation.Model.Common.NotifyPropertyChangedBase, ICertificationObject
     {
         private EVRELORObjectDTO _evrelorObjectDTO;
         public CertificationObject(EVRELORObjectDTO dto)

@@ -26,7 +26,7 @@ namespace Workstation.ViewModel.Services.Menu
         {
             // A null view model fails here, before the factory is built. The factory receives it
             // as its last argument.
-            Utils.Extensions.ObjectCheckerExtensions.EnsureObjectNotNull(viewModel, "viewModel");
+            Workstation.Utils.Extensions.ObjectCheckerExtensions.EnsureObjectNotNull(viewModel, "viewModel");
 
             // The factory is created once per service, and every menu this service builds comes
             // from it.
