@@ -163,6 +163,12 @@ namespace Workstation.Model
         /// must stay unique among the report values.
         /// </summary>
         HyperCard = 781,
+        /// <summary>
+        /// Grid variants of the report type; the code does not show their numbers, so they take the
+        /// next free report values (the type fallback maps them to Grid).
+        /// </summary>
+        Grid2 = 782,
+        GridTemplate = 783,
         ScheduleEvent = 12544,
         ScheduleObject = 12800,
         ScheduleTrigger = 13056,

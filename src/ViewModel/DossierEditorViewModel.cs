@@ -892,7 +892,7 @@ namespace Workstation.ViewModel
 
             switch (msg.ActionType)
             {
-                case DossierActionType.Download:
+                case DossierActionType.DownloadEvrelorFile:
                     promptMessage = _localizedConstantsService.PromptUserSaveChangesBeforeDownloadEVRELOR;
                     button = WorkstationMessageBoxButton.YesNoCancel;
                     defaultOption = WorkstationMessageBoxResult.Yes;

@@ -113,6 +113,24 @@ namespace Workstation.ViewModel
             WorkstationMessageBoxResult.Stop
         };
 
+        private static List<WorkstationMessageBoxResult> _optionalButtonsForSkipCancel = new List<WorkstationMessageBoxResult>()
+        {
+            WorkstationMessageBoxResult.Skip,
+            WorkstationMessageBoxResult.Cancel
+        };
+
+        private static List<WorkstationMessageBoxResult> _optionalButtonsForOKCancelSkip = new List<WorkstationMessageBoxResult>()
+        {
+            WorkstationMessageBoxResult.OK,
+            WorkstationMessageBoxResult.Cancel,
+            WorkstationMessageBoxResult.Skip
+        };
+
+        private static List<WorkstationMessageBoxResult> _optionalButtonsForExitOperation = new List<WorkstationMessageBoxResult>()
+        {
+            WorkstationMessageBoxResult.Stop
+        };
+
         /// <summary>
         /// Maps each button preset to its list of results; a preset without an entry makes Initiate
         /// throw KeyNotFoundException, so a new preset needs both a list and an entry here.
@@ -133,7 +151,10 @@ namespace Workstation.ViewModel
                 { WorkstationMessageBoxButton.OKCaptioned, () => { return _optionalButtonsForOK; } },
                 { WorkstationMessageBoxButton.CloseWithoutSavingCancel, () => { return _optionalButtonsForCloseWithoutSavingCancel; } },
                 { WorkstationMessageBoxButton.ProceedCancel, () => { return _optionalButtonsForProceedCancel; } },
-                { WorkstationMessageBoxButton.SkipStop, () => { return _optionalButtonsForSkipStop; } }
+                { WorkstationMessageBoxButton.SkipStop, () => { return _optionalButtonsForSkipStop; } },
+                { WorkstationMessageBoxButton.SkipCancel, () => { return _optionalButtonsForSkipCancel; } },
+                { WorkstationMessageBoxButton.OkCancelSkip, () => { return _optionalButtonsForOKCancelSkip; } },
+                { WorkstationMessageBoxButton.ExitOperation, () => { return _optionalButtonsForExitOperation; } }
             };
 
         #endregion Internal buttons captions

@@ -48,6 +48,7 @@ namespace Workstation.Model.Enums
         Subtotal = 38,
         PythonScript = 39,
         JupyterNotebook = 40,
-        Fact = 41
+        Fact = 41,
+        LocalFolder = 42
     }
 }

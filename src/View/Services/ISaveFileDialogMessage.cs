@@ -89,6 +89,10 @@ namespace Workstation.View.Services
         /// </summary>
         EnableClose = 12,
 
+        /// <summary>
+        /// Do nothing.
+        /// </summary>
+        None = -1,
 
     }
 }

@@ -15,7 +15,9 @@ namespace Workstation.ViewModel.Enums
 
         NotReachable,
 
-        NotApplicable
+        NotApplicable,
+
+        Secure
     }
 
     /// <summary>

@@ -54,6 +54,10 @@ namespace Workstation.ViewModel.Enums
         [Description("Plugin Smart Folder Embedded Content")]
         PluginContent,
         [Description("Scripts")]
-        Scripts
+        Scripts,
+        [Description("None")]
+        None,
+        [Description("Smart View")]
+        SmartView
     }
 }

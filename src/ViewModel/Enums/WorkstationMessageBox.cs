@@ -30,7 +30,15 @@ namespace Workstation.ViewModel.Enums
 
         ProceedCancel,
 
-        SkipStop
+        SkipStop,
+
+        SkipCancel,
+
+        OkCancelSkip,
+
+        ExitOperation,
+
+        None
     }
 
     /// <summary>

@@ -683,7 +683,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
             var foundEnv = allEnvs.Values.FirstOrDefault(env => env.UniqueId == envToTest.UniqueId);
             if (foundEnv == null || foundEnv.Status != ConnectionStatus.Connected)
             {
-                if (envToTest.EnvironmentDTO.AuthenticationMode == AuthenticationMode.Credentials)
+                if (envToTest.EnvironmentDTO.AuthenticationMode == AuthenticationMode.Standard)
                 {
                     var callBackTask = new TaskCompletionSource<RestEnvironment>();
                     CreatePAConnectionWindowMessage createPAConnWinMsg = new CreatePAConnectionWindowMessage(envToTest.EnvironmentDTO, (env) =>

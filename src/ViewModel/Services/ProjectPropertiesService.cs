@@ -234,7 +234,7 @@ namespace Workstation.ViewModel.Services
 
             // Caching is shown as off only when all report caching is disabled and document
             // caching is fully disabled; any other combination counts as enabled.
-            return !(reportCacheOption.HasFlag(ReportCacheOption.DssReportCacheDisableAll) && documentCacheOption == DocumentCacheOption.DssDocumentCacheDisableAll);
+            return !(reportCacheOption.HasFlag(ReportCacheOption.DssReportCacheDisableAll) && documentCacheOption == DocumentCacheOption.DssRWDCacheEnableNone);
         }
 
         private string GetDocumentCacheMaxMemory(Dictionary<ProjectSettingId, ProjectSettingDTO> projectSettingDict)

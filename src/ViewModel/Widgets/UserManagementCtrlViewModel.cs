@@ -569,9 +569,9 @@ namespace Workstation.ViewModel.Widgets
                     // Objects are deleted one at a time in selection order. A failure pauses the
                     // loop until the user answers the prompt.
                     var result = await _userManagementService.DeleteObject(restEnvironment, objectOperation);
-                    // A null result counts as success; only an explicit FAILED status is a
+                    // A null result counts as success; only an explicit Error status is a
                     // failure.
-                    if (result != null && result.Status == RestStatusResponse.ResponseStatus.FAILED)
+                    if (result != null && result.Status == RestStatus.Error)
                     {
                         reason = result.Message;
                     }
@@ -589,7 +589,7 @@ namespace Workstation.ViewModel.Widgets
                 var message = string.Format(_localizedConstantsService.DELETE_OBJECT_FAILED, objectOperation?.Name);
                 // With three objects, a failure on the first or second offers OK, Cancel and Skip,
                 // and a failure on the third offers only OK and Cancel.
-                var button = objectOperation?.UniqueId == failedToDeleteObject?.UniqueId ? WorkstationMessageBoxButton.OkCancel : WorkstationMessageBoxButton.OkCancelSkip;
+                var button = objectOperation?.UniqueId == failedToDeleteObject?.UniqueId ? WorkstationMessageBoxButton.OKCancel : WorkstationMessageBoxButton.OkCancelSkip;
                 Action<WorkstationMessageBoxResult> callback = result => callBackTask.TrySetResult(result);
                 MessageBoxHelpers.PopupErrorMessage(callback, message, button, reason, WindowId, MessengerInstance);
                 WorkstationMessageBoxResult userResult = await callBackTask.Task;
@@ -613,7 +613,7 @@ namespace Workstation.ViewModel.Widgets
         private void ProcessResponse(RestStatusResponse response, IWorkstationObject obj)
         {
             // A null response is treated as success here too, so a removal message is sent for it.
-            if (response != null && response.Status == RestStatusResponse.ResponseStatus.FAILED)
+            if (response != null && response.Status == RestStatus.Error)
             {
                 MessageBoxHelpers.PopupErrorMessage(string.Format(_localizedConstantsService.DELETE_OBJECT_FAILED,
                                 obj.Name), WindowId, MessengerInstance, response.Message, localizedConstants: _localizedConstantsService);

@@ -1,3 +1,5 @@
+using Workstation.Model.Enums;
+
 namespace Workstation.Model.DTO.Cloud
 {
     /// <summary>
@@ -6,8 +8,8 @@ namespace Workstation.Model.DTO.Cloud
     public class SSOToken : SSOResponseWrapper
     {
         /// <summary>
-        /// Empty unless Code is SUCCESS, so a failure message is never returned as a token.
+        /// Empty unless Code is Success, so a failure message is never returned as a token.
         /// </summary>
-        public string Token { get { return (Code == SSOResponseCode.SUCCESS) ? Message : string.Empty; } }
+        public string Token { get { return (Code == SSOCode.Success) ? Message : string.Empty; } }
     }
 }

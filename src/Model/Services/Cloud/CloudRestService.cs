@@ -429,7 +429,7 @@ namespace Workstation.Model.Services.Cloud
         {
             // A null response object throws NullReferenceException here rather than
             // WorkstationWebException.
-            if (ssoResponse.Code == SSOCode.SuccessLogin || ssoResponse.Code == SSOCode.SuccessGettingUserInfo)
+            if (ssoResponse.Code == SSOCode.Success || ssoResponse.Code == SSOCode.SuccessGettingUserInfo)
                 return;
             var error = new RestError();
             error.Code = ssoResponse.Code.ToString();

@@ -236,7 +236,7 @@ namespace Workstation.Model.Services.Rest
         {
             if (targetObject != null)
             {
-                if (targetObject.Type == ObjectType.NotSupported)
+                if (targetObject.Type == ObjectType.Reserved)
                 {
                     throw new ArgumentException("The Type of the object is required", "Type");
                 }
@@ -376,7 +376,7 @@ namespace Workstation.Model.Services.Rest
 
             if (targetObject != null)
             {
-                if (targetObject.Type == ObjectType.NotSupported)
+                if (targetObject.Type == ObjectType.Reserved)
                 {
                     throw new ArgumentException(_localizedConstantsService.OBJECT_TYPE_REQUIRED, "Type");
                 }
@@ -427,7 +427,7 @@ namespace Workstation.Model.Services.Rest
             EnsureObjectNotNull(project, "project");
             EnsureObjectNotNull(targetObject, "targetObject");
 
-            if (targetObject.Type == ObjectType.NotSupported)
+            if (targetObject.Type == ObjectType.Reserved)
             {
                 throw new ArgumentException("The Type of the object is required", "Type");
             }
@@ -802,11 +802,11 @@ namespace Workstation.Model.Services.Rest
         }
 
         /// <summary>
-        /// FolderType.NONE is rejected. Any other value is placed in the path as its integer.
+        /// FolderType.NotApplicable is rejected. Any other value is placed in the path as its integer.
         /// </summary>
         public async Task<FullObjectInfo<DTOObject>> GetFolderInformationByFolderType<DTOObject>(EnvironmentDTO env, ProjectDTO project, FolderType folderType, CancellationToken cancelToken = default(CancellationToken))
         {
-            if (folderType != FolderType.NONE)
+            if (folderType != FolderType.NotApplicable)
             {
                 string uri = AdminRestServicesURI.GetFolderObjectByType;
                 return await _restService.GetAsync<FullObjectInfo<DTOObject>>(env, project, uri, null, cancelToken, (int)folderType);

@@ -41,10 +41,10 @@ namespace Workstation.Model.Services.Rest {
             { ClientObjectType.Dossier,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.Dossier).ToString() } } },
             { ClientObjectType.ReportServicesDocument,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.Dossier).ToString() } } },
             { ClientObjectType.HyperCard,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.HyperCard).ToString() } } },
-            { ClientObjectType.Dataset,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.DataServiceCube).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.OLAPCube).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.CreateOLAPCube).ToString() } } },
-            { ClientObjectType.Grid,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.Grid).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.Grid2).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.GridTemplate).ToString() } } },
-            { ClientObjectType.PythonScript,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.BISQLEngine).ToString() } } },
-            { ClientObjectType.JupyterNotebook,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.BISQLEngineNotebook).ToString() } } }
+            { ClientObjectType.Dataset,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.ReportEmmaCube).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.ReportCube).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.ReportEmmaCubeIRR).ToString() } } },
+            { ClientObjectType.Grid,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.ReportGrid).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.Grid2).ToString() },  { TYPE_VALUE, ((int)ObjectSubtype.GridTemplate).ToString() } } },
+            { ClientObjectType.PythonScript,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.CommandManagerScriptPython).ToString() } } },
+            { ClientObjectType.JupyterNotebook,  new NameValueCollection() { { TYPE_VALUE, ((int)ObjectSubtype.CommandManagerScriptJupyterNotebook).ToString() } } }
         };
 
         /// <summary>

@@ -90,6 +90,12 @@ namespace Workstation.Model.Services.Rest
         NOT_PUBLISHED = -2147213459,
 
         /// <summary>
+        /// Unspecified error, taken as the standard Win32 E_FAIL HRESULT, 0x80004005; the code
+        /// does not show the number the server sends.
+        /// </summary>
+        UNSPECIFIED = -2147467259,
+
+        /// <summary>
         /// Its value lies below the Int32 range of the other negative codes but still fits in int.
         /// </summary>
         UNPUBLISH_NONPUBLISH = -2147464989,

@@ -73,7 +73,7 @@ namespace Workstation.Model.Services.Rest
 
             //First, we address cases where there's no REST server or it's missing required services
             //(we're not hitting any service registration endpoints, hence the use of the WorkstationError.Code)
-            if (workstationWebEx.RestCode == null && workstationWebEx.Code == RestIServerErrorCode.Unknown)
+            if (workstationWebEx.RestCode == null && workstationWebEx.Code == RestIServerErrorCode.UNKNOWN_CODE)
             {
                 //If we reached here, that's because the server address the user entered is not that of a Rest API service host
                 connTestResult.Status = ConnectionTestResultValue.RestServerNotSupported;

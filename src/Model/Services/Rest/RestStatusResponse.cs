@@ -10,15 +10,15 @@ namespace Workstation.Model.Services.Rest
 
         /// <summary>
         /// Reduces a bulk result to a single status, for example two failures with messages "a" and
-        /// "b" give Failed with message "a b".
+        /// "b" give Error with message "a b".
         /// </summary>
         public static explicit operator RestStatusResponse(RestStatusBulkResponse v)
         {
             RestStatusResponse restStatusResponse = new RestStatusResponse();
             restStatusResponse.Status = v.Status;
-            // Message stays null unless the status is Failed and at least one failed element
-            // exists; a null FailedElements throws here when the status is Failed.
-            if (v.Status == RestStatus.Failed && v.FailedElements.Length > 0)
+            // Message stays null unless the status is Error and at least one failed element
+            // exists; a null FailedElements throws here when the status is Error.
+            if (v.Status == RestStatus.Error && v.FailedElements.Length > 0)
             {
                 restStatusResponse.Message = string.Join(" ", v.FailedElements.Select(e => e.Message).ToArray());
             }

@@ -85,7 +85,7 @@ namespace Workstation.ViewModel.Services.Operations
                     RestStatusResponse responseStatus = await DoDeleteRestObjectFromServer(restObject);
                     // A null response counts as success. Only an explicit Error status keeps the
                     // object in the tree and leads to the error prompt.
-                    if (responseStatus == null || responseStatus.Status != ResponseStatus.Error)
+                    if (responseStatus == null || responseStatus.Status != RestStatus.Error)
                     {
                         newDataObjects.Add(restObject);
                         // The node is detached from its parent right away. The Delete message sent
@@ -899,7 +899,7 @@ namespace Workstation.ViewModel.Services.Operations
                 var response =
                     await _apiServiceActions.RemoveShortcutFromLibrary(environmentDTO, projectDTO,
                         restLibraryShortcut.LibraryShortcutDTO);
-                if (response != null && response.Status == ResponseStatus.Error)
+                if (response != null && response.Status == RestStatus.Error)
                 {
                     var caption = string.Format(_localizedConstantsService.RemoveShortcutFromLibraryFailed,
                         restLibraryShortcut.Name);

@@ -48,7 +48,7 @@ namespace Workstation.ViewModel.Services.Operations
                 // refreshed target in the message.
                 restObject.EVRELORObjectDTO = result;
                 //2. Send notification for UI refreshing purpose.
-                var operation = new DataObjectOperation(willBeCertified ? WorkStationObjectAction.Certified : WorkStationObjectAction.UnCertified)
+                var operation = new DataObjectOperation(willBeCertified ? WorkStationObjectAction.Certify : WorkStationObjectAction.Decertify)
                 {
                     SourceList = new List<IWorkstationObject>() { oldRestObject},
                     TargetList = new List<IWorkstationObject> { restObject },
@@ -128,7 +128,7 @@ namespace Workstation.ViewModel.Services.Operations
 
                     // Comparison is by UniqueId, so a duplicate of the last object's id also gets
                     // the exit-only choice.
-                    var button = workstationObject?.UniqueId == lastObject?.UniqueId ? WorkstationMessageBoxButton.ExitOperation : WorkstationMessageBoxButton.ExitSkip;
+                    var button = workstationObject?.UniqueId == lastObject?.UniqueId ? WorkstationMessageBoxButton.ExitOperation : WorkstationMessageBoxButton.SkipStop;
                     var callBackTask = new TaskCompletionSource<WorkstationMessageBoxResult>();
                     MessageBoxHelpers.PopupErrorMessage(result => callBackTask.TrySetResult(result),
                         message, button, ex.Message, windowToken, _messenger);
@@ -149,7 +149,7 @@ namespace Workstation.ViewModel.Services.Operations
                 }
             }
             //2. Send notification for UI refreshing purpose.
-            var operation = new DataObjectOperation(willBeCertified ? WorkStationObjectAction.Certified : WorkStationObjectAction.UnCertified)
+            var operation = new DataObjectOperation(willBeCertified ? WorkStationObjectAction.Certify : WorkStationObjectAction.Decertify)
             {
                 SourceList = originalObjects,
                 TargetList = newObjects

@@ -1469,7 +1469,7 @@ namespace Workstation.ViewModel.Widgets.Menus
                                                  {
                                                      try
                                                      {
-                                                         ViewStyle = menu.Id == MenuItems.ViewAsIcons ? ViewStyle.Icon : ViewStyle.List;
+                                                         ViewStyle = menu.Id == MenuItems.ViewAsIcons ? ViewStyle.AsIcons : ViewStyle.AsList;
                                                      }
                                                      catch (Exception ex)
                                                      {

@@ -992,7 +992,7 @@ namespace Workstation.ViewModel.Widgets.Menus
                                                                     // of the two.
                                                                     UserManagementObjectAction action = SelectedObject is RestUser ?
                                                                                                             UserManagementObjectAction.DeleteUsers :
-                                                                                                            UserManagementObjectAction.DeleteGroups;
+                                                                                                            UserManagementObjectAction.DeleteGroup;
 
                                                                     MessengerInstance.Send(new GenericMessage<UserManagementObjectAction>(action), WindowId);
                                                                 },
@@ -1447,7 +1447,7 @@ namespace Workstation.ViewModel.Widgets.Menus
                                                         {
                                                             try
                                                             {
-                                                                ViewStyle = menu.Id == MenuItems.ViewAsIcons ? ViewStyle.Icons : ViewStyle.List;
+                                                                ViewStyle = menu.Id == MenuItems.ViewAsIcons ? ViewStyle.AsIcons : ViewStyle.AsList;
                                                             }
                                                             catch (Exception ex)
                                                             {

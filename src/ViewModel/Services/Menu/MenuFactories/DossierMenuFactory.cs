@@ -251,7 +251,7 @@ namespace Workstation.ViewModel.Services.Menu.MenuFactories
                 id: MenuItems.FormatNewCustomPalette,
                 oneTierMenuType: DesktopMenus.MainDossierDelivery_CreateNewCustomPalette,
                 canExecutePredicate: formatMenuEnabledPredicate,
-                visibilityPredicate: vm => (GetViewModel(vm).WorkMode != DossierEditorWorkMode.EmptyDossier && GetViewModel(vm).WorkMode != DossierEditorWorkMode.EmptyLiveDossier),
+                visibilityPredicate: vm => (GetViewModel(vm).WorkMode != DossierEditorWorkMode.UnsavedNewDossier && GetViewModel(vm).WorkMode != DossierEditorWorkMode.EmptyLiveDossier),
                 overwriteText: _localizedConstantsService.CreateNewPaletteMenu);
 
             // Tools
@@ -701,7 +701,7 @@ namespace Workstation.ViewModel.Services.Menu.MenuFactories
         {
             // Saving is blocked during the rendering loop except for an empty dossier, which stays
             // saveable whatever the status.
-            if (vm.WorkMode != DossierEditorWorkMode.EmptyDossier && vm.DossierEditorStatus == DossierEditorStatus.RenderingIsInRenderingLoop)
+            if (vm.WorkMode != DossierEditorWorkMode.UnsavedNewDossier && vm.DossierEditorStatus == DossierEditorStatus.RenderingIsInRenderingLoop)
             {
                 return false;
             }
@@ -721,7 +721,7 @@ namespace Workstation.ViewModel.Services.Menu.MenuFactories
         {
             // Save As has the same rendering rule as Save but skips the permission check, so a
             // read-only object can still be saved under a new name.
-            if (vm.WorkMode != DossierEditorWorkMode.EmptyDossier && vm.DossierEditorStatus == DossierEditorStatus.RenderingIsInRenderingLoop)
+            if (vm.WorkMode != DossierEditorWorkMode.UnsavedNewDossier && vm.DossierEditorStatus == DossierEditorStatus.RenderingIsInRenderingLoop)
             {
                 return false;
             }
