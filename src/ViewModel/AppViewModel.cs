@@ -1,4 +1,3 @@
-using Dossier;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,19 +10,14 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using CefSharp;
-using CefSharp.Wpf;
 using Common.Logging;
 using GalaSoft.MvvmLight.Messaging;
-using GongSolutions.Wpf.DragDrop.Utilities;
-using CallaVia.Activation;
 using Newtonsoft.Json;
 using Workstation.Model;
 using Workstation.Model.Domain;
 using Workstation.Model.Domain.Local;
-using Workstation.Model.Domain.MCore;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Enums;
-using Workstation.Model.Helpers;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Local;
 using Workstation.Utils;
@@ -35,7 +29,6 @@ using Workstation.View.Utils;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Extensions;
-using Workstation.ViewModel.Helpers;
 using Workstation.ViewModel.Managers;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Utils;
@@ -570,7 +563,7 @@ namespace Workstation.ViewModel
             var createWindowRequest = new CreateMainWindowMessage();
             
 
-            createWindowRequest.InitialStatus = new MainViewModelStatus() { BrowseObjectKey = View.Enums.SmartFolder.Environments };
+            createWindowRequest.InitialStatus = new MainViewModelStatus() { BrowseObjectKey = Enums.SmartFolder.Environments };
             MessengerInstance.Send(createWindowRequest);
         }
 

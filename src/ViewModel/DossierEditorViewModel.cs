@@ -26,17 +26,16 @@ using Workstation.Model.Services.RestServer;
 using GalaSoft.MvvmLight.Messaging;
 using Workstation.Model.Utils;
 using Workstation.View.Services;
+using BrowsingDialogMessages = Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel.Services.Messages;
 using Workstation.ViewModel.Widgets.Menus;
-using Workstation.ViewModel.Widgets.Common;
-using Workstation.ViewModel.CallaViaObjects;
 using Workstation.ViewModel.Utils;
 using Workstation.ViewModel.Extensions;
 using Workstation.Utils.Extensions;
 using Workstation.Model.DTO;
 using Workstation.Model.Exceptions;
 using Workstation.Utils;
-using Workstation.Utils.Constants;
+using static Workstation.Utils.Constants;
 using Workstation.ViewModel.Widgets;
 
 namespace Workstation.ViewModel
@@ -893,7 +892,7 @@ namespace Workstation.ViewModel
 
             switch (msg.ActionType)
             {
-                case DossierActionType.Download:
+                case DossierActionType.DownloadEvrelorFile:
                     promptMessage = _localizedConstantsService.PromptUserSaveChangesBeforeDownloadEVRELOR;
                     button = WorkstationMessageBoxButton.YesNoCancel;
                     defaultOption = WorkstationMessageBoxResult.Yes;

@@ -6,7 +6,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Workstation.Common;
 using Workstation.Model.Domain;
 using Workstation.Model.DTO;
 using Workstation.Model.Domain.RestServer;
@@ -1470,7 +1469,7 @@ namespace Workstation.ViewModel.Widgets.Menus
                                                  {
                                                      try
                                                      {
-                                                         ViewStyle = menu.Id == MenuItems.ViewAsIcons ? ViewStyle.Icon : ViewStyle.List;
+                                                         ViewStyle = menu.Id == MenuItems.ViewAsIcons ? ViewStyle.AsIcons : ViewStyle.AsList;
                                                      }
                                                      catch (Exception ex)
                                                      {
