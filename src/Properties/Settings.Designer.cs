@@ -147,5 +147,20 @@ namespace Workstation.Properties
                 this["MessageManageBacking"] = value;
             }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string SaveFileDialogBacking
+        {
+            get
+            {
+                return ((string)(this["SaveFileDialogBacking"]));
+            }
+            set
+            {
+                this["SaveFileDialogBacking"] = value;
+            }
+        }
     }
 }

@@ -13,10 +13,16 @@ using Workstation.Model.Domain.RestServer;
 namespace Workstation.View.Services
 {
     /// <summary>
-    /// Neither a constructor nor a setter assigns PluginId, so it stays null for this class.
+    /// A message a plugin page posts to every window of the same plugin.
     /// </summary>
     public class PluginBroadcastMessage : WindowMessageCallBackBase
     {
+        public PluginBroadcastMessage(string pluginId, object message)
+        {
+            PluginId = pluginId;
+            Message = message;
+        }
+
         public string PluginId { get; private set; }
 
         public object Message { get; set; }

@@ -22,9 +22,17 @@ namespace Workstation.View.Services
     public class PluginCommandExecutionMessage : WindowMessageCallBackBase
     {
         /// <summary>
-        /// PluginId, WindowId and Command have private setters and no constructor here, so they
-        /// stay null for this class.
+        /// The command of the plugin is run in the plugin's window; its reply goes to callback,
+        /// a failure to errorCallback.
         /// </summary>
+        public PluginCommandExecutionMessage(string pluginId, string windowId, string command,
+            Action<PluginCommandExecutionResponse> callback, Action<Exception> errorCallback) : base(callback, errorCallback)
+        {
+            PluginId = pluginId;
+            WindowId = windowId;
+            Command = command;
+        }
+
         public string PluginId { get; private set; }
 
         public string WindowId { get; private set; }

@@ -317,5 +317,13 @@ namespace Workstation.ViewModel.Dialogs
                 }));
             }
         }
+
+        /// <summary>
+        /// The message that makes this dialog's window close or cancel.
+        /// </summary>
+        private static GenericMessage<WindowActions> WindowActionMessage(WindowActions action)
+        {
+            return new GenericMessage<WindowActions>(action);
+        }
     }
 }
