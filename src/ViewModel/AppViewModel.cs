@@ -247,10 +247,10 @@ namespace Workstation.ViewModel
                 {
                     return;
                 }
-                string imagePath = "/Assets/Images/image_splash_screen.png";
+                string imagePath = "Assets/Images/image_splash_screen.png";
                 if (isDesktop)
                 {
-                    imagePath = "/Desktop/Assets/Images/image_splash_screen.png"; //Desktop
+                    imagePath = "Desktop/Assets/Images/image_splash_screen.png"; //Desktop
                 }
                 if (splashScreen == null)
                 {

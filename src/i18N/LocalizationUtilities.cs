@@ -34,8 +34,9 @@ namespace Workstation.i18N
             Dictionary<string, string> defaultResources = GetDefaultLocalizedResources();
             if (localeCulture == null)
                 return defaultResources;
-            // And now override any specific resources
-            ResourceDictionary resources = GetLocalizedResourceDictionary(localeCulture);
+            // And now override any specific resources; a locale without its own dictionary keeps the source strings.
+            ResourceDictionary resources = AssemblyHelpers.GetInstance().ResourceExists(string.Format(LOCALIZATION_RESOURCE_PATH, GetLocaleLanguageChar(localeCulture)))
+                ? GetLocalizedResourceDictionary(localeCulture) : new ResourceDictionary();
 
             ICollection keys = resources.Keys;
             // The copy keeps the cached defaults unmodified and makes key lookups ignore case.
