@@ -8,6 +8,10 @@ namespace Workstation.Utils
 {
     public static class ObservableCollectionExtensions
     {
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> items)
+        {
+            return new ObservableCollection<T>(items);
+        }
 
         /// <summary>
         /// Adds one item at a time, so each item raises its own CollectionChanged event.

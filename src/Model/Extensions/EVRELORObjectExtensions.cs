@@ -196,7 +196,7 @@ namespace Workstation.Model.Extensions
         /// Unlike IsDossier, this is not null-tolerant: a null object, or a null Id in the
         /// dictionary lookup, throws.
         /// </summary>
-        public static bool ShouldBeHidden(EVRELORObjectDTO evrelorObj)
+        public static bool ShouldBeHidden(this EVRELORObjectDTO evrelorObj)
         {
             return evrelorObj.Hidden || _objectIdsToFilter.ContainsKey(evrelorObj.Id);
         }

@@ -1205,8 +1205,8 @@ namespace Workstation.ViewModel.PropertiesViewModels
             }
 
             // The projects are the environment's child containers. The list is null if the source
-            // is not a container in a REST environment.
-            List<RestProject> restProjects = ((SourceObject as IWorkstationContainerObject)?.Environment as RestEnvironment)?.ChildrenContainers.Select(x => x.Project as RestProject).ToList();
+            // does not belong to a REST environment.
+            List<RestProject> restProjects = (SourceObject?.Project?.Environment as RestEnvironment)?.ChildrenContainers.Select(x => x.Project as RestProject).ToList();
 
             await _recommendationService.GetRecommendations(this.SourceObject as RestObject, restProjects,
                 PartialHandleObjectsArrived, ErrorCallbackForBrowsing, token);

@@ -281,7 +281,7 @@ namespace Workstation.ViewModel.Utils
 
         #region Database Replication
 
-        public static async Task<bool> CanDoubleClickExecute(IWorkstationObject workstationObject, PluginMenuItemDTO menu, IMessenger messageInstance, string windowId)
+        public static async Task<bool> CanDoubleClickExecute(this IWorkstationObject workstationObject, PluginMenuItemDTO menu, IMessenger messageInstance, string windowId)
         {
             // menu is dereferenced here, so the later null-conditional on menu never gets a null.
             var pluginId = menu.PackageId;
@@ -318,7 +318,7 @@ namespace Workstation.ViewModel.Utils
             return true;
         }
 
-        public static void OpenIWorkstationObjectWithPlugin(IWorkstationObject workstationObject, PluginMenuItemDTO menu, IMessenger messageInstance, string windowId, PluginWindowConfigurationDTO windowInfo)
+        public static void OpenIWorkstationObjectWithPlugin(this IWorkstationObject workstationObject, PluginMenuItemDTO menu, IMessenger messageInstance, string windowId, PluginWindowConfigurationDTO windowInfo)
         {
             var pluginId = menu.PackageId;
 

@@ -54,7 +54,7 @@ namespace Workstation.ViewModel.Utils
         /// Throws unless the object, its project DTO, its environment DTO and its id are all
         /// present. Checks run in that order, so the first missing part is the one reported.
         /// </summary>
-        public static void EnsureRestObjectValidation(RestObject restObject)
+        public static void EnsureRestObjectValidation(this RestObject restObject)
         {
             if (restObject == null)
             {

@@ -9,6 +9,7 @@ using Workstation.Model.DTO;
 using Workstation.Model.DTO.Consul;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.Enums;
+using Workstation.Utils;
 using Workstation.Utils.Extensions;
 
 #endregion

@@ -5,6 +5,7 @@ using System.Linq;
 using Workstation.Model.Common;
 using Workstation.Model.DTO.Consul;
 using Workstation.Model.Enums;
+using Workstation.Utils;
 using Workstation.Utils.Extensions;
 
 #endregion

@@ -59,7 +59,7 @@ namespace Workstation.Model.Domain.Consul
         }
         #region IHierarchyItem
 
-        bool IHierarchyItem.IsExpanded
+        public bool IsExpanded
         {
             get { return _isExpanded; }
             set

@@ -50,7 +50,7 @@ namespace Workstation.Model.Domain.Consul
 
         #region IHierarchyItem
 
-        bool IHierarchyItem.IsExpanded
+        public bool IsExpanded
         {
             get { return _isExpanded; }
             set
@@ -72,7 +72,7 @@ namespace Workstation.Model.Domain.Consul
             }
         }
 
-        bool IHierarchyItem.IsSelected
+        public bool IsSelected
         {
             get { return _isSelected; }
             set

@@ -122,4 +122,37 @@ namespace Workstation.Model.Services.Rest
     }
 
     #endregion
+
+    #region Request Body Helper Classes
+
+    /// <summary>
+    /// Body of the project settings request: the settings under "projectSettings", as the GET of
+    /// the same path returns them.
+    /// </summary>
+    public class ProjectReference<T>
+    {
+        public ProjectReference(T projectSettings)
+        {
+            ProjectSettings = projectSettings;
+        }
+
+        [JsonProperty("projectSettings")]
+        public T ProjectSettings { get; }
+    }
+
+    /// <summary>
+    /// Body of the quota requests: the value under "size", as the quota GETs return it.
+    /// </summary>
+    public class Object<T>
+    {
+        public Object(T size)
+        {
+            Size = size;
+        }
+
+        [JsonProperty("size")]
+        public T Size { get; }
+    }
+
+    #endregion
 }

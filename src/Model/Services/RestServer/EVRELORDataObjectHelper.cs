@@ -16,7 +16,7 @@ namespace Workstation.Model.Services.RestServer
     /// Turns server object descriptions into typed client objects, chosen by the client object type
     /// derived from each description.
     /// </summary>
-    public class EVRELORDataObjectHelper
+    public static class EVRELORDataObjectHelper
     {
         /// <summary>
         /// Several types share one wrapper: Dataset, Cube and AppSchemaCube all become RestDataset,
@@ -74,7 +74,7 @@ namespace Workstation.Model.Services.RestServer
         /// <param name="restProject">The rest project.</param>
         /// <param name="parentDataObject">The parent data object.</param>
         /// <returns>RestDataObject</returns>
-        public static RestObject Create(EVRELORObjectDTO dto, RestProject restProject, IWorkstationContainer parentDataObject = null)
+        public static RestObject Create(this EVRELORObjectDTO dto, RestProject restProject, IWorkstationContainer parentDataObject = null)
         {
             var newObject = GetInstanceDelegate(dto)(restProject, dto);
             // The parent is assigned after construction, so the object's constructor cannot see

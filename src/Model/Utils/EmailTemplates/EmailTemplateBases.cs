@@ -1,0 +1,10 @@
+namespace Workstation.Model.Utils.EmailTemplates
+{
+    public class CreateUserEmailTemplateBase : TextTemplateBase
+    {
+    }
+
+    public class PublishDossierEmailTemplateBase : TextTemplateBase
+    {
+    }
+}

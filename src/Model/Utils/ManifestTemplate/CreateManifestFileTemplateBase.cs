@@ -1,0 +1,6 @@
+namespace Workstation.Model.Utils.ManifestTemplate
+{
+    public class CreateManifestFileTemplateBase : TextTemplateBase
+    {
+    }
+}
