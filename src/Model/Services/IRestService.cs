@@ -74,16 +74,16 @@ namespace Workstation.Model.Services
         Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken);
 
         /// <summary>
-        /// pathValues fill placeholders in the url, in the order given.
+        /// urlSegments fill placeholders in the url, in the order given.
         /// </summary>
-        Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken, params object[] pathValues);
+        Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, string url, NameValueCollection queryStringParameters = null, CancellationToken cancelToken = default(CancellationToken), params object[] urlSegments);
 
         /// <summary>
         /// Takes query pairs as key/value pairs, so the same key may repeat.
         /// </summary>
         Task<DTOObject> GetAsync<DTOObject>(string url, EnvironmentDTO env, ProjectDTO project, IEnumerable<KeyValuePair<string, string>> queryStringParameters, CancellationToken cancelToken, params object[] pathValues);
 
-        Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, ProjectDTO project, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken, params object[] pathValues);
+        Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, ProjectDTO project, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken = default(CancellationToken), params object[] pathValues);
 
         /// <summary>
         /// Posts the specified object to the specified url off Cloud Intelligence Server.
@@ -94,11 +94,13 @@ namespace Workstation.Model.Services
         Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, string jsonSerializedContent);
 
         /// <summary>
-        /// Environment-level POST; pathValues fill placeholders in the url.
+        /// Environment-level POST; urlSegments fill placeholders in the url.
         /// </summary>
-        Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, string jsonSerializedContent, params object[] pathValues);
+        Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, string jsonSerializedContent, params object[] urlSegments);
 
         Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, params object[] pathValues);
+
+        Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, CancellationToken cancelToken, params object[] pathValues);
 
         /// <summary>
         /// acceptableMediaType sets the Accept header, for responses that are not the default type.
@@ -129,7 +131,9 @@ namespace Workstation.Model.Services
         /// <returns>The task of the update.</returns>
         Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, params object[] pathValues);
 
-        Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, string jsonSerializedContent, params object[] pathValues);
+        Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, string jsonSerializedContent, params object[] urlSegments);
+
+        Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, string jsonSerializedContent, CancellationToken cancelToken, params object[] urlSegments);
 
         /// <summary>
         /// Form fields are sent as multipart parts; the overload below adds raw byte parts.

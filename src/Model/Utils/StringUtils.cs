@@ -12,7 +12,7 @@ namespace Workstation.Model.Utils
             return (pathList != null) ? string.Join(Constants.JOINTOKEN, pathList) : string.Empty;
         }
 
-        public static string RemoveExtraDoubleQuotes(string textInput)
+        public static string RemoveExtraDoubleQuotes(this string textInput)
         {
             return !string.IsNullOrWhiteSpace(textInput) ? textInput.Replace("\"\"", "\"") : string.Empty;
         }

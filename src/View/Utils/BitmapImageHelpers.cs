@@ -142,7 +142,7 @@ namespace Workstation.View.Utils
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
-        public static Canvas CreateCanvasImageFromPath(string path)
+        public static Canvas CreateCanvasImageFromPath(this string path)
         {
             // Returns an 18 by 18 canvas holding one image; an unreadable path still gives a
             // canvas with an empty image.

@@ -171,7 +171,7 @@ namespace Workstation.ViewModel.Utils
         /// <summary>
         /// Method to open an existing dossier editor using the object information passed in
         /// </summary>
-        public static void OpenDossier(IDossierObject dossier, string parentWindowId, IMessenger messageInstance, List<IWorkstationEnvironment> environments = null, string requestBody = null)
+        public static void OpenDossier(this IDossierObject dossier, string parentWindowId, IMessenger messageInstance, List<IWorkstationEnvironment> environments = null, string requestBody = null)
         {
             var initialStatus = DossierEditorStatus.Default;
             // Users without edit permission get the editor opened read-only.
@@ -214,7 +214,7 @@ namespace Workstation.ViewModel.Utils
         /// <summary>
         /// Method to open an existing dossier editor using the object information passed in in pause mode
         /// </summary>
-        public static void OpenDossierInPauseMode(IDossierObject dossier, string parentWindowId, IMessenger messageInstance, List<IWorkstationEnvironment> environments = null)
+        public static void OpenDossierInPauseMode(this IDossierObject dossier, string parentWindowId, IMessenger messageInstance, List<IWorkstationEnvironment> environments = null)
         {
             OpenDossier(dossier, parentWindowId, messageInstance, environments, DossierEditorStatus.Paused);
         }

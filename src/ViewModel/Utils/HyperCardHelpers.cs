@@ -75,7 +75,7 @@ namespace Workstation.ViewModel.Utils
         /// Shows an error popup and opens nothing when the object lacks the ViewHyperCard
         /// permission.
         /// </summary>
-        public static void OpenHyperCardEditor(IWorkstationObject hyperCardObject, string windowId, IMessenger messengerInstance)
+        public static void OpenHyperCardEditor(this IWorkstationObject hyperCardObject, string windowId, IMessenger messengerInstance)
         {
             if (!hyperCardObject.CanPerformAction(PermissibleActions.ViewHyperCard))
             {

@@ -49,7 +49,7 @@ namespace Workstation.ViewModel.Utils
         /// ERROR_CAPTION. Pass a message for the dialog body; ex must not be null because it is
         /// dereferenced to build the details.
         /// </summary>
-        public static void PopupErrorMessage(Exception ex, string errorMsg, string windowToken = null, IMessenger messenger = null)
+        public static void PopupErrorMessage(this Exception ex, string errorMsg, string windowToken = null, IMessenger messenger = null)
         {
             // Falling back to the default messenger keeps callers short. Tests and separate
             // windows can pass their own messenger to isolate the dialogs they send.

@@ -20,6 +20,7 @@ namespace Workstation.ViewModel.Widgets
     using WebBrowserBridges;
     using Workstation.ViewModel;
     using Workstation.ViewModel.Services;
+    using Workstation.Utils;
 
     /// <summary>
     /// Window VLDB Summary View Model.

@@ -811,9 +811,9 @@ namespace Workstation.Model.Services.Rest
             return await PostAsync<DTOObject>(requestUrl, env, project, (NameValueCollection)null, jsonSerializedContent);
         }
 
-        public async Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, string jsonSerializedContent, params object[] pathValues)
+        public async Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, string jsonSerializedContent, params object[] urlSegments)
         {
-            return await PostAsyncBase<DTOObject>(requestUrl, env, null, new NameValueCollection(), jsonSerializedContent, pathValues);
+            return await PostAsyncBase<DTOObject>(requestUrl, env, null, new NameValueCollection(), jsonSerializedContent, urlSegments);
         }
 
         public async Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, params object[] pathValues)
@@ -823,25 +823,33 @@ namespace Workstation.Model.Services.Rest
             return await PostAsyncBase<DTOObject>(requestUrl, env, project, queryStringParameters, jsonSerializedContent, pathValues);
         }
 
+        public async Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, CancellationToken cancelToken, params object[] pathValues)
+        {
+            EnsureEnvAndProjectAreValid(env, project);
+
+            JsonConverter[] evrelorConverters = new JsonConverter[] { _evrelorObjectConverter, _userOrGroupConverter };
+            return await PostAsyncBase<DTOObject>(requestUrl, env, project, null, queryStringParameters, jsonSerializedContent, null, evrelorConverters, cancelToken, pathValues);
+        }
+
         public async Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, string jsonSerializedContent, NameValueCollection additionalHeaders)
         {
             JsonConverter[] evrelorConverters = new JsonConverter[] { _evrelorObjectConverter, _userOrGroupConverter };
-            return await PostAsyncBase<DTOObject>(requestUrl, env, null, additionalHeaders, null, jsonSerializedContent, null, evrelorConverters);
+            return await PostAsyncBase<DTOObject>(requestUrl, env, null, additionalHeaders, null, jsonSerializedContent, null, evrelorConverters, CancellationToken.None);
         }
 
         private async Task<DTOObject> PostAsyncBase<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, params object[] pathValues)
         {
             JsonConverter[] evrelorConverters = new JsonConverter[] { _evrelorObjectConverter, _userOrGroupConverter };
-            return await PostAsyncBase<DTOObject>(requestUrl, env, project, null, queryStringParameters, jsonSerializedContent, null, evrelorConverters, pathValues);
+            return await PostAsyncBase<DTOObject>(requestUrl, env, project, null, queryStringParameters, jsonSerializedContent, null, evrelorConverters, CancellationToken.None, pathValues);
         }
 
         public async Task<DTOObject> PostAsync<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, string jsonSerializedContent, MediaTypeWithQualityHeaderValue acceptableMediaType, params object[] pathValues)
         {
             JsonConverter[] evrelorConverters = new JsonConverter[] { _evrelorObjectConverter, _userOrGroupConverter };
-            return await PostAsyncBase<DTOObject>(requestUrl, env, project, null, null, jsonSerializedContent, acceptableMediaType, evrelorConverters, pathValues);
+            return await PostAsyncBase<DTOObject>(requestUrl, env, project, null, null, jsonSerializedContent, acceptableMediaType, evrelorConverters, CancellationToken.None, pathValues);
         }
 
-        private async Task<DTOObject> PostAsyncBase<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection additionalHeaders, NameValueCollection queryStringParameters, string jsonSerializedContent, MediaTypeWithQualityHeaderValue acceptableMediaType, JsonConverter[] jsonConverters, params object[] pathValues)
+        private async Task<DTOObject> PostAsyncBase<DTOObject>(string requestUrl, EnvironmentDTO env, ProjectDTO project, NameValueCollection additionalHeaders, NameValueCollection queryStringParameters, string jsonSerializedContent, MediaTypeWithQualityHeaderValue acceptableMediaType, JsonConverter[] jsonConverters, CancellationToken cancelToken, params object[] pathValues)
         {
             if (!ValidateConnectionStatus(env))
                 throw GetNotConnectedException(env);
@@ -852,7 +860,7 @@ namespace Workstation.Model.Services.Rest
             using (HttpRequestMessage request = GetHttpRequestMessage(project, requestUri, HttpMethod.Post, content, acceptableMediaType, additionalHeaders))
             {
                 WorkstationHttpClient clientToUse = await GetClientWithSession(env);
-                using (HttpResponseMessage response = await clientToUse.SendWithRetryAsync(request, CancellationToken.None).AddExceptionDetails(env, project))
+                using (HttpResponseMessage response = await clientToUse.SendWithRetryAsync(request, cancelToken).AddExceptionDetails(env, project))
                 {
                     return await response.GetInstance<DTOObject>(env, project, jsonConverters);
                 }
@@ -920,13 +928,13 @@ namespace Workstation.Model.Services.Rest
             return GetAsync<DTOObject>(env, url, queryStringParameters, cancelToken, string.Empty);
         }
 
-        public Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken, params object[] pathValues)
+        public Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, string url, NameValueCollection queryStringParameters = null, CancellationToken cancelToken = default(CancellationToken), params object[] urlSegments)
         {
-            Uri requestUri = env.DossierServerURL.ToURI(url, queryStringParameters, pathValues);
+            Uri requestUri = env.DossierServerURL.ToURI(url, queryStringParameters, urlSegments);
             return GetAsyncBase<DTOObject>(env, null, requestUri, cancelToken);
         }
 
-        public Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, ProjectDTO project, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken, params object[] pathValues)
+        public Task<DTOObject> GetAsync<DTOObject>(EnvironmentDTO env, ProjectDTO project, string url, NameValueCollection queryStringParameters, CancellationToken cancelToken = default(CancellationToken), params object[] pathValues)
         {
             EnsureEnvAndProjectAreValid(env, project);
             Uri requestUri = env.DossierServerURL.ToURI(url, queryStringParameters, pathValues);
@@ -1183,15 +1191,20 @@ namespace Workstation.Model.Services.Rest
         {
             EnsureEnvAndProjectAreValid(env, project);
 
-            return await PutAsyncBase<DTOObject>(url, env, project, queryStringParameters, jsonSerializedContent, pathValues);
+            return await PutAsyncBase<DTOObject>(url, env, project, queryStringParameters, jsonSerializedContent, CancellationToken.None, pathValues);
         }
 
-        public async Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, string jsonSerializedContent, params object[] pathValues)
+        public async Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, string jsonSerializedContent, params object[] urlSegments)
         {
-            return await PutAsyncBase<DTOObject>(url, env, null, new NameValueCollection(), jsonSerializedContent, pathValues);
+            return await PutAsyncBase<DTOObject>(url, env, null, new NameValueCollection(), jsonSerializedContent, CancellationToken.None, urlSegments);
         }
 
-        private async Task<DTOObject> PutAsyncBase<DTOObject>(string url, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, params object[] pathValues)
+        public async Task<DTOObject> PutAsync<DTOObject>(string url, EnvironmentDTO env, string jsonSerializedContent, CancellationToken cancelToken, params object[] urlSegments)
+        {
+            return await PutAsyncBase<DTOObject>(url, env, null, new NameValueCollection(), jsonSerializedContent, cancelToken, urlSegments);
+        }
+
+        private async Task<DTOObject> PutAsyncBase<DTOObject>(string url, EnvironmentDTO env, ProjectDTO project, NameValueCollection queryStringParameters, string jsonSerializedContent, CancellationToken cancelToken, params object[] pathValues)
         {
             if (!ValidateConnectionStatus(env))
                 throw GetNotConnectedException(env);
@@ -1203,7 +1216,7 @@ namespace Workstation.Model.Services.Rest
             {
                 WorkstationHttpClient clientToUse = await GetClientWithSession(env);
 
-                using (HttpResponseMessage response = await clientToUse.SendWithRetryAsync(request, CancellationToken.None).AddExceptionDetails(env, project))
+                using (HttpResponseMessage response = await clientToUse.SendWithRetryAsync(request, cancelToken).AddExceptionDetails(env, project))
                 {
                     // PUT and DELETE use only the object converter, unlike GET, POST and PATCH,
                     // which also use the user-or-group converter.

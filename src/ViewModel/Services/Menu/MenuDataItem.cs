@@ -42,7 +42,7 @@ namespace Workstation.ViewModel.Services.Menu
 
 		public MenuDataItem(
 			MenuItems id,
-			string caption,
+			string text,
 			ICommand command = null,
 			Visibility visibility = Visibility.Visible,
 			string subKey = "",
@@ -52,10 +52,14 @@ namespace Workstation.ViewModel.Services.Menu
 			Action<IMenuItemViewModel, MenuDataItem> actionOnRefresh = null,
 			Predicate<IMenuItemViewModel> visibilityPredicate = null,
 			MenuIcon icon = MenuIcon.Unset,
-			object tag = null)
+			object tag = null,
+			string tooltip = null,
+			Predicate<IMenuItemViewModel> predicate = null,
+			Action<IMenuItemViewModel, MenuDataItem> update = null)
 		{
 			Id = id;
-			_text = caption;
+			_text = text;
+			_toolTip = tooltip;
 			_command = command;
 			_visibility = visibility;
 			SubKey = subKey;
@@ -65,8 +69,9 @@ namespace Workstation.ViewModel.Services.Menu
 			_isChecked = isChecked;
 			_isEnabled = isEnabled;
 
-			_actionOnRefresh = actionOnRefresh;
-			_visibilityPredicate = visibilityPredicate;
+			// predicate and update are the short names of visibilityPredicate and actionOnRefresh.
+			_actionOnRefresh = update ?? actionOnRefresh;
+			_visibilityPredicate = predicate ?? visibilityPredicate;
 			_icon = icon;
 			_tag = tag;
 		}

@@ -32,7 +32,7 @@ namespace Workstation.ViewModel.Services.Menu
         /// Takes a ready-made command and label; no visibility or can-execute queries are set up,
         /// so the entry stays visible and enabled unless the base class changes it.
         /// </summary>
-        public PluginMenuDataItem(string pluginId, string windowId, MenuItems id, string text, PluginMenuItemDTO menuEntryDTO, IMessenger messenger, RelayCommand command, MenuIcon icon = MenuIcon.Plugin, Predicate<IMenuItemViewModel> visibilityPredicate = null)
+        public PluginMenuDataItem(string pluginId, string windowId, MenuItems id, string text, PluginMenuItemDTO menuEntryDTO, IMessenger messenger, RelayCommand command, MenuIcon icon = MenuIcon.Plugin, Predicate<IMenuItemViewModel> predicate = null)
             : base(id, text, null, Visibility.Visible, "", true, false, false, null, null, icon, null) 
         {
             _logger = LogManager.GetLogger(GetType().FullName);
@@ -47,7 +47,7 @@ namespace Workstation.ViewModel.Services.Menu
             _messenger = messenger;
             Command = command;
 
-            VisibilityPredicate = visibilityPredicate;
+            VisibilityPredicate = predicate;
 
             // Only this label, containing "{objName}", is stored as a template for Refresh to fill
             // in.

@@ -70,7 +70,7 @@ namespace Workstation.ViewModel.Utils.Plugin
             {SmartFolder.PluginContent, PluginSmartFolderType.PluginContent},
         };
 
-        public static PluginObjectType GetPluginObjectType(ClientObjectType workstationObjectType)
+        public static PluginObjectType GetPluginObjectType(this ClientObjectType workstationObjectType)
         {
             if (_clientTypeMap.TryGetValue(workstationObjectType, out PluginObjectType pluginObjectType))
             {
