@@ -18,11 +18,10 @@ namespace Workstation.Utils
         public static readonly string EVERYONE_GROUP_ABBREVIATION = "default";
         public static readonly ObjectSubtype EVERYONE_GROUP_SUBTYPE = ObjectSubtype.Group;
         /// <summary>
-        /// The server URL and session are empty, so this DTO identifies the group only and is not
-        /// bound to any session.
+        /// This DTO identifies the group only and is not bound to any server or session.
         /// </summary>
         public static readonly UserGroupDTO EVERYONE_GROUP_DTO = 
-            new UserGroupDTO(serverURL: "", sessionId: "") { Id = EVERYONE_GROUP_ID, Name = EVERYONE_GROUP_NAME, Abbreviation = EVERYONE_GROUP_ABBREVIATION, Subtype = EVERYONE_GROUP_SUBTYPE };
+            new UserGroupDTO() { Id = EVERYONE_GROUP_ID, Name = EVERYONE_GROUP_NAME, Abbreviation = EVERYONE_GROUP_ABBREVIATION, Subtype = EVERYONE_GROUP_SUBTYPE };
 
         /// <summary>
         /// Also a fixed server-side id, so changing it detaches the client from the built-in
@@ -38,6 +37,6 @@ namespace Workstation.Utils
         /// are seen everywhere.
         /// </summary>
         public static readonly UserDTO ADMINISTRATOR_USER_DTO = 
-            new UserDTO(serverURL: "", sessionId: "") { Id = ADMINISTRATOR_USER_ID, Name = ADMINISTRATOR_USER_NAME, Abbreviation = ADMINISTRATOR_USER_ABBREVIATION, Subtype = ADMINISTRATOR_USER_SUBTYPE };
+            new UserDTO() { Id = ADMINISTRATOR_USER_ID, Name = ADMINISTRATOR_USER_NAME, Abbreviation = ADMINISTRATOR_USER_ABBREVIATION, Subtype = ADMINISTRATOR_USER_SUBTYPE };
     }
 }

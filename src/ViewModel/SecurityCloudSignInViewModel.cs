@@ -128,9 +128,9 @@ namespace Workstation.ViewModel
         private void CreateCloudAccount()
         {
             var cloudHome = this._settings.CloudManager?.ServerURL;
-            // The URL may be null when no cloud manager is configured; makeSingleton with the
-            // window id reuses one browser per window.
-            this._openWebBrowserService.OpenWebBrowser(cloudHome, makeSingleton: true, pkey: this.WindowId);
+            // The URL may be null when no cloud manager is configured; the service then shows its
+            // error box over this window.
+            this._openWebBrowserService.OpenWebBrowser(cloudHome, parentWindowId: this.WindowId);
         }
 
         public RelayCommand ResetPasswordCommand

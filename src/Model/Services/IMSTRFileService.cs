@@ -1,6 +1,7 @@
 namespace Workstation.Model.Services
 {
     using System.Collections.Generic;
+    using Domain;
     using Domain.Local;
     using DTO;
     using System.Threading.Tasks;

@@ -1060,7 +1060,7 @@ namespace Workstation.View.Services
                 else
                 {
                     viewModel.Unregister<DossierEditorViewModel>();
-                    MessageBoxHelpers.PopupErrorMessage(errorText, message.ParentWindowId, loadDllFailedMessage: _localizedConstantsService.LOAD_DESKTOP_DLL_FAILED,
+                    MessageBoxHelpers.PopupErrorMessage(errorText, message.ParentWindowId, additionalInformation: _localizedConstantsService.LOAD_DESKTOP_DLL_FAILED,
                         localizedConstantsService: _localizedConstantsService);
                 }
 

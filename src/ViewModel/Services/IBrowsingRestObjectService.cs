@@ -44,7 +44,7 @@ namespace Workstation.ViewModel.Services
         /// <param name="token">Cancellation token</param>
         /// <param name="partialResultCallBack">Partial result callback</param>
         /// <returns>Task</returns>
-        Task<List<IWorkstationObject>> FetchContentOfLocalProject(LocalProject localProjectDataObject, CancellationToken token, Action<IEnumerable<IWorkstationObject>> partialResultCallBack);
+        Task<List<IWorkstationObject>> FetchContentOfLocalProject(LocalProject localProjectDataObject, CancellationToken token, Action<IEnumerable<IWorkstationObject>> partialResultCallBack = null);
 
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Workstation.ViewModel.Services
         /// <param name="restContainer">The Rest container</param>
         /// <param name="token">Cancellation token</param>
         /// <returns>Task<List<IWorkstationObject>></returns>
-        Task<List<IWorkstationObject>> FetchContentOfRestContainer(IRestContainer restContainer, CancellationToken token);
+        Task<List<IWorkstationObject>> FetchContentOfRestContainer(IRestContainer restContainer, CancellationToken token = default(CancellationToken));
         #endregion
 
         #region My Library
@@ -89,7 +89,7 @@ Action<IEnumerable<IWorkstationObject>> partialResultCallBack, Action<AggregateE
         /// <param name="restObject">Rest object</param>
         /// <param name="token">Cancellation token</param>
         /// <returns>parent IRestContainerObject object</returns>
-        Task<IRestContainer> FindParentContainer(RestObject restObject, CancellationToken token);
+        Task<IRestContainer> FindParentContainer(RestObject restObject, CancellationToken token = default(CancellationToken));
 
         /// <summary>
         /// Removes the shortcut form library. WARNING! the store object can be deleted if there are no other shortcuts.

@@ -478,7 +478,7 @@ namespace Workstation.ViewModel.Widgets
             // The failure popup names DeleteUser even when a group was requested.
             if (SelectedEnvironment == null || (SelectedUserOrGroup == null && SelectedObjects.IsEmpty()))
             {
-                MessageBoxHelpers.PopupErrorMessage(string.Format(_localizedConstantsService.ERROR_GENERIC, UserManagementObjectAction.DeleteUser), WindowId, MessengerInstance, localizedConstants: _localizedConstantsService);
+                MessageBoxHelpers.PopupErrorMessage(string.Format(_localizedConstantsService.ERROR_GENERIC, UserManagementObjectAction.DeleteUser), WindowId, MessengerInstance, localizedConstantsService: _localizedConstantsService);
                 return;
             }
 
@@ -492,7 +492,7 @@ namespace Workstation.ViewModel.Widgets
                 await DoDeleteUserOrGroup(SelectedEnvironment, targetObject);
             };
 
-            MessageBoxHelpers.PopupConfirmation(message, WindowId, confirmCallback, messengerInstance: MessengerInstance);
+            MessageBoxHelpers.PopupConfirmation(message, WindowId, confirmCallback, messenger: MessengerInstance);
         }
 
         private async Task DoDeleteUserOrGroup(RestEnvironment restEnvironment, IWorkstationObject objectToDelete)
@@ -529,7 +529,7 @@ namespace Workstation.ViewModel.Widgets
         {
             if (SelectedEnvironment == null || SelectedObjects.IsEmpty())
             {
-                MessageBoxHelpers.PopupErrorMessage(string.Format(_localizedConstantsService.ERROR_GENERIC, operation), WindowId, MessengerInstance, localizedConstants: _localizedConstantsService);
+                MessageBoxHelpers.PopupErrorMessage(string.Format(_localizedConstantsService.ERROR_GENERIC, operation), WindowId, MessengerInstance, localizedConstantsService: _localizedConstantsService);
                 return;
             }
 
@@ -543,7 +543,7 @@ namespace Workstation.ViewModel.Widgets
                 await DoDeleteObjects(SelectedEnvironment, SelectedObjects, operation).RunModal(WindowId, MessengerInstance);
             };
 
-            MessageBoxHelpers.PopupConfirmation(message, WindowId, confirmCallback, messengerInstance: MessengerInstance);
+            MessageBoxHelpers.PopupConfirmation(message, WindowId, confirmCallback, messenger: MessengerInstance);
         }
 
         private async Task DoDeleteObjects(RestEnvironment restEnvironment, List<IWorkstationObject> objectsToDelete, UserManagementObjectAction operation)
@@ -615,7 +615,7 @@ namespace Workstation.ViewModel.Widgets
             if (response != null && response.Status == RestStatusResponse.ResponseStatus.FAILED)
             {
                 MessageBoxHelpers.PopupErrorMessage(string.Format(_localizedConstantsService.DELETE_OBJECT_FAILED,
-                                obj.Name), WindowId, MessengerInstance, response.Message, localizedConstants: _localizedConstantsService);
+                                obj.Name), WindowId, MessengerInstance, response.Message, localizedConstantsService: _localizedConstantsService);
             }
             else
             {

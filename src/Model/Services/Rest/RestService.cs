@@ -724,8 +724,9 @@ namespace Workstation.Model.Services.Rest
         {
             lock (restHttpClient)
             {
-                //Reset the HttpClient to make sure no cached tokens are contaminating the call.
-                restHttpClient.Reset(GetRequestHandler(), cleanAllHeaders: true);
+                //Reset the HttpClient to make sure no cached tokens are contaminating the call: the new
+                //inner client starts with no default headers.
+                restHttpClient.Reset(GetRequestHandler());
             }
         }
 

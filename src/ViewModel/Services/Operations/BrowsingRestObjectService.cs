@@ -494,12 +494,12 @@ namespace Workstation.ViewModel.Services.Operations
         /// stops the task only if it has not started yet.
         /// </summary>
         public async Task<List<IWorkstationObject>> FetchContentOfLocalProject(LocalProject localProjectDataObject, CancellationToken token,
-            Action<IEnumerable<IWorkstationObject>> partialResultCallBack)
+            Action<IEnumerable<IWorkstationObject>> partialResultCallBack = null)
         {
             var newDataObjects = new List<IWorkstationObject>();
             await Task.Run(() =>
             {
-                newDataObjects = _evrelorFileService.GetFilesFromLocalMachine(partialResultCallBack).ToList();
+                newDataObjects = _evrelorFileService.GetFilesFromLocalMachine(partialResultCallBack).ToList<IWorkstationObject>();
             }, token);
             // Children are set only after the whole read has finished.
             localProjectDataObject.Children = newDataObjects;
@@ -510,7 +510,7 @@ namespace Workstation.ViewModel.Services.Operations
         /// Loads the children of a server container. Errors are logged and thrown again. Returns
         /// null if cancellation was requested, even when the fetch itself finished.
         /// </summary>
-        public async Task<List<IWorkstationObject>> FetchContentOfRestContainer(IRestContainer restContainer, CancellationToken token)
+        public async Task<List<IWorkstationObject>> FetchContentOfRestContainer(IRestContainer restContainer, CancellationToken token = default(CancellationToken))
         {
             var folderProjectDataObject = restContainer?.Project as RestProject;
             var containerId = (restContainer as RestFolder)?.Id;
@@ -842,7 +842,7 @@ namespace Workstation.ViewModel.Services.Operations
         /// loaded children and fetches from the server only when the next ancestor is not among
         /// them. Returns the direct parent container, or null if some ancestor cannot be found.
         /// </summary>
-        public async Task<IRestContainer> FindParentContainer(RestObject restObject, CancellationToken token)
+        public async Task<IRestContainer> FindParentContainer(RestObject restObject, CancellationToken token = default(CancellationToken))
         {
             if (restObject?.DecodedAncestors == null)
             {

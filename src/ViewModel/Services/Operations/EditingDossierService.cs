@@ -282,7 +282,7 @@ namespace Workstation.ViewModel.Services.Operations
 
             var path = localFile.Location;
             // An existing file at the location is overwritten without prompting.
-            return await _evrelorFileService.SaveBinaryString(path, binary, overWriteIfExists:true);
+            return await _evrelorFileService.SaveBinaryString(path, binary, overwrite:true);
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace Workstation.ViewModel.Services.Operations
                 {
                     foreach (var visualization in page.Visualizations)
                     {
-                        var task = _liveDossierService.GetDossierVisualization(env, project, dossierId, dossierInstance.Id, chapter.Key, visualization.Key, cancellationToken: cancellationToken);
+                        var task = _liveDossierService.GetDossierVisualization(env, project, dossierId, dossierInstance.Id, chapter.Key, visualization.Key, cancelToken: cancellationToken);
 
                         tasks.Add(task);
                     }

@@ -47,11 +47,11 @@ namespace Workstation.ViewModel.Services.Widgets
                 _logger.Error("The open external web browser failed, because empty uri is invalid.");
                 CreateMessageBoxMessage createMessageBoxMessage = new CreateMessageBoxMessage(
                    parentWindowId,
-                   caption: _localizedConstantsService.OPEN_EXTERNAL_INVALID_URL_FAILED,
-                   buttonType: Enums.WorkstationMessageBoxButton.OK,
-                   image: System.Windows.MessageBoxImage.Stop,
+                   message: _localizedConstantsService.OPEN_EXTERNAL_INVALID_URL_FAILED,
+                   messageboxButton: Enums.WorkstationMessageBoxButton.OK,
+                   icon: System.Windows.MessageBoxImage.Stop,
                    defaultResult: WorkstationMessageBoxResult.None,
-                   closingResult: WorkstationMessageBoxResult.OK);
+                   defaultButton: WorkstationMessageBoxResult.OK);
 
                 createMessageBoxMessage.AdditionalInformation = _localizedConstantsService.INVALID_EMPTY_URL_ERROR;
 
