@@ -62,7 +62,7 @@ namespace Workstation.Utils
         /// The path template and path values use string.Format rules, so literal braces in pathBase
         /// must be doubled.
         /// </summary>
-        public static Uri ToURI(this string serverUrl, string pathBase, NameValueCollection queryStringParameters,
+        public static Uri ToURI(this string serverUrl, string pathBase, NameValueCollection queryStringParameters = null,
             params object[] pathValues)
         {
             var queryString = queryStringParameters.ToQueryString();

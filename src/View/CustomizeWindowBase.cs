@@ -410,7 +410,7 @@ namespace Workstation.View {
         /// falls back to ShowModal, which blocks every other open window. The callback is stored
         /// before showing, so CloseWindow can report the result.
         /// </summary>
-        public void ShowModal(Window parentWindow, Action<bool> callback) {
+        public void ShowModal(Window parentWindow, Action<bool> callback = null) {
             _callback = callback;
 
             if (parentWindow == null) {

@@ -205,16 +205,16 @@ namespace Workstation.ViewModel
         /// </summary>
         protected override void OnViewModelUnregistered(string windowId)
         {
-            this.NavigationCtrlViewModel.Unregister();
-            SmartModeCtrlViewModel.Unregister();
-            this.ObjectsBrowsingViewModel.Unregister();
-            this.SortByCtrlViewModel.Unregister();
-            this.ArrangeByCtrlViewModel.Unregister();
-            this.ViewStyleCtrlViewModel.Unregister();
-            this.SearchCtrlViewModel.Unregister();
-            this.MenuItemViewModel.Unregister();
-            this.PathCtrlViewModel.Unregister();
-            this.PluginSmartFoldersVM.Unregister();
+            this.NavigationCtrlViewModel.Unregister<INavigationCtrlViewModel>();
+            SmartModeCtrlViewModel.Unregister<ISmartFolderCtrlViewModel>();
+            this.ObjectsBrowsingViewModel.Unregister<IObjectsBrowsingViewModel>();
+            this.SortByCtrlViewModel.Unregister<ISortByCtrlViewModel>();
+            this.ArrangeByCtrlViewModel.Unregister<IArrangeByCtrlViewModel>();
+            this.ViewStyleCtrlViewModel.Unregister<IViewStyleCtrlViewModel>();
+            this.SearchCtrlViewModel.Unregister<ISearchCtrlViewModel>();
+            this.MenuItemViewModel.Unregister<IApplicationMenuItemViewModel>();
+            this.PathCtrlViewModel.Unregister<IPathCtrlViewModel>();
+            this.PluginSmartFoldersVM.Unregister<IPluginSmartFoldersViewModel>();
 
             this.NavigationCtrlViewModel = null;
             SmartModeCtrlViewModel = null;

@@ -842,7 +842,7 @@ namespace Workstation.ViewModel
 
             // Unlike the overload above, this removal is not sent to the dispatcher. Callers must
             // already be on the UI thread.
-            BrowsingDataObjects.RemoveAll(p => deletedDataObjects.Any(deleteItem => deleteItem.Equals(p.DataItem)));
+            BrowsingDataObjects.RemoveAll<WidgetCollectionDataItem<IWorkstationObject>>(p => deletedDataObjects.Any(deleteItem => deleteItem.Equals(p.DataItem)));
             deletedDataObjects.ForEach(p =>
             {
                 if (p is RestObject restObject)

@@ -10,7 +10,7 @@ namespace Workstation.Model.Extensions
         /// The indexer overwrites existing keys, unlike Data.Add, so calling this again does not
         /// throw. Empty names are skipped.
         /// </summary>
-        public static void AddExceptionDetails(this Exception ex, EnvironmentDTO envDTO, ProjectDTO projectDTO)
+        public static void AddExceptionDetails(this Exception ex, EnvironmentDTO envDTO, ProjectDTO projectDTO = null)
         {
             if (!String.IsNullOrEmpty(projectDTO?.Name))
             {

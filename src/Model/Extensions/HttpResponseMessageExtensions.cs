@@ -18,7 +18,7 @@ namespace Workstation.Model.Extensions
         const string HTML_MEDIA_TYPE = "text/html";
         static ILog _logger = LogManager.GetLogger(typeof(HttpResponseMessageExtensions).FullName);
 
-        public static async Task<T> GetInstance<T>(this System.Net.Http.HttpResponseMessage responseMessage, EnvironmentDTO envDTO, ProjectDTO projectDTO, params JsonConverter[] converters)
+        public static async Task<T> GetInstance<T>(this System.Net.Http.HttpResponseMessage responseMessage, EnvironmentDTO envDTO = null, ProjectDTO projectDTO = null, params JsonConverter[] converters)
         {
             // Byte arrays are read raw, before any status check, so error bodies come back as
             // bytes too.

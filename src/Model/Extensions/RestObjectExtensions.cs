@@ -94,7 +94,7 @@ namespace Workstation.Model.Extensions
             // The project id fills {0} and the object id fills {1}, so with server URL S the link
             // ends in app/<projectId>/<objectId>/publish under S.
             string path = "app/{0}/{1}/publish";
-            Uri uri = StringExtensions.ToURI(serverAddress, path, null, projectId, documentUri);
+            Uri uri = serverAddress.ToURI(path, null, projectId, documentUri);
             shareLinkURI = uri.AbsoluteUri; // Uri path
             return shareLinkURI;
         }

@@ -31,7 +31,7 @@ namespace Workstation.Model.Services
         /// <summary>
         /// Row-level security filter for one user on one dataset.
         /// </summary>
-        Task<DTO.Rest.Dataset.RowLevelSecurityFilterViewDTO> GetSecurityFilterView(EnvironmentDTO env, ProjectDTO project, string datasetId, string userId, CancellationToken cancelToken = default(CancellationToken));
+        Task<DTO.Rest.Dataset.RowLevelSecurityFilterViewDTO> GetSecurityFilterView(EnvironmentDTO env, ProjectDTO project, string datasetId, string userId = null, CancellationToken cancelToken = default(CancellationToken));
 
         /// <summary>
         /// Replaces the given user's row-level filter on the dataset with newFilterDTO.
@@ -235,9 +235,9 @@ namespace Workstation.Model.Services
 
         /// <summary>
         /// Sends the notification to each user id in the list. isHTML tells the call to treat the
-        /// content as HTML instead of plain text.
+        /// content as HTML instead of plain text; it defaults to true, as the email templates are HTML.
         /// </summary>
-        Task<RestStatusResponse> SendEmail(EnvironmentDTO envDTO, List<string> userIds, EmailNotificationType notificationType, string subject, string content, bool isHTML, CancellationToken cancelToken = default(CancellationToken));
+        Task<RestStatusResponse> SendEmail(EnvironmentDTO envDTO, List<string> userIds, EmailNotificationType notificationType, string subject, string content, bool isHTML = true, CancellationToken cancelToken = default(CancellationToken));
 
         /// <summary>
         /// offset starts at 0. A limit of -1 is the default and asks for no explicit limit.

@@ -13,7 +13,7 @@ namespace Workstation.View.Services
         public IReadOnlyDictionary<string, IWorkstationEnvironment> AvailableEnvironments { get; private set; }
         public MainViewModelStatus InitialStatus { get; set; }
 
-        public CreateMainWindowMessage(IReadOnlyDictionary<string, IWorkstationEnvironment> Environments) : base()
+        public CreateMainWindowMessage(IReadOnlyDictionary<string, IWorkstationEnvironment> Environments = null) : base()
         {
             AvailableEnvironments = Environments;
         }

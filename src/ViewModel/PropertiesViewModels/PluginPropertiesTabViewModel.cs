@@ -112,7 +112,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
       get
       {
         // Created lazily on first read, so the DTO key must already be set by then.
-        return this._webBrowserBridge ?? (this._webBrowserBridge = (IWebBrowserBridge) new WebBrowserFactoryBridge((WebBrowserBridges.IWindowServiceProvider) this, this._serviceLocator, (ObjectPath) null)
+        return this._webBrowserBridge ?? (this._webBrowserBridge = (IWebBrowserBridge) new WebBrowserFactoryBridge((IPluginBrowserViewModel) this, this._serviceLocator)
       {
         ItemId = this.PluginPropertyTabDTO.Key
       });

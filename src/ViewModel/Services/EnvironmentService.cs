@@ -408,7 +408,7 @@ namespace Workstation.ViewModel.Services
 
 			// Only the search value gets a trailing slash; the stored value in the predicate is
 			// not changed the same way.
-			dossierServerURL = StringExtensions.AppendSlashIfNecessary(dossierServerURL);
+			dossierServerURL = dossierServerURL.AppendSlashIfNecessary();
 
 			var env = 
 				await 
@@ -1351,7 +1351,7 @@ namespace Workstation.ViewModel.Services
 			return responses.All(r => r.Status == RestStatus.Success);
 		}
 
-		public async Task<bool[]> ConnectToEnvironment(List<RestEnvironment> environments, string windowToken)
+		public async Task<bool[]> ConnectToEnvironment(List<RestEnvironment> environments, string windowToken = null)
 		{
 			if (environments == null)
 			{

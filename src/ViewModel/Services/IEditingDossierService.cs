@@ -69,7 +69,7 @@ namespace Workstation.ViewModel.Services
         /// <param name="binary">The binary.</param>
         /// <param name="cancelToken">Cancellation token</param>
         /// <returns></returns>
-        Task<IWorkstationObject> SaveRestObjectBinary(RestObject restObject, string binary, CancellationToken cancelToken);
+        Task<IWorkstationObject> SaveRestObjectBinary(RestObject restObject, string binary, CancellationToken cancelToken = default(CancellationToken));
 
         /// <summary>
         /// Saves the file binary.

@@ -144,7 +144,7 @@ namespace Workstation.ViewModel.Services
         /// <param name="environments">List of environments</param>
         /// <param name="windowToken">Window where we launched the connection</param>
         /// <returns></returns>
-        Task<bool[]> ConnectToEnvironment(List<RestEnvironment> environments, string windowToken);
+        Task<bool[]> ConnectToEnvironment(List<RestEnvironment> environments, string windowToken = null);
 
         /// <summary>
         /// Removes a server environment; it is the counterpart of the EnvironmentDTO overload

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Workstation.Model.Constants;
 using Workstation.Model.Domain.RestServer;
+using Workstation.Model.Domain;
 using Workstation.Model.Extensions;
 using Workstation.Model.Network;
 using Workstation.ServiceModel.Ava;

@@ -60,7 +60,7 @@ namespace Workstation.ViewModel.Utils
 		/******************** Utility methods ************************/
 
 
-		public static bool CheckAccessControl(int objAccess, AccessPermission[] access)
+		public static bool CheckAccessControl(int objAccess, params AccessPermission[] access)
 		{
 			// Every requested permission bit must be present in objAccess. The access array must
 			// not be empty, since Aggregate throws on an empty sequence.

@@ -597,7 +597,7 @@ namespace Workstation.Model.Services.Rest
         /// <summary>
         /// The userId is optional. Without it, no userId parameter is sent.
         /// </summary>
-        public async Task<RowLevelSecurityFilterViewDTO> GetSecurityFilterView(EnvironmentDTO env, ProjectDTO project, string objectId, string userId, CancellationToken cancelToken = default(CancellationToken))
+        public async Task<RowLevelSecurityFilterViewDTO> GetSecurityFilterView(EnvironmentDTO env, ProjectDTO project, string objectId, string userId = null, CancellationToken cancelToken = default(CancellationToken))
         {
             if (objectId.IsNullOrEmpty())
             {
@@ -1211,7 +1211,7 @@ namespace Workstation.Model.Services.Rest
         /// Every user id must be non-blank and the list must not be empty. The body is built by
         /// SendEmailHelper.
         /// </summary>
-        public async Task<RestStatusResponse> SendEmail(EnvironmentDTO envDTO, List<string> userIds, EmailNotificationType notificationType, string subject, string content, bool isHTML, CancellationToken cancelToken = default(CancellationToken))
+        public async Task<RestStatusResponse> SendEmail(EnvironmentDTO envDTO, List<string> userIds, EmailNotificationType notificationType, string subject, string content, bool isHTML = true, CancellationToken cancelToken = default(CancellationToken))
         {
             EnsureObjectNotNull(envDTO, "envDTO");
             EnsureValidIDs(userIds, "userIds");

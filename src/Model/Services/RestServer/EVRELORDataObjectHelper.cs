@@ -87,15 +87,15 @@ namespace Workstation.Model.Services.RestServer
         /// Creates the dossier.
         /// </summary>
         /// <param name="parentDataObject">The parent data object.</param>
-        /// <param name="dossierName">Name of the dossier.</param>
+        /// <param name="dossierName">Name of the dossier; without one, the default new-dossier name in the parent.</param>
         /// <returns>RestDataObjec</returns>
-        public static RestObject CreateDossier(IWorkstationContainer parentDataObject, string dossierName)
+        public static RestObject CreateDossier(IWorkstationContainer parentDataObject, string dossierName = null)
         {
             // The id is a fresh GUID rather than a server id, and the type and subtype are chosen
             // so the lookup resolves to the Dossier factory.
             return Create(new EVRELORObjectDTO
             {
-                Name = dossierName,
+                Name = dossierName ?? GetDefaultNewDossierName(parentDataObject),
                 Id = System.Guid.NewGuid().ToString(),
                 Type = ObjectType.DocumentDefinition,
                 Subtype = ObjectSubtype.ReportWritingDocument,
@@ -128,7 +128,7 @@ namespace Workstation.Model.Services.RestServer
         /// </summary>
         /// <param name="parentContainer">The parent folder container</param>
         /// <returns>Default dossier name</returns>
-        public static string GetDefaultNewDossierName(IWorkstationContainer parentContainer)
+        public static string GetDefaultNewDossierName(IWorkstationContainer parentContainer = null)
         {
             // Starts at 1 and counts up until the formatted name matches no child, ignoring case.
             // For example, if children hold names formatted with 1 and 2, the result is the name

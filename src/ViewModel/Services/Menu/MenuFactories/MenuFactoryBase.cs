@@ -159,7 +159,7 @@ namespace Workstation.ViewModel.Services.Menu.MenuFactories
         }
         #region Plugin Menu Items
 
-        protected void CreatePluginMenus(string windowId)
+        protected void CreatePluginMenus(string windowId = "")
         {
             if (_pluginManager != null)
             {
