@@ -51,7 +51,7 @@ namespace Workstation.ViewModel
 
         private bool _isEditUser;
         private UserChangesHelper _userInfoChangesList;
-        public Delegate OnUserLoaded { get; set; }
+        public Action<bool> OnUserLoaded { get; set; }
 
 
         /// <summary>
@@ -198,9 +198,7 @@ namespace Workstation.ViewModel
             EmailAddress = SavedDefaultEmailInfo?.Address; 
             var projectRolesList = userProjectRoleList?.ProjectRoleAccess; 
 
-            // OnUserLoaded is invoked with IsEditUser as its only argument, so the delegate must
-            // take a single bool.
-            OnUserLoaded?.DynamicInvoke(IsEditUser);
+            OnUserLoaded?.Invoke(IsEditUser);
 
             await InitializeProjectsAndRoles(selectedRestEnvironment, projectRolesList);
             

@@ -87,6 +87,16 @@ namespace Workstation.i18N
         }
 
         /// <summary>
+        /// Writes the given set's entries over this dictionary's entries of the same key, so the
+        /// properties read the new text; keys the set lacks keep their text. A null set changes
+        /// nothing.
+        /// </summary>
+        public void ResetResources(ILocalizedResources localizedResources)
+        {
+            localizedResources?.Resources?.ToList().ForEach(p => this[p.Key] = p.Value);
+        }
+
+        /// <summary>
         /// Ignores pluginManager and always returns null, so no plugin strings are loaded here.
         /// </summary>
         public ILocalizedResources LoadPluginStringResources(IPluginManager pluginManager)

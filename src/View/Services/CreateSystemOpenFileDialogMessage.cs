@@ -8,7 +8,7 @@ namespace Workstation.View.Services
     /// </summary>
     public class CreateSystemOpenFileDialogMessage : WindowMessageCallBackBase, ISystemFileDialogMessage
     {
-        public CreateSystemOpenFileDialogMessage(Delegate callback) : base(callback)
+        public CreateSystemOpenFileDialogMessage(Action<Uri> callback) : base(callback)
         {
             DefaultExt = string.Empty;
             CheckPathExists = true;

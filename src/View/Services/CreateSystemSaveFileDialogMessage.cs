@@ -8,7 +8,7 @@ namespace Workstation.View.Services
     /// </summary>
     public class CreateSystemSaveFileDialogMessage : WindowMessageCallBackBase, ISystemFileDialogMessage
     {
-        public CreateSystemSaveFileDialogMessage(Delegate callback) : base(callback)
+        public CreateSystemSaveFileDialogMessage(Action<Uri> callback) : base(callback)
         {
             DefaultExt = string.Empty;
             CheckPathExists = true;

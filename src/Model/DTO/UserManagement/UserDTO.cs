@@ -9,7 +9,7 @@ namespace Workstation.Model.DTO.UserManagement
     /// <summary>
     /// Transfer Object class for users
     /// </summary>
-    public class UserDTO : EVRELORObjectDTO, IUserOrUserGroupDTO
+    public class UserDTO : EVRELORObjectDTO, IUserOrUserGroupDTO, IOwner
     {
         /// <summary>
         /// Class constructor

@@ -15,7 +15,7 @@ namespace Workstation.Model.Domain.RestServer
     /// <summary>
     /// Server environment: it owns the configuration project and the list of user projects.
     /// </summary>
-    public class RestEnvironment : NotifyPropertyChangedBase, IWorkstationEnvironment
+    public class RestEnvironment : NotifyPropertyChangedBase, IWorkstationEnvironment, IWorkstationContainer
     {
         private EnvironmentDTO _envDTO;
         private string _metaDataId;

@@ -165,6 +165,10 @@ namespace Workstation.ViewModel.Services.Operations
             // window but not recorded as history.
             undoAction(inverseOperationObject);
             SyncObjectOperation(inverseOperationObject);
+
+            // The undone operation moves from the history to the redoable operations.
+            _operationHistory.Remove(windowId);
+            _redoableOperations[windowId] = operation;
         }
 
         public bool CanRedoOperation(string windowId, SmartFolder smartFolder, IWorkstationObject parentNode)
@@ -178,6 +182,18 @@ namespace Workstation.ViewModel.Services.Operations
                 return false;
 
             return true;
+        }
+
+        public void Redo(string windowId, Action<DataObjectOperation> redoAction)
+        {
+            // Throws KeyNotFoundException when nothing was undone in the window, so callers check
+            // CanRedoOperation first.
+            DataObjectOperation operation = _redoableOperations[windowId];
+
+            // The operation is done again as it was first done. Broadcasting it with its window id
+            // makes it that window's history again and clears it from the redoable operations.
+            redoAction(operation);
+            SyncObjectOperation(operation);
         }
     }
 }

@@ -168,7 +168,7 @@ namespace Workstation.ViewModel.Services.Operations
             {
                 var savedObject = await _dossierService.SaveRestObjectBinary(targetDossier, binary);
                 if (willBeCertified)
-                    await _certifyRestObjectService.CertifyRestObject(savedObject as RestObject, userTriggered: true, windowToken);
+                    await _certifyRestObjectService.CertifyRestObject(savedObject as RestObject, willBeCertified: true, windowToken);
 
                 // With no callback the send dialog uses its own default completion; otherwise the
                 // callback receives the saved dossier.
