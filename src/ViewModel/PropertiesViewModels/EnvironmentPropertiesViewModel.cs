@@ -29,7 +29,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.IO;
 using Newtonsoft.Json;
-using Workstation.ViewModel.Validators.EntityValidators;
 using System.ComponentModel;
 using System.Threading;
 using Workstation.Utils.Extensions;
