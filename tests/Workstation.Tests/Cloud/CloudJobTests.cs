@@ -1,0 +1,230 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Moq;
+using Workstation.Model.DTO.Cloud;
+using Workstation.Model.Domain.RestServer;
+using Workstation.Model.DTO;
+using Workstation.Model.Enums;
+using Workstation.Model.Exceptions;
+using Workstation.Model.Services.Cloud;
+using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
+using Workstation.Tests.Applications;
+using Workstation.Utils.Secure;
+using Workstation.ViewModel;
+using Workstation.ViewModel.Dialogs;
+using Workstation.View.Services;
+using Workstation.ViewModel.Services;
+using Workstation.ViewModel.Services.Widgets;
+using Workstation.ViewModel.Validators;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+
+namespace Workstation.Tests.Cloud
+{
+    /// <summary>
+    /// C1–C5 through CloudManagerServices and CloudRestService against a cloud service on 127.0.0.1
+    /// (the settings' ServerURL points there).
+    /// </summary>
+    public class CloudJobTests
+    {
+        const string LoginOk = "{\"ResponseCode\":0,\"ResponseBody\":\"tok1\"}";
+        const string Person = "{\"ResponseCode\":1,\"Person\":{\"PersonID\":5,\"FirstName\":\"Ann\",\"MiddleName\":\"B\",\"LastName\":\"Lee\",\"Email\":\"ann@x.org\"}}";
+        const string EnvList = "{\"success\":true,\"data\":{\"environmentListSize\":1,\"environmentList\":[{\"environmentId\":7,\"environmentName\":\"Env7\",\"environmentState\":\"Running\"," +
+                               "\"dossierConfiguration\":{\"DossierServerURL\":\"{url}\"},\"instanceList\":[{\"instancePublicIP\":\"1\",\"iServerPort\":34960,\"instancePurpose\":\"I-Server\"}]}]}}";
+
+        static CloudManagementSettingsDTO Settings(LocalServer srv, string email = null, string password = null) =>
+            new CloudManagementSettingsDTO { ServerURL = srv.BaseUrl, Email = email, EncryptedPassword = password?.ToSecureString().Encrypt() };
+
+        static (CloudManagerServices, Mock<ISettings>) Services(CloudManagementSettingsDTO cloud)
+        {
+            var settings = new Mock<ISettings>();
+            settings.Setup(s => s.CloudManager).Returns(cloud);
+            return (new CloudManagerServices(new CloudRestService(new HttpClient()), settings.Object), settings);
+        }
+
+        [Fact]
+        public async Task C1_SignInKeepsTheSessionInTheSettingsAndSignOutClearsIt()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/LoginUser", 200, LoginOk).On("POST /sso/GetPerson", 200, Person).On("POST /sso/LogoutUser", 200, "{}");
+            var cloud = Settings(srv);
+            var (service, settings) = Services(cloud);
+            string encrypted = "pw1".ToSecureString().Encrypt();
+
+            Assert.True(await service.SignIn("ann@x.org", encrypted));
+
+            var login = srv.Requests.First(r => r.PathAndQuery == "/sso/LoginUser");
+            Assert.Contains("\"email\":\"ann@x.org\"", login.Body);
+            Assert.Contains("\"password\":\"pw1\"", login.Body);
+            Assert.Contains("\"sessionToken\":\"tok1\"", srv.Requests.First(r => r.PathAndQuery == "/sso/GetPerson").Body);
+            Assert.Equal("ann@x.org", cloud.Email);
+            Assert.Equal(encrypted, cloud.EncryptedPassword);
+            Assert.Equal("Ann B Lee", service.LogonUserName);
+            settings.Verify(s => s.Save(), Times.Once);
+
+            Assert.True(await service.SignOut());
+            Assert.Contains("\"token\":\"tok1\"", srv.Requests.First(r => r.PathAndQuery == "/sso/LogoutUser").Body);
+            Assert.Null(cloud.Email);
+            Assert.Null(cloud.EncryptedPassword);
+            Assert.Null(service.LogonUserName);
+        }
+
+        [Fact]
+        public async Task C2_ResetPasswordSendsTheEmail()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/ResetPassword", 200, "{\"IsAvailable\":true,\"ReturnInformation\":\"sent\"}");
+            var (service, _) = Services(Settings(srv));
+
+            var response = await service.SendResetPasswordEmail("ann@x.org");
+
+            Assert.True(response.IsSuccess);
+            Assert.Contains("\"email\":\"ann@x.org\"", srv.Requests.Single().Body);
+        }
+
+        [Fact]
+        public async Task C3_C5_ListsCloudEnvironmentsThatConnectAsRestEnvironments()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/LoginUser", 200, LoginOk)
+               .On("GET /api/environments", 200, EnvList.Replace("{url}", srv.BaseUrl))
+               .On("GET /api/status", 200, "{\"webVersion\":\"11.1.0\",\"iServerVersion\":\"11.1.0\"}");
+            var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
+
+            var list = await service.GetEnvironments();
+
+            var get = srv.Requests.Single(r => r.Method == "GET");
+            Assert.Equal("/api/environments?sortBy=Name&onlyActiveEnvironments=true", get.PathAndQuery);
+            Assert.Equal("tok1", get.Headers["token"]);
+            Assert.Equal("0", get.Headers["appKey"]);
+            var cloudEnv = Assert.Single(list);
+            Assert.Equal(CloudEnvironmentState.Running, cloudEnv.EnvironmentState);
+
+            // C5: ObjectsBrowsingViewModel.ConnectToNewRestEnvironment turns it into a new REST environment (B1/B2 follow).
+            var restEnv = new RestEnvironment(new EnvironmentDTO(cloudEnv.EnvironmentDTO) { Id = 0 });
+            Assert.Equal("Env7", restEnv.EnvironmentDTO.EnvironmentName);
+            Assert.Equal(AuthenticationMode.Standard, restEnv.EnvironmentDTO.AuthenticationMode);
+            Assert.Equal(34960, restEnv.EnvironmentDTO.Port);
+            var status = await RestServices.Create().GetServerApiStatus(restEnv.EnvironmentDTO.DossierServerURL);
+            Assert.Equal("11.1.0", status.WebVersion);
+        }
+
+        [Fact]
+        public async Task C4_StartStopRestartTerminatePostTheEnvironmentIds()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/LoginUser", 200, LoginOk);
+            foreach (var action in new[] { "start", "stop", "restart", "terminate" })
+                srv.On("POST /api/environments/" + action, 200, "{\"success\":true,\"data\":{\"environmentId\":7,\"environmentState\":\"" + action + "\"}}");
+            var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
+            var envs = new List<CloudEnvironmentDTO> { new CloudEnvironmentDTO { Id = 7 } };
+
+            Assert.Equal(CloudEnvironmentState.Unknown, await service.StartEnvironments(envs)); // "start" is no state name
+            await service.StopEnvironments(envs);
+            await service.RestartEnvironments(envs);
+            await service.TerminateEnvironments(envs);
+
+            var posts = srv.Requests.Where(r => r.PathAndQuery.StartsWith("/api/")).ToList();
+            Assert.Equal(new[] { "/api/environments/start", "/api/environments/stop", "/api/environments/restart", "/api/environments/terminate" }, posts.Select(r => r.PathAndQuery));
+            Assert.All(posts, r => Assert.Equal("[7]", r.Body));
+            Assert.All(posts, r => Assert.Equal("tok1", r.Headers["token"]));
+        }
+
+        [Fact]
+        public void C6_NewCloudEnvironmentOpensTheCloudSiteFromTheSettings()
+        {
+            var cloud = new CloudManagementSettingsDTO { ServerURL = "http://127.0.0.1:9/" };
+            var messenger = new Messenger();
+            CreateBrowserWindowMessage opened = null;
+            messenger.Register<CreateBrowserWindowMessage>(this, m => opened = m);
+
+            // As ObjectsBrowsingViewModel.CreateNewCloudEnvironment, after the user confirms (the box is WPF).
+            Assert.True(new OpenInternalWebBrowserService(messenger, RestServices.Constants().Object).OpenWebBrowser(cloud.ServerURL));
+
+            Assert.Equal(new System.Uri("http://127.0.0.1:9/"), opened.AddressToOpen);
+        }
+
+        // ---- faults ----
+
+        [Fact]
+        public async Task WrongPasswordThrowsLoginFailureAndLeavesTheSettings()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/LoginUser", 200, "{\"ResponseCode\":100,\"ResponseBody\":\"bad password\"}");
+            var cloud = Settings(srv, "old@x.org");
+            var (service, settings) = Services(cloud);
+
+            var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => service.SignIn("ann@x.org", "pw".ToSecureString().Encrypt()));
+
+            Assert.Equal(RestIServerErrorCode.LOGIN_FAILURE, ex.Code);
+            Assert.Equal("bad password", ex.Message);
+            Assert.Equal("old@x.org", cloud.Email);
+            settings.Verify(s => s.Save(), Times.Never);
+        }
+
+        [Theory]
+        [InlineData(401, "{}")]
+        [InlineData(500, "{\"success\":false,\"error\":{\"errorCode\":-2147209051,\"errorMessage\":\"not logged in\"}}")]
+        public async Task ExpiredSessionSignsInAgainAndRetries(int firstStatus, string firstBody)
+        {
+            using var srv = new LocalServer();
+            int logins = 0, gets = 0;
+            srv.On("POST /sso/LoginUser", r => new LocalServer.Reply { Body = "{\"ResponseCode\":0,\"ResponseBody\":\"tok" + ++logins + "\"}" });
+            srv.On("GET /api/environments", r => ++gets == 1
+                ? new LocalServer.Reply { Status = firstStatus, Body = firstBody }
+                : new LocalServer.Reply { Body = "{\"success\":true,\"data\":{\"environmentList\":[]}}" });
+            var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
+
+            Assert.Empty(await service.GetEnvironments());
+
+            Assert.Equal(2, logins);
+            Assert.Equal("tok2", srv.Requests.Last().Headers["token"]);
+        }
+
+        [Fact]
+        public async Task CloudErrorResponseThrowsItsMessage()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/LoginUser", 200, LoginOk);
+            srv.On("POST /api/environments/stop", 400, "{\"success\":false,\"error\":{\"errorCode\":0,\"errorMessage\":\"cannot stop\"}}");
+            var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
+
+            var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => service.StopEnvironments(new List<CloudEnvironmentDTO> { new CloudEnvironmentDTO { Id = 7 } }));
+
+            Assert.Equal("cannot stop", ex.Message);
+            Assert.Single(srv.Requests, r => r.PathAndQuery == "/api/environments/stop");
+        }
+
+        [Fact]
+        public async Task ResetPasswordReportsAnUnknownEmailAndRejectsAMalformedOne()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/ResetPassword", 200, "{\"IsAvailable\":false,\"ReturnInformation\":\"unknown email\"}");
+            var (service, _) = Services(Settings(srv));
+
+            var response = await service.SendResetPasswordEmail("nobody@x.org");
+            Assert.False(response.IsSuccess);
+            Assert.Equal("unknown email", response.Message);
+
+            await Assert.ThrowsAsync<System.ArgumentException>(() => service.SendResetPasswordEmail("not-an-email"));
+            Assert.Single(srv.Requests);
+        }
+
+        [Theory]
+        [InlineData("", "pw", false)]
+        [InlineData("ann@x", "", false)]
+        [InlineData("ann.x.org", "pw", false)]
+        [InlineData("ann@x.org", "pw", true)]
+        public void SignInNeedsAnEmailAndAPassword(string email, string password, bool valid)
+        {
+            var signIn = new SecurityCloudSignInViewModel(new SecurityCloudSignInViewModelValidator(), new Messenger(), null, null, null);
+            signIn.Email = email;
+            signIn.EncryptedPassword = password;
+
+            Assert.Equal(valid, signIn.SignInCommand.CanExecute(null));
+        }
+    }
+}
