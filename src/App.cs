@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Diagnostics;
+using System.IO;
 using System.Windows;
 using Common.Logging;
 using GalaSoft.MvvmLight.Threading;
@@ -7,6 +9,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Services.Cloud;
 using Workstation.Model.Services.Converters;
 using Workstation.Model.Services.Local;
+using Workstation.Utils;
 using Workstation.View.Utils;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Interfaces;
@@ -53,6 +56,10 @@ namespace Workstation
             bool isDebug = false;
 #endif
             base.OnStartup(e);
+            // The log the Developer > Logs menu opens: the trace logger of App.config writes here.
+            Directory.CreateDirectory(Path.GetDirectoryName(Constants.LOG_PATH));
+            Trace.Listeners.Add(new TextWriterTraceListener(Constants.LOG_PATH));
+            Trace.AutoFlush = true;
 
             ISingleInstanceHelper singleInstanceHelper = new SingleInstanceHelper();
             AppViewModel appViewModel = new AppViewModel(this, singleInstanceHelper, null, null, null, isDebug);

@@ -34,7 +34,8 @@ namespace Workstation.ViewModel.Utils
 
             if (filePath == null)
             {
-                filePath = new LocalFileInfo(localAppData.ToString());
+                // A file inside the company folder, so the folder itself is checked and created.
+                filePath = new LocalFileInfo(localAppData + SEPARATOR);
             }
 
             // Checks the directory of the given file, but the company folder is returned even when

@@ -8,6 +8,8 @@ using System;
 using Workstation.Model.DTO.DB;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using System.Data.Entity.Infrastructure;
+using System.IO;
+using Workstation.Model.Services.DB.Config;
 
 
 namespace Workstation.Model.Services.DB
@@ -22,7 +24,7 @@ namespace Workstation.Model.Services.DB
         /// Static, so every new context replaces the logger held for all instances.
         /// </summary>
         static ILog _logger;
-        public static double MinDatabaseVersion;
+        public static double MinDatabaseVersion = 1.0;
         public WorkstationContext(string connectionName = "name=WorkstationContext")
             : base(connectionName)
         {
@@ -55,6 +57,30 @@ namespace Workstation.Model.Services.DB
         #endregion
 
         #region Methods
+
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            modelBuilder.Configurations.Add(new DBEnvironmentDTOEntityConfig());
+            modelBuilder.Configurations.Add(new EnvironmentDTOEntityConfig());
+            modelBuilder.Configurations.Add(new DBProjectDTOEntityConfig());
+            modelBuilder.Configurations.Add(new ProjectDTOEntityConfig());
+            modelBuilder.Configurations.Add(new DBMSTRObjectDTOEntityConfig());
+            modelBuilder.Configurations.Add(new EVRELORObjectDTOEntityConfig());
+            modelBuilder.Configurations.Add(new DBBinaryInfoDTOEntityConfig());
+            modelBuilder.Configurations.Add(new BinaryInfoDTOEntityConfig());
+            Database.SetInitializer(new WorkstationDBInitializer<WorkstationContext>(modelBuilder, ReadSql("WorkstationDDL.sql"), ReadSql("WorkstationUpdateSchema.sql"), MinDatabaseVersion));
+        }
+
+        /// <summary>
+        /// The schema scripts are embedded beside this class (Model/Services/DB/*.sql).
+        /// </summary>
+        private static string ReadSql(string fileName)
+        {
+            using (var reader = new StreamReader(typeof(WorkstationContext).Assembly.GetManifestResourceStream(typeof(WorkstationContext).Namespace + "." + fileName)))
+            {
+                return reader.ReadToEnd();
+            }
+        }
 
         #region Save Chnages and its derivatives
         /// <summary>

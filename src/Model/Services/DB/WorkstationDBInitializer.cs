@@ -5,8 +5,8 @@ using System;
 namespace Workstation.Model.Services.DB
 {
     /// <summary>
-    /// Creates the database if absent, then makes sure the schema info table exists and matches the
-    /// required version, rerunning the schema scripts otherwise.
+    /// The database file comes into being on first open; this makes sure the schema info table
+    /// exists and matches the required version, rerunning the schema scripts otherwise.
     /// </summary>
     public class WorkstationDBInitializer<TContext> : CreateDatabaseIfNotExists<TContext> 
         where TContext : DbContext
@@ -36,9 +36,8 @@ namespace Workstation.Model.Services.DB
 
         public override void InitializeDatabase(TContext context)
         {
-            // The base initializer runs first so the database file exists before the schema table
-            // is checked.
-            base.InitializeDatabase(context);
+            // SQLite creates the database file when the first query opens it; the SQLite provider
+            // cannot check for or create a database the way the base initializer does.
             //after this we always expect to have schema, so we check for it and create it if it is not there.
             int val = context.Database.SqlQuery<int>("SELECT count(*) FROM sqlite_master WHERE name ='DB_SCHEMA_INFO' and type='table'").FirstOrDefault();
             // No schema info table means a fresh store: run the DDL and record the version.

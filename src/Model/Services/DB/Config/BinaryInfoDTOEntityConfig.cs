@@ -5,9 +5,10 @@ using Workstation.Model.Enums;
 namespace Workstation.Model.Services.DB.Config
 {
     /// <summary>
-    /// Id is left out of storage; only the binary payload is mapped.
+    /// Complex type stored inside the REST_BINARY_DATA row (the row's key holds the id); only the
+    /// binary payload is mapped.
     /// </summary>
-    public class BinaryInfoDTOEntityConfig : EntityTypeConfiguration<BinaryInfoDTO>
+    public class BinaryInfoDTOEntityConfig : ComplexTypeConfiguration<BinaryInfoDTO>
     {
         public BinaryInfoDTOEntityConfig()
         {
