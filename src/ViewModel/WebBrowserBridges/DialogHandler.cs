@@ -51,7 +51,7 @@ namespace Workstation.ViewModel.WebBrowserBridges
         /// </summary>
         public void RegisterMessages()
         {
-            _messenger.Unregister<SelectedObjectChangedMessage>(WindowId, UpdateSelectedObject);
+            _messenger.Unregister<SelectedObjectChangedMessage>(this, WindowId, UpdateSelectedObject);
             _messenger.Register<SelectedObjectChangedMessage>(this, WindowId, UpdateSelectedObject);
         }
 

@@ -44,7 +44,7 @@ namespace Workstation.ViewModel.WebBrowserBridges
             string menuWindowUniqueId = PluginMenuDataItem.GetMenuWindowUniqueId(windowId, pluginId);
             // The token comes from the new ids, so this only removes a registration made under the
             // same pair of ids.
-            _messenger.Unregister<PluginCommandExecutionMessage>(menuWindowUniqueId, TriggerEvent);
+            _messenger.Unregister<PluginCommandExecutionMessage>(this, menuWindowUniqueId, TriggerEvent);
             if (!string.IsNullOrEmpty(windowId) || !string.IsNullOrEmpty(pluginId))
             {
                 _messenger.Register<PluginCommandExecutionMessage>(this, menuWindowUniqueId, TriggerEvent);

@@ -223,12 +223,12 @@ namespace Workstation.ViewModel.WebBrowserBridges
             var uniqueId = GetUniqueId(windowId, pluginId, itemId);
             if (!string.IsNullOrEmpty(windowId) || !string.IsNullOrEmpty(pluginId))
             {
-                _messenger.Unregister<PluginCommandExecutionMessage>(uniqueId, TriggerEvent);
+                _messenger.Unregister<PluginCommandExecutionMessage>(this, uniqueId, TriggerEvent);
                 _messenger.Register<PluginCommandExecutionMessage>(this, uniqueId, TriggerEvent);
             }
             if (!string.IsNullOrEmpty(pluginId))
             {
-                _messenger.Unregister<PluginBroadcastMessage>(pluginId, ProcessPostMessage);
+                _messenger.Unregister<PluginBroadcastMessage>(this, pluginId, ProcessPostMessage);
                 _messenger.Register<PluginBroadcastMessage>(this, pluginId, ProcessPostMessage);
             }
         }
