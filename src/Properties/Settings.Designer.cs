@@ -105,6 +105,36 @@ namespace Workstation.Properties
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://tinyurl.com/api-create.php?url={0}")]
+        public string TinyUrlApi
+        {
+            get
+            {
+                return ((string)(this["TinyUrlApi"]));
+            }
+            set
+            {
+                this["TinyUrlApi"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://remotediagnostics.cloud.example/remotediagnostics/senddossiers")]
+        public string SendDiagnosticsUrl
+        {
+            get
+            {
+                return ((string)(this["SendDiagnosticsUrl"]));
+            }
+            set
+            {
+                this["SendDiagnosticsUrl"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("Name=WorkstationContext")]
         public string DBConnectionName
         {

@@ -46,6 +46,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
         private readonly IOpenExternalWebBrowserService _openExternalWebBrowserService;
         private IGlobalizationService _globalizationService;
         private IHttpService _httpService;
+        private readonly ISettings _settings;
         private List<WidgetCollectionDataItem<IPropertiesTabViewModel>> _defaultTabs;
 
         #region Dispose members
@@ -90,8 +91,10 @@ namespace Workstation.ViewModel.PropertiesViewModels
                                         IGlobalizationService globalizationService,
                                         IHttpService httpService,
                                         IPluginManager pluginManager,
-                                        IPropertiesTabData propertiesTabData) : base(messenger, pluginManager, constantService)
+                                        IPropertiesTabData propertiesTabData,
+                                        ISettings settings) : base(messenger, pluginManager, constantService)
         {
+            _settings = settings;
             _environmentService = environmentService;
             _apiServiceActions = apiServiceActions;
             _restService = restService;
@@ -147,7 +150,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
         {
             Uri uri = null;
             var url = $"{Constants.DossierMobileConfigConstant}{baseMobileConfigURL}";
-            var tinyURL = string.Format(Constants.TINY_URL_API, url);
+            var tinyURL = string.Format(_settings.TinyUrlApi, url);
             if (Uri.TryCreate(tinyURL, UriKind.RelativeOrAbsolute, out uri))
             {
                 // The list always holds the full link at 0 and the shortened-link slot at 1. The
@@ -167,7 +170,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
         {
             Uri uri = null;
             var url = $"{Constants.HyperMobileConfigConstant}{baseMobileConfigURL}";
-            var tinyURL = string.Format(Constants.TINY_URL_API, url);
+            var tinyURL = string.Format(_settings.TinyUrlApi, url);
             if (Uri.TryCreate(tinyURL, UriKind.RelativeOrAbsolute, out uri))
             {
                 // Keeps the same two-slot layout as the mobile list, with the full link at 0 and

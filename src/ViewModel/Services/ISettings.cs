@@ -26,6 +26,8 @@ namespace Workstation.ViewModel.Services
         /// </summary>
         Dictionary<MessageCategory, bool> MessageManageDictionary {get;}
         TimeSpan ClientTimeout {get;}
+        string TinyUrlApi {get;}
+        string SendDiagnosticsUrl {get;}
         void Save();
         /// <summary>
         /// Upgrade carries settings over from an earlier install; Reload discards unsaved changes.

@@ -19,12 +19,15 @@ namespace Workstation.ViewModel.Services.Operations
         private readonly ILiveDossierService _liveDossierService;
         private readonly IRemoteDiagnosticsService _remoteDiagnosticsService;
         private readonly ILocalizedConstantsService _constantsService;
+        private readonly ISettings _settings;
 
 
         public SendDiagnosticsService(ILiveDossierService liveDossierService,
             IRemoteDiagnosticsService remoteDiagnosticsService,
-            ILocalizedConstantsService constantsService)
+            ILocalizedConstantsService constantsService,
+            ISettings settings)
         {
+            _settings = settings;
             _liveDossierService = liveDossierService;
             _remoteDiagnosticsService = remoteDiagnosticsService;
             _constantsService = constantsService;
@@ -110,7 +113,7 @@ namespace Workstation.ViewModel.Services.Operations
 
         private async Task UploadPADossierData(string jsonSerializedContent, CancellationToken cancellationToken)
         {
-            var genericUploadUrl = Constants.SEND_DIAGNOSTICS_URL;
+            var genericUploadUrl = _settings.SendDiagnosticsUrl;
 
             // The upload is a two-step handshake: an empty POST to the fixed endpoint returns a
             // one-off address under "url". If that key is absent, SelectToken returns null and

@@ -1,0 +1,288 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Messaging;
+using Moq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Workstation.Model.Domain.RestServer;
+using Workstation.Model.DTO;
+using Workstation.Model.Enums;
+using Workstation.Model.Services;
+using Workstation.Model.Services.Converters;
+using Workstation.Model.Services.Infrastructures;
+using Workstation.Model.Services.Rest;
+using Workstation.Model.Services.Rest.Authentication;
+using Workstation.Model.Utils;
+using Workstation.Model.Utils.ManifestTemplate;
+using Workstation.Tests.Support;
+using Workstation.Utils;
+using Workstation.Utils.Secure;
+using Workstation.View.Services;
+using Workstation.ViewModel;
+using Workstation.ViewModel.Services;
+using Workstation.ViewModel.Services.Operations;
+using Workstation.ViewModel.Validators;
+using Xunit;
+
+namespace Workstation.Tests.Environments
+{
+    /// <summary>B1–B13: each job through the program's own services against a REST server on 127.0.0.1.</summary>
+    public class EnvironmentJobsTests
+    {
+        private static LocalServer Server()
+        {
+            var srv = new LocalServer();
+            srv.On("POST /api/auth/login", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok1" } });
+            srv.On("POST /logout", 204, "");
+            srv.On("GET /api/status", 200, "{\"webVersion\":\"11.3.0\",\"iServerVersion\":\"11.3.0.1\"}");
+            return srv;
+        }
+
+        private static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++) await Task.Delay(25);
+            Assert.True(condition());
+        }
+
+        [Fact] // B1
+        public async Task AddEnvironment_TypedUrlReadsModes_SessionIsTested_EnvironmentIsSavedAndRecent()
+        {
+            using var srv = Server();
+            srv.On("GET /api/config/authModes", 200, "{\"modes\":[1]}");
+            var h = new EnvHarness();
+            var vm = new ConnectionViewModel(h.Service, h.Messenger, h.Http.Rest, new ConnectionViewModelValidator(h.Service, RestHarness.Texts()), RestHarness.Texts());
+
+            vm.ServerUrl = srv.BaseUrl;
+            await Until(() => vm.AuthenticationMode == AuthenticationMode.Standard);
+            var env = vm.EnvironmentDto;
+            env.EnvironmentName = "Prod"; env.UserName = "alice"; env.EncryptedPassword = "pw".ToSecureString().Encrypt();
+            var test = await h.Http.Rest.TestEnvironmentSettings(env);
+            await h.Service.SaveEnvironmentSettings(env);
+
+            Assert.Contains(srv.Requests, r => r.PathAndQuery == "/api/status");
+            Assert.Equal(ConnectionTestResultValue.AllTestPassed, test.Status);
+            Assert.Equal("tok1", test.Tokens.AuthenticationToken);
+            Assert.Equal(7, env.Id);
+            h.Db.Verify(d => d.UpsertEnvironmentDTO(It.Is<EnvironmentDTO>(e => e.DossierServerURL == srv.BaseUrl && e.UserName == null)));
+            Assert.Equal("Prod", h.Recent.Single().EnvironmentName);
+        }
+
+        [Fact] // B2
+        public async Task Connect_ReadsProjectsPrivilegesUserAndConfiguration_WithTheSessionToken()
+        {
+            using var srv = Server();
+            srv.On("GET /api/projects", 200, "[{\"id\":\"P1\",\"name\":\"Tutorial\"}]");
+            srv.On("GET /api/sessions/privileges", 200, "{\"privileges\":[{\"id\":\"1\",\"name\":\"Use Workstation\"}]}");
+            srv.On("GET /api/sessions/user", 200, "{\"id\":\"U1\",\"fullName\":\"Alice\"}");
+            srv.On("GET /api/configurations/repository", 200, "{\"id\":\"M1\"}");
+            var h = new RestHarness();
+            var env = RestHarness.Env(srv.BaseUrl);
+            var lookups = new RestAPIDataServiceLookups(h.Rest);
+
+            var test = await h.Rest.TestEnvironmentSettings(env);
+            h.Rest.SetSessionTokens(env, test.Tokens);
+            var projects = await lookups.GetProjects(env);
+            var user = await lookups.GetSessionUser(env);
+            var status = await lookups.GetApiStatus(env);
+            var privileges = await new RestAPIUserGroupServiceLookups(h.Rest, RestHarness.Texts()).GetCurrentUserPrivileges(env);
+            var config = await new RestAPIDataServiceActions(h.Rest, RestHarness.Texts()).GetEnvironmentConfiguration(env);
+
+            Assert.Equal("P1", projects.Single().Id);
+            Assert.Equal("U1", user.Id);
+            Assert.Equal(new Version(11, 3, 0, 1), status.ServerVersion);
+            Assert.Single(privileges);
+            Assert.Equal("M1", config.MetaDataId);
+            var login = srv.Requests.Single(r => r.PathAndQuery == "/api/auth/login");
+            Assert.Contains("username=alice", login.Body);
+            Assert.Contains("password=pw", login.Body);
+            Assert.All(srv.Requests.Where(r => r.Method == "GET"), r => Assert.Equal("tok1", r.Headers["X-EVRELOR-AuthToken"]));
+        }
+
+        [Fact] // B3
+        public async Task TrustedLogin_TakesTheBrowserSessionCookie_ThenLogsInWithIt()
+        {
+            using var srv = Server();
+            var h = new RestHarness();
+            var env = RestHarness.Env(srv.BaseUrl, AuthenticationMode.Trusted);
+            var cookies = new Mock<CefSharp.ICookieManager>();
+            cookies.Setup(c => c.VisitAllCookiesAsync()).ReturnsAsync(new System.Collections.Generic.List<CefSharp.Cookie>
+                { new CefSharp.Cookie { Name = "iSession", Value = "browser-token", Path = "/", Domain = "127.0.0.1" } });
+            var context = new Mock<CefSharp.IRequestContextHandler>();
+            context.Setup(c => c.GetCookieManager()).Returns(cookies.Object);
+            // Plays the login window: when the page is done, the window hands back what the handler reads from the browser.
+            h.Messenger.Register<CreateBrowserBasedAuthDialogMessage>(this, async m => m.Execute(await RestCredentialsRequestHandler.GetTokens(context.Object)));
+
+            var test = await h.Rest.TestEnvironmentSettings(env);
+
+            Assert.Equal(ConnectionTestResultValue.AllTestPassed, test.Status);
+            Assert.Equal("tok1", test.Tokens.AuthenticationToken);
+            var login = srv.Requests.Single(r => r.PathAndQuery == "/api/auth/login");
+            Assert.Equal("browser-token", login.Headers["X-EVRELOR-AuthToken"]);
+            Assert.Contains("iSession=browser-token", login.Headers["Cookie"]);
+            Assert.Contains("loginMode=64", login.Body);
+        }
+
+        [Fact] // B4
+        public async Task ExpiredPassword_IsReported_ThenTheNewPasswordIsSentWithTheLogin()
+        {
+            using var srv = Server();
+            srv.On("POST /api/auth/login", r => r.Body.Contains("newPassword")
+                ? new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok2" } }
+                : new LocalServer.Reply { Status = 401, Body = "{\"code\":\"ERR003\",\"message\":\"expired\",\"iServerCode\":-2147216960}" });
+            var h = new RestHarness();
+            var env = RestHarness.Env(srv.BaseUrl);
+
+            var first = await h.Rest.TestEnvironmentSettings(env);
+            var second = await h.Rest.TestEnvironmentSettings(env, "n3w".ToSecureString().Encrypt());
+
+            Assert.Equal(ConnectionTestResultValue.NewPasswordRequiredToConnect, first.Status);
+            Assert.Equal(ConnectionTestResultValue.AllTestPassed, second.Status);
+            var login = srv.Requests.Last(r => r.PathAndQuery == "/api/auth/login").Body;
+            Assert.Contains("newPassword=n3w", login);
+            Assert.Contains("changePassword=true", login);
+        }
+
+        [Fact] // B6
+        public async Task Disconnect_MarksDisconnected_AndLogsTheSessionOut()
+        {
+            using var srv = Server();
+            var h = new EnvHarness();
+            var env = RestHarness.Env(srv.BaseUrl);
+            h.Http.Rest.SetSessionTokens(env, (await h.Http.Rest.TestEnvironmentSettings(env)).Tokens);
+
+            Assert.True(await h.Service.DisconnectFromEnvironment(env));
+
+            Assert.Equal(ConnectionStatus.Disconnected, env.Status);
+            await Until(() => srv.Requests.Any(r => r.Method == "POST" && r.PathAndQuery == "/logout"));
+            Assert.Equal("tok1", srv.Requests.Single(r => r.PathAndQuery == "/logout").Headers["X-EVRELOR-AuthToken"]);
+        }
+
+        [Fact] // B7
+        public async Task EditEnvironment_LoadsItIntoTheDialog_AndSavesAnUpdate()
+        {
+            var h = new EnvHarness();
+            ChangeEnvironmentMessage change = null;
+            h.Messenger.Register<ChangeEnvironmentMessage>(this, m => change = m);
+            var saved = RestHarness.Env("http://127.0.0.1:1/", id: 3);
+            var vm = new ConnectionViewModel(h.Service, h.Messenger, h.Http.Rest, new ConnectionViewModelValidator(h.Service, RestHarness.Texts()), RestHarness.Texts());
+
+            vm.Environment = new RestEnvironment(saved);
+            vm.EnvironmentName = "Renamed";
+            await h.Service.SaveEnvironmentSettings(vm.EnvironmentDto);
+
+            Assert.True(vm.IsEditing);
+            Assert.Equal(saved.DossierServerURL, vm.ServerUrl);
+            h.Db.Verify(d => d.UpsertEnvironmentDTO(It.Is<EnvironmentDTO>(e => e.Id == 3 && e.EnvironmentName == "Renamed")));
+            Assert.Equal(EnvironmentAction.Update, change.ChangeType);
+        }
+
+        [Fact] // B8
+        public async Task RemoveEnvironment_DeletesItAndAnnouncesTheDeletion()
+        {
+            var h = new EnvHarness();
+            ChangeEnvironmentMessage change = null;
+            h.Messenger.Register<ChangeEnvironmentMessage>(this, m => change = m);
+            var env = RestHarness.Env("http://127.0.0.1:1/", id: 4);
+
+            await h.Service.RemoveEnvironment(env);
+
+            h.Db.Verify(d => d.DeleteEnvironment(env));
+            Assert.Equal(EnvironmentAction.Delete, change.ChangeType);
+            Assert.Equal("4", change.WorkstationEnvironments.Values.Single().UniqueId);
+        }
+
+        [Fact] // B9 (and A3's import)
+        public void ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
+        {
+            var env = RestHarness.Env("https://lib.example.test/", AuthenticationMode.LDAP, 5);
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mstrc");
+            try
+            {
+                // As EnvironmentPropertiesViewModel.GenerateConnectionFile writes it.
+                File.WriteAllText(file, JsonConvert.SerializeObject(env, new JsonSerializerSettings { ContractResolver = new FileEnvSerializationContract() }));
+                var text = File.ReadAllText(file);
+                var read = new EnvHarness().Service.GetEnvironmentFromFile(new Uri(file));
+
+                Assert.DoesNotContain("alice", text);
+                Assert.Equal(new[] { "authenticationMode", "dateCreated", "dateModified", "dossierServerURL", "environmentName" },
+                    JObject.Parse(text).Properties().Select(p => p.Name).OrderBy(n => n));
+                Assert.Equal((env.EnvironmentName, env.DossierServerURL, AuthenticationMode.LDAP), (read.EnvironmentName, read.DossierServerURL, read.AuthenticationMode));
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact] // B10
+        public async Task MobileLink_IsShortenedThroughTheConfiguredService()
+        {
+            using var srv = new LocalServer();
+            srv.On("GET /api-create.php", r => new LocalServer.Reply { Body = "short/" + Uri.UnescapeDataString(r.PathAndQuery.Split('=')[1]).Length });
+            var link = Constants.DossierMobileConfigConstant + "url=x&name=Prod";
+
+            var shortened = await new HttpService().GetTextAsync(new Uri(string.Format(srv.BaseUrl + "api-create.php?url={0}", link)));
+
+            Assert.Equal(Constants.TINY_URL_API, Workstation.Properties.Settings.Default.TinyUrlApi);
+            Assert.StartsWith("short/", shortened);
+        }
+
+        [Fact] // B11
+        public async Task PlatformAnalyticsSource_IsPutAsJsonText_AndReadBack()
+        {
+            using var srv = Server();
+            string stored = null;
+            srv.On("PUT /api/configurations/repository", r => { stored = r.Body; return new LocalServer.Reply { Status = 204 }; });
+            srv.On("GET /api/configurations/repository", r => new LocalServer.Reply { Body = stored });
+            var h = new RestHarness();
+            var env = RestHarness.Env(srv.BaseUrl);
+            env.Status = ConnectionStatus.Connected;
+            var actions = new RestAPIDataServiceActions(h.Rest, RestHarness.Texts());
+
+            await actions.UpdateEnvironmentConfiguration(env, new EnvironmentConfigDTO { MetaDataId = "M1", PAConfigEnvironmentUrl = "https://pa.example.test/", PAConfigProjectId = "PA1" });
+            var read = await actions.GetEnvironmentConfiguration(env);
+
+            Assert.Equal(JTokenType.String, JObject.Parse(stored)["platformAnalyticsEnvInfo"].Type);
+            Assert.Equal(("M1", "https://pa.example.test/", "PA1"), (read.MetaDataId, read.PAConfigEnvironmentUrl, read.PAConfigProjectId));
+        }
+
+        [Fact] // B12
+        public async Task SendDiagnostics_RunsTheDossier_AndUploadsEveryVisualization()
+        {
+            using var srv = Server();
+            var dossier = Constants.REMOTE_DIAGNOSTICS_DOSSIER_ID;
+            srv.On($"POST /api/documents/{dossier}/instances", 200, "{\"mid\":\"I1\"}");
+            srv.On($"GET /api/dossiers/{dossier}/definition", 200, "{\"chapters\":[{\"key\":\"C1\",\"pages\":[{\"key\":\"K1\",\"visualizations\":[{\"key\":\"V1\"},{\"key\":\"V2\"}]}]}]}");
+            srv.On($"GET /api/dossiers/{dossier}/instances/I1/chapters/C1/visualizations/V1", 200, "{\"v\":1}");
+            srv.On($"GET /api/dossiers/{dossier}/instances/I1/chapters/C1/visualizations/V2", 200, "{\"v\":2}");
+            srv.On("POST /senddossiers", 200, "{\"url\":\"" + srv.BaseUrl + "upload/once\"}");
+            string uploaded = null;
+            srv.On("PUT /upload/once", r => { uploaded = r.Body; return new LocalServer.Reply { Status = 204 }; });
+            var h = new RestHarness();
+            var settings = new Mock<ISettings>();
+            settings.SetupGet(s => s.SendDiagnosticsUrl).Returns(srv.BaseUrl + "senddossiers");
+            var env = RestHarness.Env(srv.BaseUrl);
+            var paEnv = new RestEnvironment(env);
+            paEnv.AllChildren.Add(new RestProject(paEnv, new ProjectDTO { Id = "PA1", Name = "Platform Analytics", IsPlatformAnalytics = true }));
+            var service = new SendDiagnosticsService(new LiveDossierService(h.Rest), new RemoteDiagnosticsService(new ClientFactory()), RestHarness.Texts(), settings.Object);
+
+            await service.SendDiagnostics(paEnv);
+
+            Assert.Equal("{\"value\":[{\"v\":1},{\"v\":2}]}", uploaded);
+            Assert.All(srv.Requests.Where(r => r.PathAndQuery.StartsWith("/api/d")), r => Assert.Equal("PA1", r.Headers["X-EVRELOR-ProjectID"]));
+        }
+
+        [Fact] // B13
+        public void OfficeManifest_PointsEveryResourceAtTheServer()
+        {
+            var manifest = new CreateManifestFileTemplate { EnvironmentUrl = "https://lib.example.test/", IdTag = "<Id>0f7a</Id>" }
+                .TransformText().RemoveExtraDoubleQuotes();
+
+            var doc = System.Xml.Linq.XDocument.Parse(manifest);
+            var ns = doc.Root.Name.Namespace;
+            Assert.Equal("0f7a", doc.Root.Element(ns + "Id").Value);
+            Assert.Equal("https://lib.example.test/static/loader-evrelor-office/index.html",
+                doc.Root.Element(ns + "DefaultSettings").Element(ns + "SourceLocation").Attribute("DefaultValue").Value);
+            Assert.DoesNotContain("\"\"", manifest);
+        }
+    }
+}

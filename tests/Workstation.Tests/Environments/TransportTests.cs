@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Moq;
+using Workstation.Model.DTO;
+using Workstation.Model.DTO.Rest;
+using Workstation.Model.Enums;
+using Workstation.Model.Exceptions;
+using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
+using Xunit;
+
+namespace Workstation.Tests.Environments
+{
+    /// <summary>§0.2: the rules of the REST transport (RestService over WorkstationHttpClient) that every job rests on.</summary>
+    public class TransportTests
+    {
+        private static (LocalServer, RestHarness, EnvironmentDTO) Connected(AuthenticationMode mode = AuthenticationMode.Standard)
+        {
+            var srv = new LocalServer();
+            int logins = 0;
+            srv.On("POST /api/auth/login", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok" + ++logins } });
+            var env = RestHarness.Env(srv.BaseUrl, mode);
+            env.Status = ConnectionStatus.Connected;
+            return (srv, new RestHarness(), env);
+        }
+
+        private static LocalServer.Reply Reply(int status, string body, string contentType = "application/json", string code = null, string message = null)
+        {
+            var reply = new LocalServer.Reply { Status = status, Body = body, ContentType = contentType };
+            if (code != null) reply.Headers["X-EVRELOR-TaskErrorCode"] = code;
+            if (message != null) reply.Headers["X-EVRELOR-TaskFailureMsg"] = message;
+            return reply;
+        }
+
+        public static readonly string EncodedMessage = "=?UTF-8?B?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Objet introuvable é")) + "?=";
+
+        [Theory]
+        [InlineData(400, "{\"code\":\"ERR006\",\"message\":\"bad input\",\"iServerCode\":-2147024809}", "application/json", null, null, "ERR006", -2147024809, "bad input")]
+        [InlineData(500, "{\"code\":\"ERR001\",\"message\":\"from the body\"}", "application/json", "ERR004", "plain header message", "ERR004", 0, "plain header message")]
+        [InlineData(500, "", "application/json", "ERR004", "encoded", "ERR004", 0, "Objet introuvable é")]
+        [InlineData(200, "<html><body>login</body></html>", "text/html", null, null, "Unexpected HTML response", 1, "The server returned and unexpected response")]
+        public async Task ErrorAnswer_BecomesTheServersError(int status, string body, string contentType, string headerCode, string headerMessage,
+            string restCode, int iServerCode, string message)
+        {
+            var (srv, h, env) = Connected();
+            using var _ = srv;
+            srv.On("POST /api/objects", r => Reply(status, body, contentType, headerCode, headerMessage == "encoded" ? EncodedMessage : headerMessage));
+
+            // (An HTML page counts as an error for a request that sends JSON.)
+            var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => h.Rest.PostAsync<UserInfoDTO>("/api/objects", env, "{}"));
+
+            Assert.Equal((restCode, (RestIServerErrorCode)iServerCode, message), (ex.RestCode, ex.Code, ex.Message));
+            h.Environments.Verify(e => e.DisconnectFromEnvironment(It.IsAny<EnvironmentDTO>()), Times.Never());
+        }
+
+        [Theory]
+        [InlineData(1, 401, "{\"code\":\"ERR003\"}")]
+        [InlineData(1, 401, "{\"code\":\"ERR009\"}")]
+        [InlineData(1, 401, "{\"code\":\"ERR011\"}")]
+        [InlineData(1, 401, "{\"code\":\"ERR012\"}")]
+        [InlineData(1, 500, "{\"code\":\"ERR002\",\"iServerCode\":-2147209051}")]
+        [InlineData(1, 500, "{\"code\":\"ERR002\",\"iServerCode\":-2147206924}")]
+        [InlineData(-1, 401, "")]
+        public async Task SessionError_LogsInAgain_AndRepeatsTheRequestWithTheNewSession(int authMode, int status, string body)
+        {
+            var mode = (AuthenticationMode)authMode; // (an enum of the program's assembly in InlineData keeps the case from being found)
+            var (srv, h, env) = Connected(mode);
+            using var _ = srv;
+            int calls = 0;
+            srv.On("GET /api/sessions/user", r => ++calls == 1 ? Reply(status, body) : Reply(200, "{\"id\":\"U1\"}"));
+
+            var user = await h.Rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo);
+
+            Assert.Equal("U1", user.Id);
+            Assert.Equal(2, srv.Requests.Count(r => r.PathAndQuery == "/api/auth/login"));
+            Assert.Equal("tok2", srv.Requests.Last(r => r.PathAndQuery == "/api/sessions/user").Headers["X-EVRELOR-AuthToken"]);
+            if (mode == AuthenticationMode.Basic)
+                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("alice:pw")), srv.Requests.Last(r => r.PathAndQuery == "/api/auth/login").Headers["Authorization"]);
+        }
+
+        [Theory]
+        [InlineData(401, "")]
+        [InlineData(502, "")]
+        [InlineData(503, "")]
+        [InlineData(500, "{\"code\":\"ERR013\",\"message\":\"unreachable\"}")]
+        public async Task FatalAnswer_MarksTheEnvironmentDisconnected(int status, string body)
+        {
+            var (srv, h, env) = Connected();
+            using var _ = srv;
+            srv.On("GET /api/sessions/user", r => Reply(status, body));
+
+            Assert.NotNull(await Record.ExceptionAsync(() => h.Rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo)));
+
+            h.Environments.Verify(e => e.DisconnectFromEnvironment(env), Times.Once());
+        }
+
+        [Fact]
+        public async Task PagedAnswer_TakesItsTotalFromTheHeader()
+        {
+            var (srv, h, env) = Connected();
+            using var _ = srv;
+            srv.On("GET /api/users", r => new LocalServer.Reply { Body = "[{\"id\":\"U1\"}]", Headers = { ["x-evrelor-total-count"] = "42" } });
+
+            var page = await h.Rest.GetAsync<PaginationJsonDataDTO>(env, "/api/users");
+
+            Assert.Equal(42, page.Size);
+            Assert.Equal("[{\"id\":\"U1\"}]", page.Data);
+        }
+    }
+}
