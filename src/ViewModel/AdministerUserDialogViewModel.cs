@@ -753,7 +753,7 @@ namespace Workstation.ViewModel
         }
 
         /// <summary>
-        /// AddedRolesList and RemovedRolesList pair a role Id (Key) with a project Id (Value). Both
+        /// AddedRolesList and RemovedRolesList pair a project Id (Key) with a role Id (Value). Both
         /// adds and removes are grouped by role, so each role gets one request. For example, adding
         /// role R in projects P1 and P2 and removing it in P3 gives a single DTO for R with three
         /// member updates.
@@ -766,16 +766,16 @@ namespace Workstation.ViewModel
 
             var moveToRolesForUser = moveToRoles.Select(pr => new
             {
-                RoleId = pr.Key,
-                ProjectId = pr.Value,
+                RoleId = pr.Value,
+                ProjectId = pr.Key,
                 User = userId,
                 Action = SecurityRoleUpdateAction.AddMember
             });
 
             var removeUserRolesForUser = userRolesList.Select(pr => new
             {
-                RoleId = pr.Key,
-                ProjectId = pr.Value,
+                RoleId = pr.Value,
+                ProjectId = pr.Key,
                 User = userId,
                 Action = SecurityRoleUpdateAction.RemoveMember
             });

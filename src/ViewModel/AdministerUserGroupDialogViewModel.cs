@@ -98,7 +98,7 @@ namespace Workstation.ViewModel {
 
 			ProjectRoleListDTO userProjectRoleList = null;
 			var task3 = Task.Run(async () => {
-				userProjectRoleList = await _userManagementService.GetUserSecurityRoles(selectedRestEnvironment, UserGroupDto.Id);
+				userProjectRoleList = await _apiUserGroupsServiceLookups.GetUserGroupSecurityRoles(envDto, UserGroupDto.Id);
 			});
 			
 			// All three lookups run concurrently and each writes its own target.

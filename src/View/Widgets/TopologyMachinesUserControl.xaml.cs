@@ -1,4 +1,8 @@
 using System.Windows.Controls;
+using Workstation.Model.Domain;
+using Workstation.Model.Domain.Consul;
+using Workstation.ViewModel.Classes;
+using Workstation.ViewModel.Widgets;
 
 
 namespace Workstation.View.Widgets {
@@ -8,8 +12,20 @@ namespace Workstation.View.Widgets {
     public partial class TopologyMachinesUserControl : UserControl {
         public TopologyMachinesUserControl()
         {
-            // The XAML alone defines this control.
             InitializeComponent();
+        }
+
+        // Start / Stop act on the service under the pointer, which the menu view model takes first.
+        private void TreeView_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            var service = ((e.OriginalSource as System.Windows.FrameworkElement)?.DataContext as HierarchyWidgetCollectionDataItem<ITopologyObject>)?.DataItem as ConsulTopologyService;
+            var menuViewModel = (DataContext as TopologyMachinesViewModel)?.ContextMenuViewModel;
+            if (service == null || menuViewModel == null)
+            {
+                e.Handled = true;
+                return;
+            }
+            menuViewModel.OpenTopologyContextSubmenuCommand.Execute(service);
         }
     }
 }
