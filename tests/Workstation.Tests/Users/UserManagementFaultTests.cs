@@ -20,6 +20,7 @@ using Xunit;
 namespace Workstation.Tests.Users
 {
     /// <summary>The rules and error paths the user-management jobs rest on.</summary>
+    [Collection("Static Constants")]
     public class UserManagementFaultTests : IDisposable
     {
         private readonly RestFixture _f = new RestFixture();
