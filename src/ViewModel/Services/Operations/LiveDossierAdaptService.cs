@@ -46,7 +46,7 @@ namespace Workstation.ViewModel.Services.Operations
             var projectDTO = project.ProjectDTO;
             var envDTO = project.EnvironmentDTO;
 
-            return await _liveDossierService.ExecuteDossier(envDTO, projectDTO, restObject.EVRELORObjectDTO, dossierEditorStatus == DossierEditorStatus.Opened);
+            return await _liveDossierService.ExecuteDossier(envDTO, projectDTO, restObject.EVRELORObjectDTO, dossierEditorStatus == DossierEditorStatus.Pause);
         }
 
         public async Task<DossierInstanceDTO> ExecuteLinkDossier(RestDossier restObject, string requestBody = null)

@@ -1,0 +1,43 @@
+using System;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Messaging;
+using Moq;
+using Workstation.Model.Services;
+using Workstation.Model.Services.Rest;
+using Workstation.ViewModel;
+using Workstation.ViewModel.Services;
+using Workstation.ViewModel.Services.Operations;
+using Workstation_Integration;
+
+namespace Workstation.Tests.Editors
+{
+    /// <summary>The editor view models as the program joins them, over the REST services of an EditorsServer.</summary>
+    internal static class EditorViewModels
+    {
+        public static IInfrastructureService Infrastructure(IMessenger messenger = null)
+        {
+            var infrastructure = new Mock<IInfrastructureService>();
+            infrastructure.SetupGet(i => i.Messenger).Returns(messenger ?? new Messenger());
+            infrastructure.SetupGet(i => i.LocalizedConstantsService).Returns(new Mock<ILocalizedConstantsService>().Object);
+            return infrastructure.Object;
+        }
+
+        public static DossierEditorViewModel Dossier(EditorsServer srv, IOnetierSingleInstance onetier, IMSTRFileService files = null, IMessenger messenger = null)
+        {
+            var actions = new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
+            files = files ?? new Mock<IMSTRFileService>().Object;
+            return new DossierEditorViewModel(actions, new EditingDossierService(actions, files), onetier,
+                new Mock<IPublishDossierService>().Object, new Mock<ICertifyRestObjectService>().Object,
+                new LiveDossierAdaptService(actions, new LiveDossierService(srv.Rest)),
+                new LiveDataImportAdaptService(srv.Rest, srv.Environments.Object),
+                Infrastructure(messenger), srv.Environments.Object, files);
+        }
+
+        public static async Task<T> TimeoutAfter<T>(this Task<T> task, int seconds = 20)
+        {
+            if (await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(seconds))) != task)
+                throw new TimeoutException();
+            return await task;
+        }
+    }
+}
