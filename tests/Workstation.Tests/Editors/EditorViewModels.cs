@@ -14,6 +14,12 @@ namespace Workstation.Tests.Editors
     /// <summary>The editor view models as the program joins them, over the REST services of an EditorsServer.</summary>
     internal static class EditorViewModels
     {
+        static EditorViewModels()
+        {
+            // The program's constants read their texts through this service (new-dossier and local-project names).
+            Workstation.Utils.Constants.LocalizedConstantsService = new Mock<ILocalizedConstantsService>().Object;
+        }
+
         public static IInfrastructureService Infrastructure(IMessenger messenger = null)
         {
             var infrastructure = new Mock<IInfrastructureService>();
