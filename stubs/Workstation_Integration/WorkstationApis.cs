@@ -103,6 +103,17 @@ namespace Workstation_Integration
     {
         IDossierEditor DatasetEditor { get; set; }
 
+        // The data import window's project-data requests, answered for the dataset's project.
+        Task<WorkstationResponse> GetProjectAccessToken(string projectId);
+
+        Task<WorkstationResponse> GetOnetierProjectInfo(string projectId);
+
+        Task<WorkstationResponse> GetSecurityFilter(string projectId, string options);
+
+        Task<WorkstationResponse> GetDFCSchema(string projectId);
+
+        Task<WorkstationResponse> ExecuteDataset(string projectId, string base64EncodedData);
+
         string Title { get; set; }
 
         double WindowWidth { get; set; }

@@ -4,6 +4,8 @@ using Common.Logging;
 using Workstation.Model.Common;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO.Rest;
+using Workstation.Model.Enums;
+using Workstation.Model.Exceptions;
 using Workstation.Model.Services;
 using Workstation.ViewModel.Utils;
 using Workstation_Integration;
@@ -110,8 +112,9 @@ namespace Workstation.ViewModel.Services.OneTierAPIs
         }
 
         /// <summary>
-        /// Only the dataset's own project is served. Failures go back inside the response rather
-        /// than being thrown, so the component always gets a reply.
+        /// Only the dataset's own project is served (another one is answered ProjectNotFound, as the
+        /// dossier editor does). Failures go back inside the response rather than being thrown, so
+        /// the component always gets a reply.
         /// </summary>
         private async Task<WorkstationResponse> Answer(string projectId, string action, Func<Task<JsonDataDTO>> request)
         {
@@ -119,7 +122,7 @@ namespace Workstation.ViewModel.Services.OneTierAPIs
             {
                 if (projectId != _restProject.Id)
                 {
-                    throw new ArgumentException($"Project {projectId} is not the dataset's project", "projectId");
+                    throw new InvalidDossierOperationException(DossierErrorCode.ProjectNotFound);
                 }
                 var data = await request();
                 return WorkstationResponseHelpers.CreateResponse(data.Data);

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Moq;
+using Newtonsoft.Json.Linq;
+using Workstation.Model.DTO;
+using Workstation.Model.Enums;
+using Workstation.Model.Exceptions;
+using Workstation.Model.Services.Rest;
+using Workstation.ViewModel.Services;
+using Xunit;
+
+namespace Workstation.Tests.Editors
+{
+    /// <summary>
+    /// I1, I2: a script's bytes go to the server and come back, through the REST data service the
+    /// command manager calls (its dialogs and busy indicator need the WPF dispatcher).
+    /// </summary>
+    public class ScriptTests
+    {
+        private static RestAPIDataServiceActions Actions(EditorsServer srv) => new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
+
+        [Fact]
+        public async Task I1_UploadedScriptIsSavedInTheChosenFolder()
+        {
+            using (var srv = new EditorsServer())
+            {
+                srv.Server.On("POST /api/scripts/", 200, "{\"id\":\"S9\"}");
+                var code = Encoding.UTF8.GetBytes("print('ok')\n");
+
+                var id = await Actions(srv).SaveScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, new FolderDTO { Id = "F1" },
+                    "clean", Convert.ToBase64String(code), ClientObjectType.PythonScript);
+
+                Assert.Equal("S9", id);
+                var body = JObject.Parse(srv.Server.Requests.Single().Body);
+                Assert.Equal("python", (string)body["type"]);
+                Assert.Equal("F1", (string)body["folderId"]);
+                Assert.Equal("clean", (string)body["name"]);
+                Assert.Equal(code, Convert.FromBase64String((string)body["content"]));
+            }
+        }
+
+        [Fact]
+        public async Task I2_DownloadedScriptContentIsTheScriptsBytes()
+        {
+            using (var srv = new EditorsServer())
+            {
+                srv.Server.On("GET /api/scripts/S9", 200, "{\"id\":\"S9\",\"scriptContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes("print('ok')\n")) + "\"}");
+
+                var content = await Actions(srv).GetScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, "S9");
+
+                Assert.Equal("print('ok')\n", Encoding.UTF8.GetString(Convert.FromBase64String(content)));
+                Assert.Equal("P1", srv.Server.Requests.Single().Headers["X-EVRELOR-ProjectID"]);
+            }
+        }
+
+        [Fact]
+        public async Task ScriptDownloadErrorAnswerIsRaisedWithTheServersMessage()
+        {
+            using (var srv = new EditorsServer())
+            {
+                srv.Server.On("GET /api/scripts/S0", 404, "{\"code\":\"ERR004\",\"message\":\"Script S0 not found\",\"iServerCode\":-2147216373}");
+
+                var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => Actions(srv).GetScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, "S0"));
+
+                Assert.Contains("Script S0 not found", ex.Message);
+            }
+        }
+    }
+}
