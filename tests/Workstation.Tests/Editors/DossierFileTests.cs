@@ -30,7 +30,7 @@ namespace Workstation.Tests.Editors
             Directory.CreateDirectory(_folder);
             _settings.SetupProperty(s => s.RecentFiles, new List<ILocalFileInfo>());
             _files = new EVRELORFileService(_settings.Object);
-            EditorViewModels.Infrastructure();
+            EditorViewModels.UseProgramTexts();
         }
 
         public void Dispose() => Directory.Delete(_folder, true);

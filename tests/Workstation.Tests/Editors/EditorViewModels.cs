@@ -14,29 +14,29 @@ namespace Workstation.Tests.Editors
     /// <summary>The editor view models as the program joins them, over the REST services of an EditorsServer.</summary>
     internal static class EditorViewModels
     {
-        static EditorViewModels()
-        {
-            // The program's constants read their texts through this service (new-dossier and local-project names).
-            Workstation.Utils.Constants.LocalizedConstantsService = new Mock<ILocalizedConstantsService>().Object;
-        }
+        private static readonly ILocalizedConstantsService Texts = new Mock<ILocalizedConstantsService>().Object;
 
-        public static IInfrastructureService Infrastructure(IMessenger messenger = null)
+        /// <summary>The program's constants read their texts (new-dossier, local-project names) through this service.</summary>
+        public static void UseProgramTexts() => Workstation.Utils.Constants.LocalizedConstantsService = Texts;
+
+        public static IInfrastructureService Infrastructure()
         {
+            UseProgramTexts();
             var infrastructure = new Mock<IInfrastructureService>();
-            infrastructure.SetupGet(i => i.Messenger).Returns(messenger ?? new Messenger());
+            infrastructure.SetupGet(i => i.Messenger).Returns(new Messenger());
             infrastructure.SetupGet(i => i.LocalizedConstantsService).Returns(new Mock<ILocalizedConstantsService>().Object);
             return infrastructure.Object;
         }
 
-        public static DossierEditorViewModel Dossier(EditorsServer srv, IOnetierSingleInstance onetier, IMSTRFileService files = null, IMessenger messenger = null)
+        public static DossierEditorViewModel Dossier(EditorsServer srv, IOnetierSingleInstance onetier)
         {
             var actions = new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
-            files = files ?? new Mock<IMSTRFileService>().Object;
+            var files = new Mock<IMSTRFileService>().Object;
             return new DossierEditorViewModel(actions, new EditingDossierService(actions, files), onetier,
                 new Mock<IPublishDossierService>().Object, new Mock<ICertifyRestObjectService>().Object,
                 new LiveDossierAdaptService(actions, new LiveDossierService(srv.Rest)),
                 new LiveDataImportAdaptService(srv.Rest, srv.Environments.Object),
-                Infrastructure(messenger), srv.Environments.Object, files);
+                Infrastructure(), srv.Environments.Object, files);
         }
 
         public static async Task<T> TimeoutAfter<T>(this Task<T> task, int seconds = 20)
