@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Messaging;
+using Moq;
+using Newtonsoft.Json.Linq;
+using Workstation.Model;
+using Workstation.Model.ACL;
+using Workstation.Model.Domain;
+using Workstation.Model.Domain.RestServer;
+using Workstation.Model.DTO;
+using Workstation.Model.Enums;
+using Workstation.Model.Extensions;
+using Workstation.Model.Services;
+using Workstation.Model.Services.Local;
+using Workstation.Model.Services.RestServer;
+using Workstation.Model.Utils;
+using Workstation.Utils;
+using Workstation.ViewModel.Enums;
+using Workstation.ViewModel.ConstantData;
+using Workstation.Model.Domain.Local;
+using Workstation.ViewModel.Classes;
+using Workstation.Tests.Support;
+using Workstation.ViewModel.Services;
+using Workstation.ViewModel.Services.Operations;
+using Workstation.ViewModel.Services.Widgets;
+using Xunit;
+
+namespace Workstation.Tests.Browsing
+{
+    /// <summary>One test per browsing job D1–D21, through the program's services against a LocalServer.</summary>
+    public class BrowsingJobTests : IDisposable
+    {
+        private readonly RestFixture f = new RestFixture();
+        private readonly Messenger messenger = new Messenger();
+
+        public void Dispose() => f.Dispose();
+
+        private BrowsingRestObjectService Browsing(IEditingDossierService editing = null) =>
+            new BrowsingRestObjectService(f.Lookups, f.Actions, new Mock<IMSTRFileService>().Object,
+                editing ?? new Mock<IEditingDossierService>().Object, f.Texts.Object, messenger);
+
+        private RestFolder Folder(string id, string name = "Shared") =>
+            new RestFolder(f.RestProject, new FolderDTO { Id = id, Name = name, Type = ObjectType.Folder });
+
+        private RestObject Dossier(string id, string name, IWorkstationContainer parent = null) =>
+            new EVRELORObjectDTO { Id = id, Name = name, Type = ObjectType.DocumentDefinition, Subtype = ObjectSubtype.ReportWritingDocument, ViewMedia = ViewMedia.HTML5 }
+                .Create(f.RestProject, parent);
+
+        private static JObject Body(LocalServer.Request r) => JObject.Parse(r.Body);
+
+        [Fact]
+        public async Task D1_SmartFolderListsDossiersOfEachProject()
+        {
+            f.Server.On("GET /api/searches/results", 200, "{\"result\":[{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"viewMedia\":1879048192},{\"id\":\"R1\",\"name\":\"Doc\",\"type\":55,\"subtype\":14081,\"viewMedia\":0}],\"totalItems\":2}");
+            f.RestEnv.Children = new List<IWorkstationObject> { f.RestProject };
+            var got = new List<IWorkstationObject>();
+
+            await Browsing().GetDossiers(new[] { f.RestEnv }, got.AddRange, e => throw e, CancellationToken.None);
+
+            var dossier = Assert.Single(got);
+            Assert.Equal("Sales", dossier.Name);
+            Assert.Equal(ClientObjectType.Dossier, dossier.WorkstationObjectType);
+            var req = f.Last("GET");
+            Assert.StartsWith("/api/searches/results?type=14083&getAncestors=false&offset=0", req.PathAndQuery);
+            Assert.Equal("P1", req.Headers["X-EVRELOR-ProjectID"]);
+        }
+
+        [Fact]
+        public async Task D2_ProjectRootListsFoldersAndMyPersonalObjects()
+        {
+            f.Server.On("GET /api/folders", 200, "[{\"id\":\"F1\",\"name\":\"Shared Reports\",\"type\":8,\"subtype\":2048},{\"id\":\"H1\",\"name\":\"hidden\",\"type\":8,\"subtype\":2048,\"hidden\":true}]");
+            f.Server.On("GET /api/objects/folders/19", 200, "{\"id\":\"MY\",\"name\":\"x\",\"type\":8,\"subtype\":2048,\"acl\":[]}");
+            f.Texts.Setup(t => t.MY_PERSONAL_OBJECTS_FOLDER).Returns("My Objects");
+
+            var children = await Browsing().FetchContentOfRestContainer(f.RestProject);
+
+            Assert.Equal(new[] { "F1", "MY" }, children.Select(c => c.Id));
+            Assert.Equal("Shared Reports", children[0].Name);
+            Assert.Equal("My Objects", ((RestObject)children[1]).EVRELORObjectDTO.Name);
+            Assert.Equal(ClientObjectType.MyPersonalObjectsFolder, children[1].WorkstationObjectType);
+        }
+
+        [Fact]
+        public async Task D3_MyLibraryListsActiveShortcutsAndRemovesOne()
+        {
+            f.Server.On("GET /api/library/", 200, "[{\"id\":\"S1\",\"name\":\"Sales\",\"active\":true,\"projectId\":\"P1\",\"target\":{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081}},{\"id\":\"S2\",\"name\":\"Old\",\"active\":false,\"projectId\":\"P1\"}]");
+            f.Server.On("DELETE /api/dossierPersonalView/", 204, "");
+            f.RestEnv.AllChildren.Add(f.RestProject);
+            var got = new List<IWorkstationObject>();
+
+            await Browsing().GetLibraryContents(new[] { f.RestEnv }, got.AddRange, e => throw e, CancellationToken.None);
+            var shortcut = Assert.IsType<RestLibraryShortcut>(Assert.Single(got));
+            Assert.True(await Browsing().RemoveShortcutFromLibrary(shortcut, "w"));
+
+            var body = Body(f.Last("DELETE"));
+            Assert.Equal("S1", (string)body["nodeId"]);
+            Assert.Equal("Sales", (string)body["nodeName"]);
+        }
+
+        [Fact]
+        public void D4_SearchKeywordMatchesNamesAndFolderModeHasItsArrangeList()
+        {
+            var data = new ArrangeByData();
+            var arrange = new ArrangeByService(data);
+
+            Assert.True("Quarterly Sales".Contains("sales", SearchOptions.Default));
+            Assert.False("Quarterly Sales".Contains("sales", SearchOptions.CaseSensitive));
+            Assert.True("Anything".Contains("", SearchOptions.Default));
+            Assert.Same(data.FolderModeArrangeByList, arrange.GetData(SmartFolder.Folder, null));
+            Assert.Same(data.MyLibraryArrangeByList, arrange.GetData(SmartFolder.MyLibrary, null));
+        }
+
+        [Fact]
+        public async Task D5_NewFolderIsPostedUnderTheParent()
+        {
+            f.Server.On("POST /api/folders", 201, "{\"id\":\"F9\",\"name\":\"New Folder 1\",\"type\":8,\"subtype\":2048}");
+
+            var created = await f.Actions.CreateNewFolder(f.Env, f.Project, (FolderDTO)Folder("F1").EVRELORObjectDTO, "New Folder 1", string.Empty);
+
+            Assert.Equal("F9", created.Id);
+            Assert.Equal("{\"name\":\"New Folder 1\",\"description\":\"\",\"parentId\":\"F1\"}", f.Last("POST").Body);
+            Assert.Equal("P1", f.Last("POST").Headers["X-EVRELOR-ProjectID"]);
+        }
+
+        [Fact]
+        public async Task D6_RenameSendsOnlyTheNewName()
+        {
+            f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Q3 Sales\",\"type\":55,\"subtype\":14081}");
+
+            var renamed = await f.Actions.RenameEVRELORObject(f.Env, f.Project, Dossier("D1", "Sales").EVRELORObjectDTO, "Q3 Sales");
+
+            Assert.Equal("Q3 Sales", renamed.Name);
+            var req = f.Last("PUT");
+            Assert.Equal("/api/objects/D1?type=55", req.PathAndQuery);
+            Assert.Equal("{\"name\":\"Q3 Sales\"}", req.Body);
+        }
+
+        [Fact]
+        public async Task D7_DeleteRemovesEachObjectOnTheServer()
+        {
+            f.Server.On("DELETE /api/objects/D1", 204, "");
+            f.Server.On("DELETE /api/objects/D2", 204, "");
+            var parent = Folder("F1");
+            var objects = new[] { Dossier("D1", "a", parent), Dossier("D2", "b", parent) };
+
+            var deleted = await Browsing().DeleteRestObjects(objects, "w");
+
+            Assert.Equal(2, deleted.Count);
+            Assert.Equal(new[] { "/api/objects/D1?type=55", "/api/objects/D2?type=55" }, f.Server.Requests.Where(r => r.Method == "DELETE").Select(r => r.PathAndQuery));
+        }
+
+        [Fact]
+        public async Task D8_PasteCopiesIntoTheTargetFolder()
+        {
+            f.Server.On("POST /api/objects/D1/copy", 200, "{\"id\":\"D1C\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"viewMedia\":1879048192}");
+            var target = Folder("F2");
+
+            var copies = await Browsing().PasteRestObjects(new[] { Dossier("D1", "Sales", Folder("F1")) }, target, "w");
+
+            var copy = Assert.Single(copies);
+            Assert.Equal("D1C", copy.Id);
+            var req = f.Last("POST");
+            Assert.Equal("/api/objects/D1/copy?type=55", req.PathAndQuery);
+            Assert.Equal("F2", (string)Body(req)["folderId"]);
+        }
+
+        [Fact]
+        public async Task D9_MoveToPutsTheDestinationFolder()
+        {
+            f.Server.On("PUT /api/objects/D1", 204, "");
+            var target = Folder("F2");
+
+            var moved = await Browsing().MoveRestObjectToAnotherFolder(new[] { Dossier("D1", "Sales", Folder("F1")) }, target, "w");
+
+            Assert.Equal("D1", Assert.Single(moved).Id);
+            Assert.Contains(moved[0], target.Children);
+            Assert.Equal("{\"destinationFolderId\":\"F2\"}", f.Last("PUT").Body);
+        }
+
+        [Fact]
+        public async Task D10_CertifySendsTheFlagForEachObject()
+        {
+            f.Server.On("PUT /api/objects/D1/certify", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"certifiedInfo\":{\"certified\":true}}");
+            var sent = new List<DataObjectOperation>();
+            messenger.Register<DataObjectOperation>(this, string.Empty, sent.Add);
+
+            await new CertifyRestObjectService(messenger, f.Actions).CertifyRestObjects(new[] { Dossier("D1", "Sales") }, true, "w");
+
+            Assert.Equal("/api/objects/D1/certify?type=55&certify=True", f.Last("PUT").PathAndQuery);
+            Assert.Equal("D1", Assert.Single(Assert.Single(sent).TargetList).Id);
+        }
+
+        [Fact]
+        public async Task D11_PropertiesReadTheObjectAndApplyNameAndDescription()
+        {
+            f.Server.On("GET /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"description\":\"old\",\"acl\":[{\"trusteeId\":\"U1\",\"rights\":255}]}");
+            f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales 2\",\"type\":55}");
+            var dto = Dossier("D1", "Sales").EVRELORObjectDTO;
+
+            var info = await f.Actions.GetExtraInformation(f.Env, f.Project, dto);
+            await f.Actions.UpdateEVRELORObject(f.Env, f.Project, info.Instance, "Sales 2", "S2", "new");
+
+            Assert.Equal("old", info.Instance.Description);
+            Assert.Equal("U1", Assert.Single(info.ACL).TrusteeId);
+            Assert.Equal("{\"name\":\"Sales 2\",\"description\":\"new\",\"abbreviation\":\"S2\"}", f.Last("PUT").Body);
+        }
+
+        [Fact]
+        public async Task D12_AclChangesAreSentAsReplaceAddAndRemove()
+        {
+            f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"type\":55}");
+            var a = new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read, Type = TrusteeType.User };
+            var aWider = new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.FullPermission, Type = TrusteeType.User };
+            var b = new AccessControlListDTO { TrusteeId = "B", Rights = AccessPermission.Read, Type = TrusteeType.User };
+            var everyone = ACLHelper.GetEveryOneGroupDeniedDTO();
+
+            await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project, Dossier("D1", "Sales").EVRELORObjectDTO,
+                new[] { a, everyone }.ToACLDataObjects(), new[] { aWider, b }.ToACLDataObjects());
+
+            var ops = ((JArray)Body(f.Last("PUT"))["acl"]).Select(o => (string)o["op"] + " " + (string)o["trustee"] + " " + (bool)o["denied"]).ToList();
+            Assert.Equal(new[] { "REPLACE A False", "ADD B False", "REMOVE " + UserManagementConstants.EVERYONE_GROUP_ID + " True" }, ops);
+        }
+
+        [Fact]
+        public async Task D13_RowLevelFilterIsReadPerUserAndSaved()
+        {
+            f.Server.On("GET /api/datasets/DS/securityFilterViews", 200, "{\"securityFilterViews\":{\"U1\":{\"content\":\"Region=East\"}}}");
+            f.Server.On("PUT /api/datasets/DS/securityFilterViewsPerUser/U1", 204, "");
+
+            var view = await f.Actions.GetSecurityFilterView(f.Env, f.Project, "DS", "U1");
+            await f.Actions.UpdateSecurityFilterView(f.Env, f.Project, "DS", "U1", view.Views["U1"]);
+
+            Assert.Equal("/api/datasets/DS/securityFilterViews?userId=U1", f.Last("GET").PathAndQuery);
+            Assert.Contains("\"content\":\"Region=East\"", f.Last("PUT").Body);
+        }
+
+        [Fact]
+        public async Task D14_VldbPropertySetsAreReadEditedAndReset()
+        {
+            f.Server.On("GET /api/objects/R1/vldb/propertySets", 200, "[{\"name\":\"Joins\",\"properties\":[{\"name\":\"Cartesian\",\"value\":1,\"defaultValue\":0}]}]");
+            f.Server.On("PUT /api/objects/R1/vldb/propertySets/Joins", 204, "");
+            f.Server.On("DELETE /api/objects/R1/vldb/propertySets", 204, "");
+
+            var sets = await f.Actions.GetObjectVLDBPropertySets(f.Env, f.Project, "R1", ObjectType.ReportDefinition);
+            var put = await f.Actions.UpdateObjectVLDBPropertySets(f.Env, f.Project, "R1", sets[0].Name, ObjectType.ReportDefinition, "[{\"name\":\"Cartesian\",\"value\":2}]");
+            var reset = await f.Actions.DeleteObjectVLDBPropertySets(f.Env, f.Project, "R1", ObjectType.ReportDefinition);
+
+            Assert.Equal("Joins", Assert.Single(sets).Name);
+            Assert.Equal(Workstation.Model.Services.Rest.RestStatus.Success, put.Status);
+            Assert.Equal(Workstation.Model.Services.Rest.RestStatus.Success, reset.Status);
+            Assert.Equal("/api/objects/R1/vldb/propertySets?type=3", f.Last("DELETE").PathAndQuery);
+        }
+
+        [Fact]
+        public async Task D15_CoverPageIsSavedAsTheIconPath()
+        {
+            f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"iconPath\":\"https://covers.test/22.jpg\"}");
+
+            var dto = await f.Actions.UpdateEVRELORObject(f.Env, f.Project, Dossier("D1", "Sales").EVRELORObjectDTO, null, null, null, "https://covers.test/22.jpg");
+
+            Assert.Equal("{\"iconPath\":\"https://covers.test/22.jpg\"}", f.Last("PUT").Body);
+            Assert.Equal("D1", dto.Id);
+        }
+
+        [Fact]
+        public async Task D16_RelatedContentKeepsRecommendationsOfKnownProjects()
+        {
+            f.Server.On("GET /api/objects/D1/recommendations", 200, "{\"result\":[{\"id\":\"D7\",\"name\":\"Margins\",\"type\":55,\"subtype\":14081,\"projectId\":\"P1\"},{\"id\":\"X\",\"name\":\"Other\",\"type\":55,\"subtype\":14081,\"projectId\":\"P9\"}],\"totalItems\":2}");
+            var got = new List<IWorkstationObject>();
+
+            await new RecommendationService(f.Actions, f.Texts.Object).GetRecommendations(Dossier("D1", "Sales"), new List<RestProject> { f.RestProject }, got.AddRange, e => throw e);
+
+            Assert.Equal("Margins", Assert.Single(got).Name);
+            Assert.StartsWith("/api/objects/D1/recommendations?", f.Last("GET").PathAndQuery);
+        }
+
+        [Fact]
+        public void D17_UsageAnalyticsUrlPointsAtTheEmbeddedPageWithTheObjectFilter()
+        {
+            f.RestEnv.MetaDataId = "META";
+
+            var url = PlatformAnalyticsHelper.GetDossierAnalyticsUrl("http://127.0.0.1:8080/Library/", "PA1", Dossier("D1", "Sales"));
+
+            Assert.StartsWith("http://127.0.0.1:8080/Assets/Embedded/ProjectAnalytics.html?", url);
+            var q = Uri.UnescapeDataString(url);
+            Assert.Contains("ProjectId=PA1", q);
+            Assert.Contains("META\\:P1\\:D1", q);
+        }
+
+        [Fact]
+        public async Task D18_DownloadWritesTheDossierBinaryToTheChosenFile()
+        {
+            var bytes = new byte[] { 1, 2, 3, 250 };
+            f.Server.On("GET /api/dashboards/D1", 200, "{\"data\":\"" + Convert.ToBase64String(bytes) + "\"}");
+            Constants.LocalizedConstantsService = f.Texts.Object;
+            var settings = new Mock<ISettings>();
+            settings.Setup(s => s.RecentFiles).Returns(new List<Workstation.Model.Domain.Local.ILocalFileInfo>());
+            var editing = new EditingDossierService(f.Actions, new EVRELORFileService(settings.Object));
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".evrelor");
+            try
+            {
+                var binary = await editing.GetBinary(Dossier("D1", "Sales"));
+                await editing.SaveFileBinary(new LocalFileInfo(file), binary);
+                Assert.Equal(bytes, File.ReadAllBytes(file));
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact]
+        public async Task D19_ShareLinkAndTheIdentityTokenItCarries()
+        {
+            f.Server.On("POST /api/auth/identityToken", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-IdentityToken"] = "ID42" } });
+
+            var link = Dossier("D1", "Sales").CreateShareLink();
+            var token = await f.Rest.GetIdentityToken(f.Env);
+
+            Assert.Equal(f.Server.BaseUrl + "app/P1/D1/publish", link);
+            Assert.Equal("ID42", token);
+            Assert.Equal("tok", f.Last("POST").Headers["X-EVRELOR-AuthToken"]);
+        }
+
+        [Fact]
+        public void D20_DocumentLinkPointsAtTheServersPublishPage()
+        {
+            f.Env.DossierServerURL = "http://127.0.0.1:8080/Library/";
+            var doc = new EVRELORObjectDTO { Id = "R1", Name = "Doc", Type = ObjectType.DocumentDefinition, Subtype = ObjectSubtype.ReportWritingDocument }.Create(f.RestProject);
+
+            Assert.Equal("http://127.0.0.1:8080/Library/app/P1/R1/publish", new EditingRSDService().GetRSDLink(doc));
+        }
+
+        [Fact]
+        public async Task D21_PublishPostsRecipientsAndTheEmailCarriesTheDossier()
+        {
+            f.Server.On("POST /api/library", 204, "");
+            f.Server.On("POST /api/emails", 204, "");
+            f.Texts.Setup(t => t.EMAIL_RECEIVER_SUBJECT).Returns("{0} shared a dossier");
+            f.Texts.Setup(t => t.EMAIL_RECEIVER_BODY).Returns("{0} shared {1} with you");
+            f.Texts.Setup(t => t.EMAIL_GREETING).Returns("Hi {0}");
+            SendEmailHelper.LocalizedConstantsService = f.Texts.Object;
+            var dossiers = new List<RestObject> { Dossier("D1", "Sales & Margin") };
+            var service = new PublishDossierService(messenger, new Mock<IEditingDossierService>().Object, f.Actions, f.Texts.Object, new Mock<ICertifyRestObjectService>().Object);
+
+            await service.Publish(dossiers, new List<IOwner> { new RecipientDTO("U2", "Bo") });
+            var email = SendEmailHelper.GenerateDossierReceiverEmailTemplate(dossiers, "Ann", "http://127.0.0.1/app/P1/D1/publish");
+            await f.Actions.SendEmail(f.Env, new List<string> { "U2" }, EmailNotificationType.DOSSIER_PUBLICATION, email.Subject, email.TransformText());
+
+            Assert.Equal("{\"objectId\":\"D1\",\"recipients\":[{\"id\":\"U2\"}]}", f.Server.Requests.First(r => r.PathAndQuery == "/api/library").Body);
+            var sent = Body(f.Last("POST"));
+            Assert.Equal("Ann shared a dossier", (string)sent["Subject"]);
+            Assert.Equal("U2", (string)sent["UserIds"][0]);
+            var html = (string)sent["Content"];
+            Assert.Contains("Ann shared Sales &amp; Margin with you", html);
+            Assert.Contains("Hi {&amp;RecipientName}", html);
+            Assert.Contains("href=\"http://127.0.0.1/app/P1/D1/publish\"", html);
+        }
+    }
+}
