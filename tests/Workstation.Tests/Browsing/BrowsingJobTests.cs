@@ -296,7 +296,6 @@ namespace Workstation.Tests.Browsing
         {
             var bytes = new byte[] { 1, 2, 3, 250 };
             f.Server.On("GET /api/dashboards/D1", 200, "{\"data\":\"" + Convert.ToBase64String(bytes) + "\"}");
-            Constants.LocalizedConstantsService = f.Texts.Object;
             var settings = new Mock<ISettings>();
             settings.Setup(s => s.RecentFiles).Returns(new List<Workstation.Model.Domain.Local.ILocalFileInfo>());
             var editing = new EditingDossierService(f.Actions, new EVRELORFileService(settings.Object));

@@ -35,6 +35,7 @@ namespace Workstation.Tests.Browsing
             var glob = new Mock<IGlobalizationService>();
             glob.SetReturnsDefault(CultureInfo.GetCultureInfo("en-US"));
             Texts.SetReturnsDefault("text {0}");
+            Workstation.Utils.Constants.LocalizedConstantsService = Texts.Object;
             Rest = new RestService(new Mock<IEnvironmentService>().Object, new ClientFactory(), new Messenger(), glob.Object,
                 Texts.Object, new Mock<IApplicationData>().Object, settings.Object);
             Rest.SetSessionTokens(Env, new RestSecurityTokens(new CookieCollection(), "tok"));
