@@ -38,7 +38,7 @@ namespace Workstation.Model.Extensions
 
                 // Only the part before '?' is checked, so a query string cannot affect the
                 // relative path test; a null plugin folder cannot be resolved.
-                if (pluginFolder == null || GetLeftPartPath(url).CheckPathInPackage(0))
+                if (pluginFolder == null || !GetLeftPartPath(url).CheckPathInPackage(0))
                 {
                     _logger.Error(String.Format("GetValidURL for '{0}/{1}' failed! Don't support upper level relative path.", pluginFolder, url));
                     return null;

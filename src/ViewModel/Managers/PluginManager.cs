@@ -116,7 +116,7 @@ namespace Workstation.ViewModel.Managers
         {
             foreach (KeyValuePair<String, PluginPackageDTO> packageRow in AvailablePackages)
             {
-                if (_pluginFunctions.ContainsKey(packageRow.Key) && packageRow.Value.IsEnabled)
+                if (_pluginFunctions.ContainsKey(packageRow.Key) && !packageRow.Value.IsEnabled)
                 {
                     try
                     {
@@ -450,8 +450,8 @@ namespace Workstation.ViewModel.Managers
             object callResponse = null;
 
             // A null function or a disabled package makes this return null without calling the
-            // script.
-            if (jsFunction != null && package != null && package.IsEnabled)
+            // script, except for the _evict command sent to a package being disabled.
+            if (jsFunction != null && package != null && (package.IsEnabled || jsParams.Command == "_evict"))
             {
                 try
                 {
