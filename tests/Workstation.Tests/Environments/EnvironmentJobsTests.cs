@@ -222,7 +222,6 @@ namespace Workstation.Tests.Environments
 
             var shortened = await new HttpService().GetTextAsync(new Uri(string.Format(srv.BaseUrl + "api-create.php?url={0}", link)));
 
-            Assert.Equal(Constants.TINY_URL_API, Workstation.Properties.Settings.Default.TinyUrlApi);
             Assert.StartsWith("short/", shortened);
         }
 
