@@ -21,6 +21,7 @@ using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Infrastructures;
 using Workstation.ViewModel.Utils;
 using Workstation.ViewModel.Utils.Plugin;
+using Workstation.Tests.Support;
 using Xunit;
 
 namespace Workstation.Tests.Plugins
@@ -74,7 +75,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
             }
         }
 
-        [WpfFact] // PluginSmartFolderDTO has a System.Windows.Media.Color
+        [WindowsFact("PluginSmartFolderDTO has a System.Windows.Media.Color, which Mono cannot load.")]
         public async Task L3_SmartFolderFromTheJsonResolvesItsPage()
         {
             using (var root = new PluginsRoot())
@@ -114,7 +115,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
             }
         }
 
-        [WpfFact] // PropertiesTabViewModel and WidgetCollectionDataItem hold WPF types
+        [WindowsFact("PropertiesTabViewModel and WidgetCollectionDataItem hold WPF types, which Mono cannot load.")]
         public void L4_PropertiesTabOfItsObjectTypeOpensItsPage()
         {
             // The tab sends through the default messenger, as in the program.
@@ -157,7 +158,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
             }
         }
 
-        [WpfFact] // CreatePluginBrowserWindowMessage reads SystemParameters
+        [WindowsFact("CreatePluginBrowserWindowMessage reads WPF SystemParameters, which Mono cannot load.")]
         public async Task L5_DoubleClickOpensTheObjectInThePluginsEditorWindow()
         {
             using (var root = new PluginsRoot())

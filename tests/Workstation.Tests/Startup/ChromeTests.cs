@@ -7,6 +7,7 @@ using Workstation.ViewModel.ConstantData;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Utils;
+using Workstation.Tests.Support;
 using Xunit;
 
 namespace Workstation.Tests.Startup

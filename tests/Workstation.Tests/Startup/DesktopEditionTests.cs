@@ -5,6 +5,7 @@ using Workstation.ViewModel;
 using Workstation.View.Services;
 using Workstation.Desktop.View.Services;
 using Workstation.ViewModel.Interfaces;
+using Workstation.Tests.Support;
 using Xunit;
 
 namespace Workstation.Tests.Startup

@@ -6,6 +6,7 @@ using Moq;
 using Workstation.Model.DTO;
 using Workstation.Model.Services.DB;
 using Workstation.ViewModel.Services;
+using Workstation.Tests.Support;
 using Xunit;
 
 namespace Workstation.Tests.Startup

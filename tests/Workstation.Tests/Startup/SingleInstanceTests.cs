@@ -1,4 +1,5 @@
 using Workstation.View.Utils;
+using Workstation.Tests.Support;
 using Xunit;
 
 namespace Workstation.Tests.Startup

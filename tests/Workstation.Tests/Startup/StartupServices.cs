@@ -11,18 +11,6 @@ using Xunit;
 
 namespace Workstation.Tests.Startup
 {
-    /// <summary>A test of a part that runs on Windows only (on x86-64 where the local store's native part is needed).</summary>
-    public sealed class WindowsFactAttribute : FactAttribute
-    {
-        public WindowsFactAttribute(string whyWindowsOnly, bool needsX64 = false)
-        {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT || (needsX64 && !Environment.Is64BitProcess))
-            {
-                Skip = whyWindowsOnly;
-            }
-        }
-    }
-
     /// <summary>The program's EnvironmentService, with the REST service and cached environments a test gives it.</summary>
     internal class StartupEnvironmentService : EnvironmentService
     {
