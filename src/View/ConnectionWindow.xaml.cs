@@ -13,5 +13,18 @@ namespace Workstation.View
             this.InitializeComponent();
         }
         #endregion
+
+        /// <summary>
+        /// A connection file dropped on the window is loaded like a browsed one; only the first
+        /// dropped file is used.
+        /// </summary>
+        private void Window_Drop(object sender, System.Windows.DragEventArgs e)
+        {
+            var files = e.Data.GetData(System.Windows.DataFormats.FileDrop) as string[];
+            if (files != null && files.Length > 0)
+            {
+                ((Workstation.ViewModel.ConnectionViewModel)this.DataContext).LoadValuesFromFileLocation.Execute(files[0]);
+            }
+        }
     }
 }
