@@ -24,7 +24,10 @@ namespace Workstation.Tests.Browsing
     /// <summary>The fault branches the browsing jobs rest on: server errors, partial failures, ACL deltas, an expired session.</summary>
     public class BrowsingFaultTests : IDisposable
     {
-        private readonly RestFixture f = new RestFixture();
+        private readonly RestSession f = new RestSession();
+
+        // The program's constants read their texts through the static service.
+        public BrowsingFaultTests() => Workstation.Utils.Constants.LocalizedConstantsService = f.Texts.Object;
 
         public void Dispose() => f.Dispose();
 
@@ -52,10 +55,10 @@ namespace Workstation.Tests.Browsing
             Func<Task> call;
             switch (job.Split(',')[0])
             {
-                case "delete": call = () => f.Actions.DeleteEVRELORObject(f.Env, f.Project, Dto("D1")); break;
-                case "move": call = () => f.Actions.MoveEVRELORObject(f.Env, f.Project, Target, Dto("D1")); break;
-                case "new folder": call = () => f.Actions.CreateNewFolder(f.Env, f.Project, Target, "Plans", null); break;
-                default: call = () => f.Actions.GetDashboardBinary(f.Env, f.Project, "D1"); break;
+                case "delete": call = () => f.Actions.DeleteEVRELORObject(f.Env, f.Project.ProjectDTO, Dto("D1")); break;
+                case "move": call = () => f.Actions.MoveEVRELORObject(f.Env, f.Project.ProjectDTO, Target, Dto("D1")); break;
+                case "new folder": call = () => f.Actions.CreateNewFolder(f.Env, f.Project.ProjectDTO, Target, "Plans", null); break;
+                default: call = () => f.Actions.GetDashboardBinary(f.Env, f.Project.ProjectDTO, "D1"); break;
             }
 
             var ex = await Record.ExceptionAsync(call);
@@ -70,7 +73,7 @@ namespace Workstation.Tests.Browsing
             f.Server.On("GET /api/dashboards/D1", 200, "{}");
             f.Texts.Setup(t => t.CANNOT_GETBINARY_WHILE_DISCONNECTED).Returns("no binary");
 
-            var ex = await Record.ExceptionAsync(() => f.Actions.GetDashboardBinary(f.Env, f.Project, "D1"));
+            var ex = await Record.ExceptionAsync(() => f.Actions.GetDashboardBinary(f.Env, f.Project.ProjectDTO, "D1"));
 
             Assert.Equal("no binary", ex.Message);
         }
@@ -83,7 +86,7 @@ namespace Workstation.Tests.Browsing
         {
             f.Server.On("GET /api/library/D1", 404, Error(iServerCode, message));
 
-            var ex = await Record.ExceptionAsync(async () => Assert.Null(await f.Actions.GetPublishInformation(f.Env, f.Project, "D1")));
+            var ex = await Record.ExceptionAsync(async () => Assert.Null(await f.Actions.GetPublishInformation(f.Env, f.Project.ProjectDTO, "D1")));
 
             Assert.Equal(throws, ex is WorkstationWebException);
         }
@@ -95,7 +98,7 @@ namespace Workstation.Tests.Browsing
                 ? new LocalServer.Reply { Status = 500, Body = Error(-1, "quota") }
                 : new LocalServer.Reply { Status = 204 });
             f.Texts.Setup(t => t.PUBLISH_FAILED).Returns("{0}: {1}");
-            var dossiers = new List<RestObject> { Dto("D1").Create(f.RestProject), Dto("D2").Create(f.RestProject) };
+            var dossiers = new List<RestObject> { Dto("D1").Create(f.Project), Dto("D2").Create(f.Project) };
             var service = new PublishDossierService(new Messenger(), new Mock<IEditingDossierService>().Object, f.Actions, f.Texts.Object, new Mock<ICertifyRestObjectService>().Object);
 
             var ex = await Assert.ThrowsAsync<AggregateException>(() => service.Publish(dossiers, new List<IOwner> { new RecipientDTO("U1", "Ann") }));
@@ -110,7 +113,7 @@ namespace Workstation.Tests.Browsing
             var acl = new[] { new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read } }.ToACLDataObjects();
 
             await Assert.ThrowsAsync<UpdateNoChangeException>(() =>
-                f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project, Dto("D1"), acl, new[] { new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read } }.ToACLDataObjects()));
+                f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project.ProjectDTO, Dto("D1"), acl, new[] { new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read } }.ToACLDataObjects()));
             Assert.Empty(f.Server.Requests);
         }
 
@@ -121,7 +124,7 @@ namespace Workstation.Tests.Browsing
             var original = new[] { new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read } };
             var final = new[] { new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read }, new AccessControlListDTO { TrusteeId = "B", Rights = AccessPermission.Browse } };
 
-            await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project, Dto("D1"), original.ToACLDataObjects(), final.ToACLDataObjects(), true);
+            await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project.ProjectDTO, Dto("D1"), original.ToACLDataObjects(), final.ToACLDataObjects(), true);
 
             var body = JObject.Parse(f.Last("PUT").Body);
             var ops = body["acl"].Select(o => (string)o["op"] + " " + (string)o["trustee"] + " " + (bool)o["propagateToChildren"]);
@@ -140,7 +143,7 @@ namespace Workstation.Tests.Browsing
                 : new LocalServer.Reply { Body = "[{\"id\":\"F1\",\"name\":\"Shared\",\"type\":8,\"subtype\":2048}]" });
             f.Server.On("POST /api/auth/login", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok2" } });
 
-            var folders = await f.Lookups.GetFolderContents(f.Env, f.Project, string.Empty);
+            var folders = await f.Lookups.GetFolderContents(f.Env, f.Project.ProjectDTO, string.Empty);
 
             Assert.Equal("F1", Assert.Single(folders).Id);
             Assert.Equal("tok2", f.Last("GET").Headers["X-EVRELOR-AuthToken"]);

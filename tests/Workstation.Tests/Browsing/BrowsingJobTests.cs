@@ -34,8 +34,11 @@ namespace Workstation.Tests.Browsing
     /// <summary>One test per browsing job D1–D21, through the program's services against a LocalServer.</summary>
     public class BrowsingJobTests : IDisposable
     {
-        private readonly RestFixture f = new RestFixture();
+        private readonly RestSession f = new RestSession();
         private readonly Messenger messenger = new Messenger();
+
+        // The program's constants read their texts through the static service.
+        public BrowsingJobTests() => Workstation.Utils.Constants.LocalizedConstantsService = f.Texts.Object;
 
         public void Dispose() => f.Dispose();
 
@@ -44,11 +47,11 @@ namespace Workstation.Tests.Browsing
                 editing ?? new Mock<IEditingDossierService>().Object, f.Texts.Object, messenger);
 
         private RestFolder Folder(string id, string name = "Shared") =>
-            new RestFolder(f.RestProject, new FolderDTO { Id = id, Name = name, Type = ObjectType.Folder });
+            new RestFolder(f.Project, new FolderDTO { Id = id, Name = name, Type = ObjectType.Folder });
 
         private RestObject Dossier(string id, string name, IWorkstationContainer parent = null) =>
             new EVRELORObjectDTO { Id = id, Name = name, Type = ObjectType.DocumentDefinition, Subtype = ObjectSubtype.ReportWritingDocument, ViewMedia = ViewMedia.HTML5 }
-                .Create(f.RestProject, parent);
+                .Create(f.Project, parent);
 
         private static JObject Body(LocalServer.Request r) => JObject.Parse(r.Body);
 
@@ -56,10 +59,10 @@ namespace Workstation.Tests.Browsing
         public async Task D1_SmartFolderListsDossiersOfEachProject()
         {
             f.Server.On("GET /api/searches/results", 200, "{\"result\":[{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"viewMedia\":1879048192},{\"id\":\"R1\",\"name\":\"Doc\",\"type\":55,\"subtype\":14081,\"viewMedia\":0}],\"totalItems\":2}");
-            f.RestEnv.Children = new List<IWorkstationObject> { f.RestProject };
+            f.Environment.Children = new List<IWorkstationObject> { f.Project };
             var got = new List<IWorkstationObject>();
 
-            await Browsing().GetDossiers(new[] { f.RestEnv }, got.AddRange, e => throw e, CancellationToken.None);
+            await Browsing().GetDossiers(new[] { f.Environment }, got.AddRange, e => throw e, CancellationToken.None);
 
             var dossier = Assert.Single(got);
             Assert.Equal("Sales", dossier.Name);
@@ -76,7 +79,7 @@ namespace Workstation.Tests.Browsing
             f.Server.On("GET /api/objects/folders/19", 200, "{\"id\":\"MY\",\"name\":\"x\",\"type\":8,\"subtype\":2048,\"acl\":[]}");
             f.Texts.Setup(t => t.MY_PERSONAL_OBJECTS_FOLDER).Returns("My Objects");
 
-            var children = await Browsing().FetchContentOfRestContainer(f.RestProject);
+            var children = await Browsing().FetchContentOfRestContainer(f.Project);
 
             Assert.Equal(new[] { "F1", "MY" }, children.Select(c => c.Id));
             Assert.Equal("Shared Reports", children[0].Name);
@@ -89,10 +92,10 @@ namespace Workstation.Tests.Browsing
         {
             f.Server.On("GET /api/library/", 200, "[{\"id\":\"S1\",\"name\":\"Sales\",\"active\":true,\"projectId\":\"P1\",\"target\":{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081}},{\"id\":\"S2\",\"name\":\"Old\",\"active\":false,\"projectId\":\"P1\"}]");
             f.Server.On("DELETE /api/dossierPersonalView/", 204, "");
-            f.RestEnv.AllChildren.Add(f.RestProject);
+            f.Environment.AllChildren.Add(f.Project);
             var got = new List<IWorkstationObject>();
 
-            await Browsing().GetLibraryContents(new[] { f.RestEnv }, got.AddRange, e => throw e, CancellationToken.None);
+            await Browsing().GetLibraryContents(new[] { f.Environment }, got.AddRange, e => throw e, CancellationToken.None);
             var shortcut = Assert.IsType<RestLibraryShortcut>(Assert.Single(got));
             Assert.True(await Browsing().RemoveShortcutFromLibrary(shortcut, "w"));
 
@@ -119,7 +122,7 @@ namespace Workstation.Tests.Browsing
         {
             f.Server.On("POST /api/folders", 201, "{\"id\":\"F9\",\"name\":\"New Folder 1\",\"type\":8,\"subtype\":2048}");
 
-            var created = await f.Actions.CreateNewFolder(f.Env, f.Project, (FolderDTO)Folder("F1").EVRELORObjectDTO, "New Folder 1", string.Empty);
+            var created = await f.Actions.CreateNewFolder(f.Env, f.Project.ProjectDTO, (FolderDTO)Folder("F1").EVRELORObjectDTO, "New Folder 1", string.Empty);
 
             Assert.Equal("F9", created.Id);
             Assert.Equal("{\"name\":\"New Folder 1\",\"description\":\"\",\"parentId\":\"F1\"}", f.Last("POST").Body);
@@ -131,7 +134,7 @@ namespace Workstation.Tests.Browsing
         {
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Q3 Sales\",\"type\":55,\"subtype\":14081}");
 
-            var renamed = await f.Actions.RenameEVRELORObject(f.Env, f.Project, Dossier("D1", "Sales").EVRELORObjectDTO, "Q3 Sales");
+            var renamed = await f.Actions.RenameEVRELORObject(f.Env, f.Project.ProjectDTO, Dossier("D1", "Sales").EVRELORObjectDTO, "Q3 Sales");
 
             Assert.Equal("Q3 Sales", renamed.Name);
             var req = f.Last("PUT");
@@ -201,8 +204,8 @@ namespace Workstation.Tests.Browsing
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales 2\",\"type\":55}");
             var dto = Dossier("D1", "Sales").EVRELORObjectDTO;
 
-            var info = await f.Actions.GetExtraInformation(f.Env, f.Project, dto);
-            await f.Actions.UpdateEVRELORObject(f.Env, f.Project, info.Instance, "Sales 2", "S2", "new");
+            var info = await f.Actions.GetExtraInformation(f.Env, f.Project.ProjectDTO, dto);
+            await f.Actions.UpdateEVRELORObject(f.Env, f.Project.ProjectDTO, info.Instance, "Sales 2", "S2", "new");
 
             Assert.Equal("old", info.Instance.Description);
             Assert.Equal("U1", Assert.Single(info.ACL).TrusteeId);
@@ -218,7 +221,7 @@ namespace Workstation.Tests.Browsing
             var b = new AccessControlListDTO { TrusteeId = "B", Rights = AccessPermission.Read, Type = TrusteeType.User };
             var everyone = ACLHelper.GetEveryOneGroupDeniedDTO();
 
-            await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project, Dossier("D1", "Sales").EVRELORObjectDTO,
+            await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project.ProjectDTO, Dossier("D1", "Sales").EVRELORObjectDTO,
                 new[] { a, everyone }.ToACLDataObjects(), new[] { aWider, b }.ToACLDataObjects());
 
             var ops = ((JArray)Body(f.Last("PUT"))["acl"]).Select(o => (string)o["op"] + " " + (string)o["trustee"] + " " + (bool)o["denied"]).ToList();
@@ -231,8 +234,8 @@ namespace Workstation.Tests.Browsing
             f.Server.On("GET /api/datasets/DS/securityFilterViews", 200, "{\"securityFilterViews\":{\"U1\":{\"content\":\"Region=East\"}}}");
             f.Server.On("PUT /api/datasets/DS/securityFilterViewsPerUser/U1", 204, "");
 
-            var view = await f.Actions.GetSecurityFilterView(f.Env, f.Project, "DS", "U1");
-            await f.Actions.UpdateSecurityFilterView(f.Env, f.Project, "DS", "U1", view.Views["U1"]);
+            var view = await f.Actions.GetSecurityFilterView(f.Env, f.Project.ProjectDTO, "DS", "U1");
+            await f.Actions.UpdateSecurityFilterView(f.Env, f.Project.ProjectDTO, "DS", "U1", view.Views["U1"]);
 
             Assert.Equal("/api/datasets/DS/securityFilterViews?userId=U1", f.Last("GET").PathAndQuery);
             Assert.Contains("\"content\":\"Region=East\"", f.Last("PUT").Body);
@@ -245,9 +248,9 @@ namespace Workstation.Tests.Browsing
             f.Server.On("PUT /api/objects/R1/vldb/propertySets/Joins", 204, "");
             f.Server.On("DELETE /api/objects/R1/vldb/propertySets", 204, "");
 
-            var sets = await f.Actions.GetObjectVLDBPropertySets(f.Env, f.Project, "R1", ObjectType.ReportDefinition);
-            var put = await f.Actions.UpdateObjectVLDBPropertySets(f.Env, f.Project, "R1", sets[0].Name, ObjectType.ReportDefinition, "[{\"name\":\"Cartesian\",\"value\":2}]");
-            var reset = await f.Actions.DeleteObjectVLDBPropertySets(f.Env, f.Project, "R1", ObjectType.ReportDefinition);
+            var sets = await f.Actions.GetObjectVLDBPropertySets(f.Env, f.Project.ProjectDTO, "R1", ObjectType.ReportDefinition);
+            var put = await f.Actions.UpdateObjectVLDBPropertySets(f.Env, f.Project.ProjectDTO, "R1", sets[0].Name, ObjectType.ReportDefinition, "[{\"name\":\"Cartesian\",\"value\":2}]");
+            var reset = await f.Actions.DeleteObjectVLDBPropertySets(f.Env, f.Project.ProjectDTO, "R1", ObjectType.ReportDefinition);
 
             Assert.Equal("Joins", Assert.Single(sets).Name);
             Assert.Equal(Workstation.Model.Services.Rest.RestStatus.Success, put.Status);
@@ -260,7 +263,7 @@ namespace Workstation.Tests.Browsing
         {
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"iconPath\":\"https://covers.test/22.jpg\"}");
 
-            var dto = await f.Actions.UpdateEVRELORObject(f.Env, f.Project, Dossier("D1", "Sales").EVRELORObjectDTO, null, null, null, "https://covers.test/22.jpg");
+            var dto = await f.Actions.UpdateEVRELORObject(f.Env, f.Project.ProjectDTO, Dossier("D1", "Sales").EVRELORObjectDTO, null, null, null, "https://covers.test/22.jpg");
 
             Assert.Equal("{\"iconPath\":\"https://covers.test/22.jpg\"}", f.Last("PUT").Body);
             Assert.Equal("D1", dto.Id);
@@ -272,7 +275,7 @@ namespace Workstation.Tests.Browsing
             f.Server.On("GET /api/objects/D1/recommendations", 200, "{\"result\":[{\"id\":\"D7\",\"name\":\"Margins\",\"type\":55,\"subtype\":14081,\"projectId\":\"P1\"},{\"id\":\"X\",\"name\":\"Other\",\"type\":55,\"subtype\":14081,\"projectId\":\"P9\"}],\"totalItems\":2}");
             var got = new List<IWorkstationObject>();
 
-            await new RecommendationService(f.Actions, f.Texts.Object).GetRecommendations(Dossier("D1", "Sales"), new List<RestProject> { f.RestProject }, got.AddRange, e => throw e);
+            await new RecommendationService(f.Actions, f.Texts.Object).GetRecommendations(Dossier("D1", "Sales"), new List<RestProject> { f.Project }, got.AddRange, e => throw e);
 
             Assert.Equal("Margins", Assert.Single(got).Name);
             Assert.StartsWith("/api/objects/D1/recommendations?", f.Last("GET").PathAndQuery);
@@ -281,7 +284,7 @@ namespace Workstation.Tests.Browsing
         [Fact]
         public void D17_UsageAnalyticsUrlPointsAtTheEmbeddedPageWithTheObjectFilter()
         {
-            f.RestEnv.MetaDataId = "META";
+            f.Environment.MetaDataId = "META";
 
             var url = PlatformAnalyticsHelper.GetDossierAnalyticsUrl("http://127.0.0.1:8080/Library/", "PA1", Dossier("D1", "Sales"));
 
@@ -319,14 +322,14 @@ namespace Workstation.Tests.Browsing
 
             Assert.Equal(f.Server.BaseUrl + "app/P1/D1/publish", link);
             Assert.Equal("ID42", token);
-            Assert.Equal("tok", f.Last("POST").Headers["X-EVRELOR-AuthToken"]);
+            Assert.Equal("token-1", f.Last("POST").Headers["X-EVRELOR-AuthToken"]);
         }
 
         [Fact]
         public void D20_DocumentLinkPointsAtTheServersPublishPage()
         {
             f.Env.DossierServerURL = "http://127.0.0.1:8080/Library/";
-            var doc = new EVRELORObjectDTO { Id = "R1", Name = "Doc", Type = ObjectType.DocumentDefinition, Subtype = ObjectSubtype.ReportWritingDocument }.Create(f.RestProject);
+            var doc = new EVRELORObjectDTO { Id = "R1", Name = "Doc", Type = ObjectType.DocumentDefinition, Subtype = ObjectSubtype.ReportWritingDocument }.Create(f.Project);
 
             Assert.Equal("http://127.0.0.1:8080/Library/app/P1/R1/publish", new EditingRSDService().GetRSDLink(doc));
         }

@@ -11,7 +11,6 @@ using Workstation.Model.Exceptions;
 using Workstation.Model.Services.Cloud;
 using Workstation.Model.Services.Rest;
 using Workstation.Tests.Support;
-using Workstation.Tests.Applications;
 using Workstation.Utils.Secure;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Dialogs;
@@ -108,7 +107,7 @@ namespace Workstation.Tests.Cloud
             Assert.Equal("Env7", restEnv.EnvironmentDTO.EnvironmentName);
             Assert.Equal(AuthenticationMode.Standard, restEnv.EnvironmentDTO.AuthenticationMode);
             Assert.Equal(34960, restEnv.EnvironmentDTO.Port);
-            var status = await RestServices.Create().GetServerApiStatus(restEnv.EnvironmentDTO.DossierServerURL);
+            var status = await RestSession.Service().GetServerApiStatus(restEnv.EnvironmentDTO.DossierServerURL);
             Assert.Equal("11.1.0", status.WebVersion);
         }
 
@@ -142,7 +141,7 @@ namespace Workstation.Tests.Cloud
             messenger.Register<CreateBrowserWindowMessage>(this, m => opened = m);
 
             // As ObjectsBrowsingViewModel.CreateNewCloudEnvironment, after the user confirms (the box is WPF).
-            Assert.True(new OpenInternalWebBrowserService(messenger, RestServices.Constants().Object).OpenWebBrowser(cloud.ServerURL));
+            Assert.True(new OpenInternalWebBrowserService(messenger, RestSession.PlaceholderTexts().Object).OpenWebBrowser(cloud.ServerURL));
 
             Assert.Equal(new System.Uri("http://127.0.0.1:9/"), opened.AddressToOpen);
         }

@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
+using Workstation.Tests.Support;
 using Workstation.ViewModel;
 using Workstation_Integration;
 using Xunit;
@@ -14,7 +15,7 @@ namespace Workstation.Tests.Editors
     /// <summary>F6: the component's requests answered by the dossier editor and by the dataset API it hands out; their error answers.</summary>
     public class CallbackTests
     {
-        private static DossierEditorViewModel OpenedOn(EditorsServer srv)
+        private static DossierEditorViewModel OpenedOn(RestSession srv)
         {
             var vm = EditorViewModels.Dossier(srv, new Mock<IOnetierSingleInstance>().Object);
             // Opened live; its own execution requests are left unanswered (the tests look at the component's requests only).
@@ -25,7 +26,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task DatasetApiOfTheDossierAnswersForTheDossiersProject()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("POST /api/dashboards/datasetExecution", 200, "{\"rows\":3}");
                 var datasetApi = OpenedOn(srv).GetDatasetApi();
@@ -41,7 +42,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task RequestForAProjectNotOpenIsAnsweredProjectNotFoundWithoutACall()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var vm = OpenedOn(srv);
 
@@ -60,7 +61,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task ServerErrorIsAnsweredWithItsMessageAndCode()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("GET /api/palettes", 400, "{\"code\":\"ERR006\",\"message\":\"No palettes here\"}");
 
@@ -78,7 +79,7 @@ namespace Workstation.Tests.Editors
         [InlineData("")]
         public async Task EmptyDatasetModelIsRefusedBeforeAnyCall(string model)
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var vm = OpenedOn(srv);
 

@@ -7,9 +7,8 @@ using Newtonsoft.Json.Linq;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
-using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
 using Workstation.ViewModel;
-using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
 using Workstation_Integration;
 using Xunit;
@@ -30,17 +29,16 @@ namespace Workstation.Tests.Editors
                 .Returns(new Mock<IDatasetEditor>().Object);
         }
 
-        private DatasetEditorViewModel NewViewModel(EditorsServer srv)
+        private DatasetEditorViewModel NewViewModel(RestSession srv)
         {
-            var actions = new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
             return new DatasetEditorViewModel(new LiveDataImportAdaptService(srv.Rest, srv.Environments.Object), srv.Rest, _onetier.Object,
-                EditorViewModels.Infrastructure(), actions);
+                EditorViewModels.Infrastructure(), srv.Actions);
         }
 
         [Fact]
         public async Task G1_NewDatasetImportGetsTheSessionAndItsFileReachesTheServer()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("POST /servlet/taskProc", 200, "{\"cubeId\":\"C7\"}");
                 var vm = NewViewModel(srv);
@@ -67,7 +65,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task G2_RefreshWindowIsOpenedForTheDatasetInItsFolder()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("GET /api/objects/DS1", 200, "{\"id\":\"DS1\",\"name\":\"Orders\",\"type\":3,\"ancestors\":[{\"name\":\"Project\",\"id\":\"P1\",\"level\":2},{\"name\":\"Sales\",\"id\":\"F5\",\"level\":1}]}");
                 var dataset = new RestDataset(srv.Project, new EVRELORObjectDTO { Id = "DS1", Name = "Orders", Type = Model.ObjectType.ReportDefinition }) { ParentDataObject = srv.Project };
@@ -89,7 +87,7 @@ namespace Workstation.Tests.Editors
         [InlineData("not json")]
         public async Task DataImportTaskWithoutTaskIdIsAnsweredAsAnError(string body)
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var vm = NewViewModel(srv);
                 vm.Initialize("main", srv.Project, "Orders", DatasetWindowType.ImportDatasetWindow);

@@ -7,6 +7,7 @@ using Workstation.Model.Domain.Local;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Services.Local;
+using Workstation.Tests.Support;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Classes;
 using Workstation_Integration;
@@ -29,7 +30,7 @@ namespace Workstation.Tests.Editors
         }
 
         /// <summary>Opens dossier D1 live as the window service and the component do, and waits until it is rendered.</summary>
-        private async Task<DossierEditorViewModel> OpenLive(EditorsServer srv, DossierEditorStatus status = DossierEditorStatus.Default)
+        private async Task<DossierEditorViewModel> OpenLive(RestSession srv, DossierEditorStatus status = DossierEditorStatus.Default)
         {
             srv.Server.On("POST /api/documents/D1/instances", 200, "{\"mid\":\"I1\"}");
             srv.Server.On("GET /api/dossiers/D1/instances/I1", 200, "{\"mid\":\"I1\",\"n\":\"Sales\"}");
@@ -45,7 +46,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task F1_NewDossierFromADatasetIsCreatedOnTheServer()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("POST /api/dossiers/instances", 200, "{\"mid\":\"I9\",\"oid\":\"N1\"}");
                 srv.Server.On("GET /api/dossiers/N1/instances/I9", 200, "{\"mid\":\"I9\",\"n\":\"New\"}");
@@ -67,7 +68,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task F2_PauseModeDossierOpensLiveWithoutData()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 await OpenLive(srv, DossierEditorStatus.Paused);
 
@@ -81,7 +82,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public void F3_LocalDossierFileNamedOnTheCommandLineOpensInTheEditor()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sales.evrelor");
                 var options = StartupOptions.GetOptions(new[] { path });
@@ -97,7 +98,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task F5_ExportToPdfOfTheOpenInstance()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var vm = await OpenLive(srv);
                 srv.Server.On("POST /api/documents/D1/instances/I1/pdf", 200, "{\"data\":\"JVBERi0=\"}");
@@ -113,7 +114,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task F6_ComponentCallbacksAreAnsweredFromTheServer()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var vm = await OpenLive(srv);
                 srv.Server.On("GET /api/desktops/project/accessToken", 200, "{\"token\":\"t-42\"}");
@@ -133,7 +134,7 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task F7_DroppedDatasetIsInsertedIntoTheLiveDossier()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 var vm = await OpenLive(srv);
                 var inserted = new TaskCompletionSource<Dictionary<string, int>>();

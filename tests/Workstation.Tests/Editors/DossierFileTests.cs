@@ -11,7 +11,7 @@ using Workstation.Model.Domain.Local;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Services.Local;
-using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
 using Xunit;
@@ -40,11 +40,10 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task F4_SaveDossierBinaryToTheServerAndToALocalFile()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("POST /api/dashboards/", 200, "{\"id\":\"NEW1\",\"name\":\"Q3\",\"type\":55}");
-                var actions = new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
-                var service = new EditingDossierService(actions, _files);
+                var service = new EditingDossierService(srv.Actions, _files);
                 var folder = new RestFolder(srv.Project, new FolderDTO { Id = "F1", Name = "Shared" });
                 var serverDossier = EVRELORDataObjectHelperCreate(folder, "Q3");
                 var localDossier = new LocalFileInfo(LocalDataObjectHelper.GetLocalProject(), Path.Combine(_folder, "Q3.evrelor"));

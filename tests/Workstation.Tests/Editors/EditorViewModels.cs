@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Moq;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
@@ -11,7 +12,7 @@ using Workstation_Integration;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>The editor view models as the program joins them, over the REST services of an EditorsServer.</summary>
+    /// <summary>The editor view models as the program joins them, over the REST services of a RestSession.</summary>
     internal static class EditorViewModels
     {
         private static readonly ILocalizedConstantsService Texts = new Mock<ILocalizedConstantsService>().Object;
@@ -28,9 +29,9 @@ namespace Workstation.Tests.Editors
             return infrastructure.Object;
         }
 
-        public static DossierEditorViewModel Dossier(EditorsServer srv, IOnetierSingleInstance onetier)
+        public static DossierEditorViewModel Dossier(RestSession srv, IOnetierSingleInstance onetier)
         {
-            var actions = new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
+            var actions = srv.Actions;
             var files = new Mock<IMSTRFileService>().Object;
             return new DossierEditorViewModel(actions, new EditingDossierService(actions, files), onetier,
                 new Mock<IPublishDossierService>().Object, new Mock<ICertifyRestObjectService>().Object,

@@ -6,6 +6,7 @@ using Moq;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.DTO.Plugin;
+using Workstation.Tests.Support;
 using Workstation.View.Services;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Managers;
@@ -55,7 +56,7 @@ namespace Workstation.Tests.Editors
             config.SetupGet(c => c.ConfigFile).Returns("workstation.json");
             try
             {
-                using (var srv = new EditorsServer())
+                using (var srv = new RestSession())
                 {
                     var package = new PluginLoader(config.Object).GetPluginPackages().Values.Single(p => p.Folder == "HyperCards");
                     var dataset = new RestDataset(srv.Project, new EVRELORObjectDTO { Id = "DS1", Name = "Orders" });

@@ -3,12 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Moq;
 using Newtonsoft.Json.Linq;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
-using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
 using Workstation.ViewModel.Services;
 using Xunit;
 
@@ -20,17 +19,15 @@ namespace Workstation.Tests.Editors
     /// </summary>
     public class ScriptTests
     {
-        private static RestAPIDataServiceActions Actions(EditorsServer srv) => new RestAPIDataServiceActions(srv.Rest, new Mock<ILocalizedConstantsService>().Object);
-
         [Fact]
         public async Task I1_UploadedScriptIsSavedInTheChosenFolder()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("POST /api/scripts/", 200, "{\"id\":\"S9\"}");
                 var code = Encoding.UTF8.GetBytes("print('ok')\n");
 
-                var id = await Actions(srv).SaveScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, new FolderDTO { Id = "F1" },
+                var id = await srv.Actions.SaveScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, new FolderDTO { Id = "F1" },
                     "clean", Convert.ToBase64String(code), ClientObjectType.PythonScript);
 
                 Assert.Equal("S9", id);
@@ -45,11 +42,11 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task I2_DownloadedScriptContentIsTheScriptsBytes()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("GET /api/scripts/S9", 200, "{\"id\":\"S9\",\"scriptContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes("print('ok')\n")) + "\"}");
 
-                var content = await Actions(srv).GetScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, "S9");
+                var content = await srv.Actions.GetScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, "S9");
 
                 Assert.Equal("print('ok')\n", Encoding.UTF8.GetString(Convert.FromBase64String(content)));
                 Assert.Equal("P1", srv.Server.Requests.Single().Headers["X-EVRELOR-ProjectID"]);
@@ -59,11 +56,11 @@ namespace Workstation.Tests.Editors
         [Fact]
         public async Task ScriptDownloadErrorAnswerIsRaisedWithTheServersMessage()
         {
-            using (var srv = new EditorsServer())
+            using (var srv = new RestSession())
             {
                 srv.Server.On("GET /api/scripts/S0", 404, "{\"code\":\"ERR004\",\"message\":\"Script S0 not found\",\"iServerCode\":-2147216373}");
 
-                var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => Actions(srv).GetScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, "S0"));
+                var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => srv.Actions.GetScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, "S0"));
 
                 Assert.Contains("Script S0 not found", ex.Message);
             }

@@ -6,6 +6,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Services.Cloud;
 using Workstation.Model.Services.DB;
 using Workstation.Model.Services.Rest;
+using Workstation.Tests.Support;
 using Workstation.ViewModel.Services;
 
 namespace Workstation.Tests.Environments
@@ -24,7 +25,7 @@ namespace Workstation.Tests.Environments
         }
 
         public readonly Messenger Messenger = new Messenger();
-        public readonly RestHarness Http;
+        public readonly RestService Rest;
         public readonly Mock<IDBAPIService> Db = new Mock<IDBAPIService>();
         public readonly List<EnvironmentDTO> Recent = new List<EnvironmentDTO>();
         public readonly EnvironmentService Service;
@@ -32,12 +33,12 @@ namespace Workstation.Tests.Environments
         static EnvHarness()
         {
             // The service's local environment and the dialog's titles read the localized texts through Constants.
-            Workstation.Utils.Constants.LocalizedConstantsService = RestHarness.Texts();
+            Workstation.Utils.Constants.LocalizedConstantsService = RestSession.PlaceholderTexts().Object;
         }
 
         public EnvHarness()
         {
-            var constants = RestHarness.Texts();
+            var constants = RestSession.PlaceholderTexts().Object;
             var settings = new Mock<ISettings>();
             settings.SetupGet(s => s.RecentEnvironments).Returns(Recent);
             Db.Setup(d => d.GetEnvironments()).ReturnsAsync(new List<EnvironmentDTO>());
@@ -45,8 +46,8 @@ namespace Workstation.Tests.Environments
             var locator = new Mock<IWorkstationServiceLocator>();
             Service = new Located(settings.Object, Db.Object, Messenger, new Mock<ICloudManagerServices>().Object, constants,
                 new RestEnvironmentPAManageService(constants, Messenger), locator.Object);
-            Http = new RestHarness(Service, Messenger);
-            locator.Setup(l => l.GetInstance<IRestService>()).Returns(Http.Rest);
+            Rest = RestSession.Service(Service, Messenger);
+            locator.Setup(l => l.GetInstance<IRestService>()).Returns(Rest);
             locator.Setup(l => l.GetInstance<IConsulActionsService>()).Returns(new Mock<IConsulActionsService>().Object);
         }
     }

@@ -52,13 +52,13 @@ namespace Workstation.Tests.Environments
             using var srv = Server();
             srv.On("GET /api/config/authModes", 200, "{\"modes\":[1]}");
             var h = new EnvHarness();
-            var vm = new ConnectionViewModel(h.Service, h.Messenger, h.Http.Rest, new ConnectionViewModelValidator(h.Service, RestHarness.Texts()), RestHarness.Texts());
+            var vm = new ConnectionViewModel(h.Service, h.Messenger, h.Rest, new ConnectionViewModelValidator(h.Service, RestSession.PlaceholderTexts().Object), RestSession.PlaceholderTexts().Object);
 
             vm.ServerUrl = srv.BaseUrl;
             await Until(() => vm.AuthenticationMode == AuthenticationMode.Standard);
             var env = vm.EnvironmentDto;
             env.EnvironmentName = "Prod"; env.UserName = "alice"; env.EncryptedPassword = "pw".ToSecureString().Encrypt();
-            var test = await h.Http.Rest.TestEnvironmentSettings(env);
+            var test = await h.Rest.TestEnvironmentSettings(env);
             await h.Service.SaveEnvironmentSettings(env);
 
             Assert.Contains(srv.Requests, r => r.PathAndQuery == "/api/status");
@@ -77,17 +77,17 @@ namespace Workstation.Tests.Environments
             srv.On("GET /api/sessions/privileges", 200, "{\"privileges\":[{\"id\":\"1\",\"name\":\"Use Workstation\"}]}");
             srv.On("GET /api/sessions/user", 200, "{\"id\":\"U1\",\"fullName\":\"Alice\"}");
             srv.On("GET /api/configurations/repository", 200, "{\"id\":\"M1\"}");
-            var h = new RestHarness();
-            var env = RestHarness.Env(srv.BaseUrl);
-            var lookups = new RestAPIDataServiceLookups(h.Rest);
+            var rest = RestSession.Service();
+            var env = RestSession.EnvironmentAt(srv.BaseUrl);
+            var lookups = new RestAPIDataServiceLookups(rest);
 
-            var test = await h.Rest.TestEnvironmentSettings(env);
-            h.Rest.SetSessionTokens(env, test.Tokens);
+            var test = await rest.TestEnvironmentSettings(env);
+            rest.SetSessionTokens(env, test.Tokens);
             var projects = await lookups.GetProjects(env);
             var user = await lookups.GetSessionUser(env);
             var status = await lookups.GetApiStatus(env);
-            var privileges = await new RestAPIUserGroupServiceLookups(h.Rest, RestHarness.Texts()).GetCurrentUserPrivileges(env);
-            var config = await new RestAPIDataServiceActions(h.Rest, RestHarness.Texts()).GetEnvironmentConfiguration(env);
+            var privileges = await new RestAPIUserGroupServiceLookups(rest, RestSession.PlaceholderTexts().Object).GetCurrentUserPrivileges(env);
+            var config = await new RestAPIDataServiceActions(rest, RestSession.PlaceholderTexts().Object).GetEnvironmentConfiguration(env);
 
             Assert.Equal("P1", projects.Single().Id);
             Assert.Equal("U1", user.Id);
@@ -104,17 +104,18 @@ namespace Workstation.Tests.Environments
         public async Task TrustedLogin_TakesTheBrowserSessionCookie_ThenLogsInWithIt()
         {
             using var srv = Server();
-            var h = new RestHarness();
-            var env = RestHarness.Env(srv.BaseUrl, AuthenticationMode.Trusted);
+            var messenger = new Messenger();
+            var rest = RestSession.Service(messenger: messenger);
+            var env = RestSession.EnvironmentAt(srv.BaseUrl, AuthenticationMode.Trusted);
             var cookies = new Mock<CefSharp.ICookieManager>();
             cookies.Setup(c => c.VisitAllCookiesAsync()).ReturnsAsync(new System.Collections.Generic.List<CefSharp.Cookie>
                 { new CefSharp.Cookie { Name = "iSession", Value = "browser-token", Path = "/", Domain = "127.0.0.1" } });
             var context = new Mock<CefSharp.IRequestContextHandler>();
             context.Setup(c => c.GetCookieManager()).Returns(cookies.Object);
             // Plays the login window: when the page is done, the window hands back what the handler reads from the browser.
-            h.Messenger.Register<CreateBrowserBasedAuthDialogMessage>(this, async m => m.Execute(await RestCredentialsRequestHandler.GetTokens(context.Object)));
+            messenger.Register<CreateBrowserBasedAuthDialogMessage>(this, async m => m.Execute(await RestCredentialsRequestHandler.GetTokens(context.Object)));
 
-            var test = await h.Rest.TestEnvironmentSettings(env);
+            var test = await rest.TestEnvironmentSettings(env);
 
             Assert.Equal(ConnectionTestResultValue.AllTestPassed, test.Status);
             Assert.Equal("tok1", test.Tokens.AuthenticationToken);
@@ -131,11 +132,11 @@ namespace Workstation.Tests.Environments
             srv.On("POST /api/auth/login", r => r.Body.Contains("newPassword")
                 ? new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok2" } }
                 : new LocalServer.Reply { Status = 401, Body = "{\"code\":\"ERR003\",\"message\":\"expired\",\"iServerCode\":-2147216960}" });
-            var h = new RestHarness();
-            var env = RestHarness.Env(srv.BaseUrl);
+            var rest = RestSession.Service();
+            var env = RestSession.EnvironmentAt(srv.BaseUrl);
 
-            var first = await h.Rest.TestEnvironmentSettings(env);
-            var second = await h.Rest.TestEnvironmentSettings(env, "n3w".ToSecureString().Encrypt());
+            var first = await rest.TestEnvironmentSettings(env);
+            var second = await rest.TestEnvironmentSettings(env, "n3w".ToSecureString().Encrypt());
 
             Assert.Equal(ConnectionTestResultValue.NewPasswordRequiredToConnect, first.Status);
             Assert.Equal(ConnectionTestResultValue.AllTestPassed, second.Status);
@@ -149,8 +150,8 @@ namespace Workstation.Tests.Environments
         {
             using var srv = Server();
             var h = new EnvHarness();
-            var env = RestHarness.Env(srv.BaseUrl);
-            h.Http.Rest.SetSessionTokens(env, (await h.Http.Rest.TestEnvironmentSettings(env)).Tokens);
+            var env = RestSession.EnvironmentAt(srv.BaseUrl);
+            h.Rest.SetSessionTokens(env, (await h.Rest.TestEnvironmentSettings(env)).Tokens);
 
             Assert.True(await h.Service.DisconnectFromEnvironment(env));
 
@@ -165,8 +166,8 @@ namespace Workstation.Tests.Environments
             var h = new EnvHarness();
             ChangeEnvironmentMessage change = null;
             h.Messenger.Register<ChangeEnvironmentMessage>(this, m => change = m);
-            var saved = RestHarness.Env("http://127.0.0.1:1/", id: 3);
-            var vm = new ConnectionViewModel(h.Service, h.Messenger, h.Http.Rest, new ConnectionViewModelValidator(h.Service, RestHarness.Texts()), RestHarness.Texts());
+            var saved = RestSession.EnvironmentAt("http://127.0.0.1:1/", id: 3);
+            var vm = new ConnectionViewModel(h.Service, h.Messenger, h.Rest, new ConnectionViewModelValidator(h.Service, RestSession.PlaceholderTexts().Object), RestSession.PlaceholderTexts().Object);
 
             vm.Environment = new RestEnvironment(saved);
             vm.EnvironmentName = "Renamed";
@@ -184,7 +185,7 @@ namespace Workstation.Tests.Environments
             var h = new EnvHarness();
             ChangeEnvironmentMessage change = null;
             h.Messenger.Register<ChangeEnvironmentMessage>(this, m => change = m);
-            var env = RestHarness.Env("http://127.0.0.1:1/", id: 4);
+            var env = RestSession.EnvironmentAt("http://127.0.0.1:1/", id: 4);
 
             await h.Service.RemoveEnvironment(env);
 
@@ -196,7 +197,7 @@ namespace Workstation.Tests.Environments
         [Fact] // B9 (and A3's import)
         public void ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
         {
-            var env = RestHarness.Env("https://lib.example.test/", AuthenticationMode.LDAP, 5);
+            var env = RestSession.EnvironmentAt("https://lib.example.test/", AuthenticationMode.LDAP, 5);
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mstrc");
             try
             {
@@ -232,10 +233,10 @@ namespace Workstation.Tests.Environments
             string stored = null;
             srv.On("PUT /api/configurations/repository", r => { stored = r.Body; return new LocalServer.Reply { Status = 204 }; });
             srv.On("GET /api/configurations/repository", r => new LocalServer.Reply { Body = stored });
-            var h = new RestHarness();
-            var env = RestHarness.Env(srv.BaseUrl);
+            var rest = RestSession.Service();
+            var env = RestSession.EnvironmentAt(srv.BaseUrl);
             env.Status = ConnectionStatus.Connected;
-            var actions = new RestAPIDataServiceActions(h.Rest, RestHarness.Texts());
+            var actions = new RestAPIDataServiceActions(rest, RestSession.PlaceholderTexts().Object);
 
             await actions.UpdateEnvironmentConfiguration(env, new EnvironmentConfigDTO { MetaDataId = "M1", PAConfigEnvironmentUrl = "https://pa.example.test/", PAConfigProjectId = "PA1" });
             var read = await actions.GetEnvironmentConfiguration(env);
@@ -256,13 +257,13 @@ namespace Workstation.Tests.Environments
             srv.On("POST /senddossiers", 200, "{\"url\":\"" + srv.BaseUrl + "upload/once\"}");
             string uploaded = null;
             srv.On("PUT /upload/once", r => { uploaded = r.Body; return new LocalServer.Reply { Status = 204 }; });
-            var h = new RestHarness();
+            var rest = RestSession.Service();
             var settings = new Mock<ISettings>();
             settings.SetupGet(s => s.SendDiagnosticsUrl).Returns(srv.BaseUrl + "senddossiers");
-            var env = RestHarness.Env(srv.BaseUrl);
+            var env = RestSession.EnvironmentAt(srv.BaseUrl);
             var paEnv = new RestEnvironment(env);
             paEnv.AllChildren.Add(new RestProject(paEnv, new ProjectDTO { Id = "PA1", Name = "Platform Analytics", IsPlatformAnalytics = true }));
-            var service = new SendDiagnosticsService(new LiveDossierService(h.Rest), new RemoteDiagnosticsService(new ClientFactory()), RestHarness.Texts(), settings.Object);
+            var service = new SendDiagnosticsService(new LiveDossierService(rest), new RemoteDiagnosticsService(new ClientFactory()), RestSession.PlaceholderTexts().Object, settings.Object);
 
             await service.SendDiagnostics(paEnv);
 

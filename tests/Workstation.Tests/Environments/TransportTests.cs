@@ -9,6 +9,7 @@ using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
 using Workstation.Model.Services.Rest;
 using Workstation.Tests.Support;
+using Workstation.ViewModel.Services;
 using Xunit;
 
 namespace Workstation.Tests.Environments
@@ -16,14 +17,15 @@ namespace Workstation.Tests.Environments
     /// <summary>§0.2: the rules of the REST transport (RestService over WorkstationHttpClient) that every job rests on.</summary>
     public class TransportTests
     {
-        private static (LocalServer, RestHarness, EnvironmentDTO) Connected(AuthenticationMode mode = AuthenticationMode.Standard)
+        private static (LocalServer, RestService, Mock<IEnvironmentService>, EnvironmentDTO) Connected(AuthenticationMode mode = AuthenticationMode.Standard)
         {
             var srv = new LocalServer();
             int logins = 0;
             srv.On("POST /api/auth/login", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok" + ++logins } });
-            var env = RestHarness.Env(srv.BaseUrl, mode);
+            var env = RestSession.EnvironmentAt(srv.BaseUrl, mode);
             env.Status = ConnectionStatus.Connected;
-            return (srv, new RestHarness(), env);
+            var environments = new Mock<IEnvironmentService>();
+            return (srv, RestSession.Service(environments.Object), environments, env);
         }
 
         private static LocalServer.Reply Reply(int status, string body, string contentType = "application/json", string code = null, string message = null)
@@ -44,15 +46,15 @@ namespace Workstation.Tests.Environments
         public async Task ErrorAnswer_BecomesTheServersError(int status, string body, string contentType, string headerCode, string headerMessage,
             string restCode, int iServerCode, string message)
         {
-            var (srv, h, env) = Connected();
+            var (srv, rest, environments, env) = Connected();
             using var _ = srv;
             srv.On("POST /api/objects", r => Reply(status, body, contentType, headerCode, headerMessage == "encoded" ? EncodedMessage : headerMessage));
 
             // (An HTML page counts as an error for a request that sends JSON.)
-            var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => h.Rest.PostAsync<UserInfoDTO>("/api/objects", env, "{}"));
+            var ex = await Assert.ThrowsAsync<WorkstationWebException>(() => rest.PostAsync<UserInfoDTO>("/api/objects", env, "{}"));
 
             Assert.Equal((restCode, (RestIServerErrorCode)iServerCode, message), (ex.RestCode, ex.Code, ex.Message));
-            h.Environments.Verify(e => e.DisconnectFromEnvironment(It.IsAny<EnvironmentDTO>()), Times.Never());
+            environments.Verify(e => e.DisconnectFromEnvironment(It.IsAny<EnvironmentDTO>()), Times.Never());
         }
 
         [Theory]
@@ -66,12 +68,12 @@ namespace Workstation.Tests.Environments
         public async Task SessionError_LogsInAgain_AndRepeatsTheRequestWithTheNewSession(int authMode, int status, string body)
         {
             var mode = (AuthenticationMode)authMode; // (an enum of the program's assembly in InlineData keeps the case from being found)
-            var (srv, h, env) = Connected(mode);
+            var (srv, rest, environments, env) = Connected(mode);
             using var _ = srv;
             int calls = 0;
             srv.On("GET /api/sessions/user", r => ++calls == 1 ? Reply(status, body) : Reply(200, "{\"id\":\"U1\"}"));
 
-            var user = await h.Rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo);
+            var user = await rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo);
 
             Assert.Equal("U1", user.Id);
             Assert.Equal(2, srv.Requests.Count(r => r.PathAndQuery == "/api/auth/login"));
@@ -87,23 +89,23 @@ namespace Workstation.Tests.Environments
         [InlineData(500, "{\"code\":\"ERR013\",\"message\":\"unreachable\"}")]
         public async Task FatalAnswer_MarksTheEnvironmentDisconnected(int status, string body)
         {
-            var (srv, h, env) = Connected();
+            var (srv, rest, environments, env) = Connected();
             using var _ = srv;
             srv.On("GET /api/sessions/user", r => Reply(status, body));
 
-            Assert.NotNull(await Record.ExceptionAsync(() => h.Rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo)));
+            Assert.NotNull(await Record.ExceptionAsync(() => rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo)));
 
-            h.Environments.Verify(e => e.DisconnectFromEnvironment(env), Times.Once());
+            environments.Verify(e => e.DisconnectFromEnvironment(env), Times.Once());
         }
 
         [Fact]
         public async Task PagedAnswer_TakesItsTotalFromTheHeader()
         {
-            var (srv, h, env) = Connected();
+            var (srv, rest, environments, env) = Connected();
             using var _ = srv;
             srv.On("GET /api/users", r => new LocalServer.Reply { Body = "[{\"id\":\"U1\"}]", Headers = { ["x-evrelor-total-count"] = "42" } });
 
-            var page = await h.Rest.GetAsync<PaginationJsonDataDTO>(env, "/api/users");
+            var page = await rest.GetAsync<PaginationJsonDataDTO>(env, "/api/users");
 
             Assert.Equal(42, page.Size);
             Assert.Equal("[{\"id\":\"U1\"}]", page.Data);

@@ -12,7 +12,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Services.Infrastructures;
 using Workstation.Model.Services.Rest;
 using Workstation.Model.Utils;
-using Workstation.Tests.Users;
+using Workstation.Tests.Support;
 using Workstation.Utils.Secure;
 using Workstation.ViewModel.MainMenu;
 using Workstation.ViewModel.Services;
@@ -25,7 +25,7 @@ namespace Workstation.Tests.Maintenance
     [Collection("Static Constants")]
     public class MaintenanceFaultTests : IDisposable
     {
-        private readonly RestFixture _f = new RestFixture();
+        private readonly RestSession _f = new RestSession("Library/");
         private readonly ConsulProjectDTO _project = new ConsulProjectDTO { Id = "cp1", UserName = "admin", EncryptedPassword = "wrong".ToSecureString().Encrypt() };
 
         public void Dispose() => _f.Dispose();
@@ -66,7 +66,7 @@ namespace Workstation.Tests.Maintenance
         [Fact]
         public async Task CertificateDownloadNeedsBothIdsAndSendsNothingWithout()
         {
-            var lookups = new RestAPIDataServiceLookups(_f.Rest);
+            var lookups = _f.Lookups;
 
             await Assert.ThrowsAsync<ArgumentNullException>(() => lookups.GetCertificateBinaryOfServiceById(_f.Env,
                 new TopologyServiceDTO { CertificateServiceDTOID = "S1" }, new CertificateDTO()));

@@ -13,7 +13,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Services.Infrastructures;
 using Workstation.Model.Services.Rest;
 using Workstation.Model.Utils;
-using Workstation.Tests.Users;
+using Workstation.Tests.Support;
 using Workstation.Utils.Secure;
 using Xunit;
 
@@ -23,7 +23,7 @@ namespace Workstation.Tests.Maintenance
     public class MaintenanceJobTests : IDisposable
     {
         private const string TestNodePath = "GET /Library/api/admin/registrations/nodes/ANotExistingRegisteredNodeWeDonotCareInWinWorkstation";
-        private readonly RestFixture _f = new RestFixture();
+        private readonly RestSession _f = new RestSession("Library/");
         private readonly ConsulService _consul = new ConsulService(new ClientFactory());
         private readonly ConsulProjectDTO _project = new ConsulProjectDTO { Id = "cp1", UserName = "admin", EncryptedPassword = "pa55".ToSecureString().Encrypt() };
 
@@ -76,7 +76,7 @@ namespace Workstation.Tests.Maintenance
                 "{\"services\":[{\"id\":\"S1\",\"serviceName\":\"Library\",\"node\":\"n1\",\"ipPort\":443,\"serviceTypeId\":5," +
                 "\"certificates\":[{\"id\":\"C1\",\"subjectName\":\"CN=lib\",\"issuerName\":\"CN=ca\",\"notValidAfter\":\"2030-01-01T00:00:00Z\"}]}]}");
             _f.Server.On("GET /Library/api/serviceCertificates/S1/certs/C1/binary", 200, "-----BEGIN CERTIFICATE-----\nMIIB\n-----END CERTIFICATE-----");
-            var lookups = new RestAPIDataServiceLookups(_f.Rest);
+            var lookups = _f.Lookups;
 
             var services = await lookups.GetServiceCertificates(_f.Env);
             var cert = services.Single().Certificates.Single();

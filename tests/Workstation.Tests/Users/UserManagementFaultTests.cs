@@ -11,6 +11,7 @@ using Workstation.Model.Exceptions;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Rest;
 using Workstation.Model.Utils.UserManagement;
+using Workstation.Tests.Support;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
@@ -23,7 +24,7 @@ namespace Workstation.Tests.Users
     [Collection("Static Constants")]
     public class UserManagementFaultTests : IDisposable
     {
-        private readonly RestFixture _f = new RestFixture();
+        private readonly RestSession _f = new RestSession("Library/");
         private readonly RestAPIUserGroupServiceLookups _lookups;
 
         public UserManagementFaultTests()
@@ -66,7 +67,7 @@ namespace Workstation.Tests.Users
         public async Task LoginIdIsAvailableOnlyWhenNoUserHasItIgnoringCase(string answer, bool available)
         {
             _f.Server.On("GET /Library/api/users/", 200, answer);
-            var service = new UserManagementService(_lookups, new Mock<IEnvironmentService>().Object, new RestAPIDataServiceLookups(_f.Rest));
+            var service = new UserManagementService(_lookups, new Mock<IEnvironmentService>().Object, _f.Lookups);
 
             Assert.Equal(available, await service.IsLoginIDAvailable(new RestEnvironment(_f.Env), "ann"));
             Assert.Equal("/Library/api/users/?abbreviationBegins=ann", _f.Server.Requests.Single().PathAndQuery);

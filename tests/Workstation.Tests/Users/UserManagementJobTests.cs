@@ -14,6 +14,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Services.Rest;
 using Workstation.Model.Utils;
 using Workstation.Model.Utils.UserManagement;
+using Workstation.Tests.Support;
 using Workstation.Utils.Secure;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
@@ -25,7 +26,7 @@ namespace Workstation.Tests.Users
     public class UserManagementJobTests : IDisposable
     {
         private const string Everyone = "C82C6B1011D2894CC0009D9F29718E4F";
-        private readonly RestFixture _f = new RestFixture();
+        private readonly RestSession _f = new RestSession("Library/");
         private readonly RestAPIUserGroupServiceLookups _lookups;
 
         public UserManagementJobTests()
@@ -36,9 +37,9 @@ namespace Workstation.Tests.Users
         public void Dispose() => _f.Dispose();
 
         private UserManagementService Service() =>
-            new UserManagementService(_lookups, new Mock<IEnvironmentService>().Object, new RestAPIDataServiceLookups(_f.Rest));
+            new UserManagementService(_lookups, new Mock<IEnvironmentService>().Object, _f.Lookups);
 
-        private static JToken Body(Support.LocalServer.Request r) => JToken.Parse(r.Body);
+        private static JToken Body(LocalServer.Request r) => JToken.Parse(r.Body);
 
         [Fact]
         public async Task J1_BrowseUsersGroupsAndRoles()
@@ -75,7 +76,7 @@ namespace Workstation.Tests.Users
             var created = await _lookups.CreateUser(_f.Env, user);
             var addresses = await _lookups.CreateUserAddress(_f.Env, created.Id, created.Id, "ann@example.com", true);
             var content = SendEmailHelper.GenerateUserCreationEmailContent("Welcome", user, new RestEnvironment(_f.Env));
-            var sent = await new RestAPIDataServiceActions(_f.Rest, _f.Texts.Object)
+            var sent = await _f.Actions
                 .SendEmail(_f.Env, new List<string> { created.Id }, EmailNotificationType.USER_CREATION, "Welcome", content);
 
             var createBody = Body(_f.Server.Requests.First());
