@@ -11,13 +11,8 @@ namespace Workstation.View.Widgets
     {
         public SecurityRoleListView()
         {
+            // The list content is defined entirely in the XAML, and there is no code-behind logic.
             InitializeComponent();
-        }
-
-        // Tells the menus which users or roles are selected.
-        private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            (DataContext as Workstation.ViewModel.Widgets.UserManagementCtrlViewModel)?.SelectionChangedCommand.Execute(((ListBox)sender).SelectedItems);
         }
     }
 }

@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using Workstation.ViewModel.Widgets;
-using Workstation.ViewModel.Widgets.Menus;
 
 
 namespace Workstation.View.Widgets {
@@ -10,13 +8,8 @@ namespace Workstation.View.Widgets {
     public partial class UserManagementUserControl : UserControl {
         public UserManagementUserControl()
         {
+            // The XAML alone defines this control.
             InitializeComponent();
-        }
-
-        // The menu view model builds the user, group or role menu for the current selection first.
-        private void UserControl_ContextMenuOpening(object sender, ContextMenuEventArgs e)
-        {
-            ((DataContext as UserManagementCtrlViewModel)?.ContextMenuViewModel as WorkstationMenuItemViewModel)?.OpenUserManagementContextSubmenuCommand.Execute(null);
         }
     }
 }
