@@ -1,6 +1,12 @@
+using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Moq;
 using Workstation.i18N;
+using Workstation.Model.DTO;
+using Workstation.Model.Enums;
 using Workstation.Properties;
 using Workstation.ViewModel;
 using Workstation.ViewModel.ConstantData;
@@ -8,6 +14,7 @@ using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Utils;
 using Workstation.Tests.Support;
+using Workstation.Utils;
 using Xunit;
 
 namespace Workstation.Tests.Startup
@@ -75,6 +82,25 @@ namespace Workstation.Tests.Startup
 
             Assert.False(new MessageManagementService(new Settings()).ShouldEscapeMessage(category));
             Assert.False(reloaded.CanEscapeMessageNextTime(MessageCategory.Default));
+        }
+
+        /// <summary>J1, K2 and the other combos: each member of every enum the views hand to LocalizedTextResourceConverter
+        /// has a source text under the key the program builds for it, so no entry shows blank.</summary>
+        [Fact]
+        public void EveryEnumTheViewsLocalizeHasASourceText()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var source = Path.Combine("src", "i18N", "Workstation.Localization.Source.xaml");
+            while (!File.Exists(Path.Combine(dir.FullName, source))) dir = dir.Parent;
+            var keys = XDocument.Load(Path.Combine(dir.FullName, source)).Root.Elements()
+                .Select(e => (string)e.Attribute(XName.Get("Key", "http://schemas.microsoft.com/winfx/2006/xaml"))).ToList();
+
+            var localized = new[] { typeof(UserManagementOption), typeof(TopologyMode), typeof(AuthenticationMode), typeof(ObjectFilterOptions),
+                                    typeof(WorkstationMessageBoxResult), typeof(SmartFolder), typeof(ClientObjectType) };
+            foreach (Enum member in localized.SelectMany(t => Enum.GetValues(t).Cast<Enum>()))
+            {
+                Assert.Contains(member.GetLocalizationKey(), keys);
+            }
         }
     }
 }
