@@ -12,6 +12,8 @@ namespace Workstation.View.Widgets {
     public partial class TopologyMachinesUserControl : UserControl {
         public TopologyMachinesUserControl()
         {
+            // The XAML defines this control; the code-behind only hands the topology service under
+            // the pointer to the context menu before it opens.
             InitializeComponent();
         }
 
