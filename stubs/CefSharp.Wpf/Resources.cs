@@ -54,8 +54,15 @@ namespace CefSharp
     {
         private readonly Dictionary<string, ISchemeHandlerFactory> _schemeHandlerFactories = new Dictionary<string, ISchemeHandlerFactory>();
 
+        /// <summary>
+        /// As the real one does, a context made with a cache folder creates that folder.
+        /// </summary>
         public RequestContext(RequestContextSettings settings, IRequestContextHandler requestContextHandler)
         {
+            if (!string.IsNullOrEmpty(settings?.CachePath))
+            {
+                Directory.CreateDirectory(settings.CachePath);
+            }
             requestContextHandler?.OnRequestContextInitialized(this);
         }
 

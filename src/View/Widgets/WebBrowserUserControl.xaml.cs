@@ -269,11 +269,15 @@ namespace Workstation.View.Widgets
 
         /// <summary>
         /// A new address refreshes the cookies and token so each navigation carries the current
-        /// session.
+        /// session, then the browser is sent to it.
         /// </summary>
         private static void AddressUriPropertyChangedCallback(DependencyObject dependency, DependencyPropertyChangedEventArgs e)
         {
             RefreshCredentials(dependency);
+            if (e.NewValue != null)
+            {
+                (dependency as WebBrowserUserControl)?.BrowserInstance.Load(e.NewValue.ToString());
+            }
         }
 
         #endregion AddressUri
