@@ -215,6 +215,8 @@ namespace Workstation.ViewModel.PropertiesViewModels
                     FillAdditionalInfo(value as RestObject).RunAsyncNoAwait();
                     if (value is IRecommendationObject)
                     {
+                        // A refresh loads the related content again into a new, empty list.
+                        BrowsingDataObjects = null;
                         NavigationToObjectBrowsing(_cancellationTokenHelper.MutexCancellationToken).RunAsyncNoAwait();
                     }
                 }

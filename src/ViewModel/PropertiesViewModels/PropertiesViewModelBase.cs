@@ -280,6 +280,14 @@ namespace Workstation.ViewModel.PropertiesViewModels
                 MessengerInstance.Send(new GenericMessage<WindowActions>(WindowActions.Cancel), WindowId);
             }));
 
+        private RelayCommand _refresh;
+
+        /// <summary>
+        /// Loads the source object again, as opening the window does: setting it fills the name,
+        /// title and id, and the derived view models fetch its details from the server again.
+        /// </summary>
+        public RelayCommand Refresh => _refresh ?? (_refresh = new RelayCommand(() => SourceObject = SourceObject));
+
         //
         // This will be used by all the property tabs...
         //
