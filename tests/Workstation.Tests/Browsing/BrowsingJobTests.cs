@@ -16,6 +16,7 @@ using Workstation.Model.Enums;
 using Workstation.Model.Extensions;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Local;
+using Workstation.Model.Services.Rest;
 using Workstation.Model.Services.RestServer;
 using Workstation.Model.Utils;
 using Workstation.Utils;
@@ -215,17 +216,25 @@ namespace Workstation.Tests.Browsing
         [Fact]
         public async Task D12_AclChangesAreSentAsReplaceAddAndRemove()
         {
+            f.Server.On("GET /api/searches/results", 200, "{\"result\":[{\"id\":\"B\",\"name\":\"Bob\",\"type\":34,\"subtype\":8704}],\"totalItems\":1}");
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"type\":55}");
             var a = new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.Read, Type = TrusteeType.User };
             var aWider = new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.FullPermission, Type = TrusteeType.User };
-            var b = new AccessControlListDTO { TrusteeId = "B", Rights = AccessPermission.Read, Type = TrusteeType.User };
             var everyone = ACLHelper.GetEveryOneGroupDeniedDTO();
 
+            // The Security tab's search, as ObjectPropertiesViewModel.Search runs it; the trustee it finds is added
+            // as ACLManagementViewModel.AddNewTrusteeCommand adds one.
+            var found = Assert.Single(await new RestAPIUserGroupServiceLookups(f.Rest, f.Texts.Object).SearchUsersAndUserGroupsByName(f.Env, "Bob"));
+            var added = new[] { aWider }.ToACLDataObjects();
+            added.Add(new AccessControlListDataObject { Id = found.Id, TrusteeName = found.Name, TrusteeType = (TrusteeType)found.Subtype, ACLGroup = AccessControlGroup.View });
             await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project.ProjectDTO, Dossier("D1", "Sales").EVRELORObjectDTO,
-                new[] { a, everyone }.ToACLDataObjects(), new[] { aWider, b }.ToACLDataObjects());
+                new[] { a, everyone }.ToACLDataObjects(), added);
 
+            Assert.StartsWith("/api/searches/results?type=34&", f.Last("GET").PathAndQuery);
+            Assert.Contains("name=Bob", f.Last("GET").PathAndQuery);
             var ops = ((JArray)Body(f.Last("PUT"))["acl"]).Select(o => (string)o["op"] + " " + (string)o["trustee"] + " " + (bool)o["denied"]).ToList();
-            Assert.Equal(new[] { "REPLACE A False", "ADD B False", "REMOVE " + UserManagementConstants.EVERYONE_GROUP_ID + " True" }, ops);
+            // A new trustee starts at View: browse, read, use and execute granted, the rest denied.
+            Assert.Equal(new[] { "REPLACE A False", "ADD B False", "ADD B True", "REMOVE " + UserManagementConstants.EVERYONE_GROUP_ID + " True" }, ops);
         }
 
         [Fact]
