@@ -244,6 +244,9 @@ namespace Workstation.ViewModel
 			
 			PathCtrlViewModel = _locator.GetInstance<IPathCtrlViewModel>(WindowId);
 			PathCtrlViewModel.WindowId = WindowId;
+			// The window's DataContext is set before Initialize, so its bindings are told that
+			// the child view models now exist.
+			RaisePropertyChanged(string.Empty);
 		}
 
         #endregion
