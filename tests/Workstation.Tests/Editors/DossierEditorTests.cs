@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Messaging;
 using Moq;
 using Newtonsoft.Json.Linq;
 using Workstation.Model.Domain.Local;
@@ -8,6 +9,7 @@ using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Services.Local;
 using Workstation.Tests.Support;
+using Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel;
 using Workstation.ViewModel.Classes;
 using Workstation_Integration;
@@ -21,6 +23,7 @@ namespace Workstation.Tests.Editors
         private readonly Mock<IOnetierSingleInstance> _onetier = new Mock<IOnetierSingleInstance>();
         private readonly Mock<IDossierEditor> _editor = new Mock<IDossierEditor>();
         private readonly TaskCompletionSource<string> _rendered = new TaskCompletionSource<string>();
+        private readonly Messenger _messenger = new Messenger();
 
         public DossierEditorTests()
         {
@@ -34,7 +37,7 @@ namespace Workstation.Tests.Editors
         {
             srv.Server.On("POST /api/documents/D1/instances", 200, "{\"mid\":\"I1\"}");
             srv.Server.On("GET /api/dossiers/D1/instances/I1", 200, "{\"mid\":\"I1\",\"n\":\"Sales\"}");
-            var vm = EditorViewModels.Dossier(srv, _onetier.Object);
+            var vm = EditorViewModels.Dossier(srv, _onetier.Object, _messenger);
             var dossier = new RestDossier(srv.Project, new EVRELORObjectDTO { Id = "D1", Name = "Sales" });
             Assert.Same(_editor.Object, vm.Initialize(dossier, null, new[] { srv.Environment }, true, null, status));
             vm.SetDesktopEditor(_editor.Object);
@@ -131,8 +134,12 @@ namespace Workstation.Tests.Editors
             }
         }
 
+        /// <summary>
+        /// The component's Insert > Existing dataset opens the insert dialog; the dataset picked there comes back
+        /// through the dialog message as the window service hands it on, and a dropped one takes the same way in.
+        /// </summary>
         [Fact]
-        public async Task F7_DroppedDatasetIsInsertedIntoTheLiveDossier()
+        public async Task F7_DatasetPickedInTheInsertDialogOrDroppedIsInsertedIntoTheLiveDossier()
         {
             using (var srv = new RestSession())
             {
@@ -140,7 +147,16 @@ namespace Workstation.Tests.Editors
                 var inserted = new TaskCompletionSource<Dictionary<string, int>>();
                 _editor.Setup(e => e.InsertDossier(It.IsAny<Dictionary<string, int>>())).Callback<Dictionary<string, int>>(d => inserted.TrySetResult(d));
                 var dataset = new RestDataset(srv.Project, new EVRELORObjectDTO { Id = "DS1", Name = "Orders", Type = Model.ObjectType.ReportDefinition, Subtype = Model.ObjectSubtype.ReportCube });
+                CreateInsertObjectDialogMessage asked = null;
+                _messenger.Register<CreateInsertObjectDialogMessage>(this, m => asked = m);
 
+                vm.InsertDatasetsToLiveDossier();
+                var picked = new List<Model.Domain.IWorkstationObject> { dataset };
+                Assert.True(asked.CanBeInsertedPredicate(picked));
+                asked.Execute(picked);
+
+                Assert.Equal(new[] { "DS1" }, (await inserted.Task.TimeoutAfter()).Keys);
+                inserted = new TaskCompletionSource<Dictionary<string, int>>();
                 vm.OnBrowserDropCallback(new List<Model.Domain.IWorkstationObject> { dataset });
 
                 Assert.Equal(new[] { "DS1" }, (await inserted.Task.TimeoutAfter()).Keys);

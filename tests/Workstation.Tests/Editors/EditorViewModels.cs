@@ -20,16 +20,16 @@ namespace Workstation.Tests.Editors
         /// <summary>The program's constants read their texts (new-dossier, local-project names) through this service.</summary>
         public static void UseProgramTexts() => Workstation.Utils.Constants.LocalizedConstantsService = Texts;
 
-        public static IInfrastructureService Infrastructure()
+        public static IInfrastructureService Infrastructure(IMessenger messenger = null)
         {
             UseProgramTexts();
             var infrastructure = new Mock<IInfrastructureService>();
-            infrastructure.SetupGet(i => i.Messenger).Returns(new Messenger());
+            infrastructure.SetupGet(i => i.Messenger).Returns(messenger ?? new Messenger());
             infrastructure.SetupGet(i => i.LocalizedConstantsService).Returns(new Mock<ILocalizedConstantsService>().Object);
             return infrastructure.Object;
         }
 
-        public static DossierEditorViewModel Dossier(RestSession srv, IOnetierSingleInstance onetier)
+        public static DossierEditorViewModel Dossier(RestSession srv, IOnetierSingleInstance onetier, IMessenger messenger = null)
         {
             var actions = srv.Actions;
             var files = new Mock<IMSTRFileService>().Object;
@@ -37,7 +37,7 @@ namespace Workstation.Tests.Editors
                 new Mock<IPublishDossierService>().Object, new Mock<ICertifyRestObjectService>().Object,
                 new LiveDossierAdaptService(actions, new LiveDossierService(srv.Rest)),
                 new LiveDataImportAdaptService(srv.Rest, srv.Environments.Object),
-                Infrastructure(), srv.Environments.Object, files);
+                Infrastructure(messenger), srv.Environments.Object, files);
         }
 
         public static async Task<T> TimeoutAfter<T>(this Task<T> task, int seconds = 20)
