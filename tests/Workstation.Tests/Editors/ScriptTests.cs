@@ -3,12 +3,21 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Moq;
 using Newtonsoft.Json.Linq;
+using Workstation.Model;
+using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
 using Workstation.Tests.Support;
+using Workstation.View.Services;
+using Workstation.ViewModel.Enums;
+using Workstation.ViewModel.Managers;
 using Workstation.ViewModel.Services;
+using Workstation.ViewModel.Services.Menu;
+using Workstation.ViewModel.Widgets.Menus;
+using Workstation_Integration;
 using Xunit;
 
 namespace Workstation.Tests.Editors
@@ -50,6 +59,32 @@ namespace Workstation.Tests.Editors
 
                 Assert.Equal("print('ok')\n", Encoding.UTF8.GetString(Convert.FromBase64String(content)));
                 Assert.Equal("P1", srv.Server.Requests.Single().Headers["X-EVRELOR-ProjectID"]);
+            }
+        }
+
+        /// <summary>
+        /// I2's start: the context menu of a selected script, the object menu the menu service builds
+        /// for its type, offers Open and Download through the menu view model's own commands.
+        /// </summary>
+        [WindowsFact("MenuDataItem holds a WPF Visibility, which Mono cannot load.")]
+        public void I2_ContextMenuOfAScriptOffersOpenAndDownload()
+        {
+            using (var srv = new RestSession())
+            {
+                var script = new RestScript(srv.Project, new EVRELORObjectDTO { Id = "S9", Name = "clean", Subtype = ObjectSubtype.CommandManagerScriptPython });
+                var menuViewModel = new WorkstationMenuItemViewModel(srv.Environments.Object, Mock.Of<IBroadcastOperationService>(), Mock.Of<IPublishDossierService>(),
+                    Mock.Of<IInfrastructureService>(i => i.Messenger == srv.Messenger), Mock.Of<ICertifyRestObjectService>(), Mock.Of<IBrowsingRestObjectService>(),
+                    Mock.Of<IOnetierSingleInstance>(), Mock.Of<IOpenExternalWebBrowserService>(), Mock.Of<IGlobalizationService>(), srv.Texts.Object,
+                    Mock.Of<IWindowService>(), Mock.Of<IArrangeByService>(), Mock.Of<ISortByService>(), Mock.Of<IPluginManager>(), Mock.Of<ICommandManagerService>())
+                { SelectedObject = script };
+                var menuService = new WorkstationMenuService(menuViewModel, srv.Texts.Object, Mock.Of<IWindowService>(), Mock.Of<IArrangeByService>(),
+                    Mock.Of<ISortByService>(), srv.Messenger, Mock.Of<IPluginManager>());
+
+                var scriptItems = menuService.GetDefaultMenu(script.WorkstationObjectType).Where(m => m.Id == MenuItems.ScriptOpen || m.Id == MenuItems.ScriptDownload).ToList();
+                scriptItems.ForEach(m => m.Refresh(menuViewModel));
+
+                Assert.Equal(new[] { MenuItems.ScriptOpen, MenuItems.ScriptDownload }, scriptItems.Select(m => m.Id));
+                Assert.All(scriptItems, m => Assert.True(m.IsVisible && m.IsEnabled));
             }
         }
 

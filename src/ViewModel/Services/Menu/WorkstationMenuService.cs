@@ -394,6 +394,8 @@ namespace Workstation.ViewModel.Services.Menu
             menu.AddItemToSection(MenuSectionType.Execute, _menuFactory.GetMenu(MenuItems.DatasetEdit));                       // only visible for datasets
             menu.AddItemToSection(MenuSectionType.Execute, _menuFactory.GetMenu(MenuItems.DatasetRefresh));                    // only visible for datasets
             menu.AddItemToSection(MenuSectionType.Execute, _menuFactory.GetMenu(MenuItems.DatasetSchedule));                   // only visible for datasets
+            menu.AddItemToSection(MenuSectionType.Execute, _menuFactory.GetMenu(MenuItems.ScriptOpen));                        // only visible for scripts
+            menu.AddItemToSection(MenuSectionType.Execute, _menuFactory.GetMenu(MenuItems.ScriptDownload));                    // only visible for scripts
 
             menu.AddItemToSection(MenuSectionType.Info, _menuFactory.GetMenu(MenuItems.FileProperties));
             menu.AddItemToSection(MenuSectionType.Info, _menuFactory.GetMenu(MenuItems.FileViewRelatedContent));
