@@ -59,7 +59,7 @@ namespace Workstation.Tests.Startup
             Assert.Equal("About Workstation", about.Title);
             Assert.Equal("Workstation", about.ProductInfo);
             Assert.Equal("Version 1.0.0.0", about.VersionInfo);
-            Assert.Equal("CallaVia", about.CompanyNameInfo);
+            Assert.Equal("Callavia Inc.", about.CompanyNameInfo);
         }
 
         /// <summary>N6: "don't show this again" is kept in the user settings and can be taken back.</summary>
