@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Messaging;
 using Moq;
 using Newtonsoft.Json.Linq;
 using Workstation.Model;
@@ -16,8 +17,10 @@ using Workstation.Model.Utils;
 using Workstation.Model.Utils.UserManagement;
 using Workstation.Tests.Support;
 using Workstation.Utils.Secure;
+using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
+using Workstation.ViewModel.Widgets.Menus;
 using Xunit;
 
 namespace Workstation.Tests.Users
@@ -118,21 +121,36 @@ namespace Workstation.Tests.Users
             Assert.Equal("/Library/api/usergroups/G7/securityRoles", _f.Last("GET").PathAndQuery);
         }
 
+        /// <summary>J4: Delete on a user or group of the groups tree asks for the single delete, which reads the tree's selection;
+        /// the users list's Delete asks for the list's. Mono can't load UserManagementCtrlViewModel (its ListCollectionView),
+        /// so the test makes the service calls it makes for each.</summary>
         [Fact]
         public async Task J4_DeleteUserAndGroup()
         {
             _f.Server.On("DELETE /Library/api/objects/U1", 204, "");
             _f.Server.On("DELETE /Library/api/objects/G1", 204, "");
             var env = new RestEnvironment(_f.Env);
+            env.ConfigurationProject.Privileges.Add(UserPrivilegeTypes.UseUserManager);
             var user = new RestUser(env, new UserDTO("U1", "Ann") { Type = ObjectType.User, Subtype = ObjectSubtype.User });
             var group = new RestUserGroup(env, new UserGroupDTO("G1", "Sales") { Type = ObjectType.User, Subtype = ObjectSubtype.Group });
+            var menu = new WorkstationMenuItemViewModel(Mock.Of<IEnvironmentService>(), null, null, Mock.Of<IInfrastructureService>(i => i.Messenger == _f.Messenger),
+                null, null, null, null, null, _f.Texts.Object, null, null, null, null, null);
+            var asked = new List<UserManagementObjectAction>();
+            _f.Messenger.Register<GenericMessage<UserManagementObjectAction>>(this, menu.WindowId, m => asked.Add(m.Content));
 
-            var r1 = await Service().DeleteObject(env, user);
-            var r2 = await Service().DeleteObject(env, group);
+            menu.SelectedObject = user;
+            menu.DeleteUserOrGroupCommand.Execute(null);
+            menu.SelectedObject = group;
+            menu.DeleteUserOrGroupCommand.Execute(null);
+            menu.SelectedObject = user;
+            menu.DeleteUsersCommand.Execute(null);
+            var r1 = await Service().DeleteUser(env, user);
+            var r2 = await Service().DeleteUserGroup(env, group);
+            var r3 = await Service().DeleteObject(env, user);
 
-            Assert.Equal(RestStatus.Success, r1.Status);
-            Assert.Equal(RestStatus.Success, r2.Status);
-            Assert.Equal(new[] { "/Library/api/objects/U1?type=34", "/Library/api/objects/G1?type=34" },
+            Assert.Equal(new List<UserManagementObjectAction> { UserManagementObjectAction.DeleteUser, UserManagementObjectAction.DeleteGroup, UserManagementObjectAction.DeleteUsers }, asked);
+            Assert.All(new[] { r1, r2, r3 }, r => Assert.Equal(RestStatus.Success, r.Status));
+            Assert.Equal(new[] { "/Library/api/objects/U1?type=34", "/Library/api/objects/G1?type=34", "/Library/api/objects/U1?type=34" },
                 _f.Server.Requests.Select(r => r.PathAndQuery));
         }
 

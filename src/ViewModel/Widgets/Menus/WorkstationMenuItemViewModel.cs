@@ -991,7 +991,7 @@ namespace Workstation.ViewModel.Widgets.Menus
                                                                     // group; the CanExecute check makes sure it is one
                                                                     // of the two.
                                                                     UserManagementObjectAction action = SelectedObject is RestUser ?
-                                                                                                            UserManagementObjectAction.DeleteUsers :
+                                                                                                            UserManagementObjectAction.DeleteUser :
                                                                                                             UserManagementObjectAction.DeleteGroup;
 
                                                                     MessengerInstance.Send(new GenericMessage<UserManagementObjectAction>(action), WindowId);
