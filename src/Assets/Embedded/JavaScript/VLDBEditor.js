@@ -40,15 +40,17 @@
         root.appendChild(table);
         root.appendChild(el('div', {}, [
             el('button', { id: 'ok', onclick: function () {
-                var newLookup = {}, bySet = {};
+                var newLookup = {}, bySet = {}, changed = false;
                 Object.keys(lookup).forEach(function (k) { if (k !== 'unchanged') { newLookup[k] = lookup[k]; } });
                 inputs.forEach(function (i) {
                     var value = typed(i.input.value, i.prop.value);
-                    if (show(i.was) !== i.input.value) { newLookup[key(i.set, i.prop)] = value; }
+                    if (show(i.was) !== i.input.value) { newLookup[key(i.set, i.prop)] = value; changed = true; }
                     if (Object.prototype.hasOwnProperty.call(newLookup, key(i.set, i.prop))) {
                         (bySet[i.set.name] = bySet[i.set.name] || []).push({ name: i.prop.name, value: newLookup[key(i.set, i.prop)] });
                     }
                 });
+                // Nothing changed: the summary keeps what it holds (an empty table would ask for a reset).
+                if (!changed) { handler.closeWindow(); return; }
                 save(newLookup, Object.keys(bySet).map(function (n) { return { name: n, properties: bySet[n] }; }));
             } }, ['OK']),
             // An empty lookup table asks the host to reset every property to its default.
