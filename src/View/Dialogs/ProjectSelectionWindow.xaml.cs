@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Workstation.ViewModel.Dialogs;
 
 namespace Workstation.View.Dialogs
 {
@@ -15,14 +14,6 @@ namespace Workstation.View.Dialogs
         public ProjectSelectionWindow()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Ticks every listed project; each change re-checks whether Continue can run.
-        /// </summary>
-        private void SelectAll_Click(object sender, RoutedEventArgs e)
-        {
-            ((ProjectSelectionDialogViewModel)DataContext).DisplayedProjects.ForEach(p => p.IsSelected = true);
         }
     }
 }
