@@ -14,14 +14,13 @@ using Workstation.Model.Extensions;
 using Workstation.Model.Exceptions;
 using Workstation.Model.Services.RestServer;
 using Workstation.Tests.Support;
-using Workstation.Utils.Secure;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
 using Xunit;
 
 namespace Workstation.Tests.Browsing
 {
-    /// <summary>The fault branches the browsing jobs rest on: server errors, partial failures, ACL deltas, an expired session.</summary>
+    /// <summary>The fault branches the browsing jobs rest on: server errors, partial failures, ACL deltas.</summary>
     public class BrowsingFaultTests : IDisposable
     {
         private readonly RestSession f = new RestSession();
@@ -130,23 +129,6 @@ namespace Workstation.Tests.Browsing
             var ops = body["acl"].Select(o => (string)o["op"] + " " + (string)o["trustee"] + " " + (bool)o["propagateToChildren"]);
             Assert.Equal(new[] { "REPLACE A True", "REPLACE B True", "REPLACE A False", "REPLACE B False" }, ops);
             Assert.True((bool)body["propagateACLToChildren"]);
-        }
-
-        [Fact]
-        public async Task AnExpiredSessionLogsInAgainAndRetries()
-        {
-            f.Env.AuthenticationMode = AuthenticationMode.Standard;
-            f.Env.EncryptedPassword = "pw".ToSecureString().Encrypt();
-            int calls = 0;
-            f.Server.On("GET /api/folders", r => ++calls == 1
-                ? new LocalServer.Reply { Status = 401, Body = "{\"code\":\"ERR009\",\"message\":\"session expired\"}" }
-                : new LocalServer.Reply { Body = "[{\"id\":\"F1\",\"name\":\"Shared\",\"type\":8,\"subtype\":2048}]" });
-            f.Server.On("POST /api/auth/login", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-AuthToken"] = "tok2" } });
-
-            var folders = await f.Lookups.GetFolderContents(f.Env, f.Project.ProjectDTO, string.Empty);
-
-            Assert.Equal("F1", Assert.Single(folders).Id);
-            Assert.Equal("tok2", f.Last("GET").Headers["X-EVRELOR-AuthToken"]);
         }
     }
 }

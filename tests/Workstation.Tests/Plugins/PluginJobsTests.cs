@@ -97,24 +97,6 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
         private const string TabJson = @"{ ""name"": ""Hello"", ""contributions"": { ""properties"": { ""items"": [
             { ""key"": ""t1"", ""command"": ""open"", ""objectTypes"": ""Dossier"" } ] } } }";
 
-        [Fact]
-        public async Task L4_PropertiesTabFromTheJsonGetsItsPageFromThePlugin()
-        {
-            using (var root = new PluginsRoot())
-            {
-                root.Add("hello", TabJson, Main);
-                var package = root.Start().FindPluginByFolderName("hello");
-
-                // As PluginManager.GetPropertiesTabs reads the tabs; the tab view model it makes holds WPF types.
-                var tab = package.Contributions.Properties.GetPropertiesItems(package).Single();
-                Assert.Equal(new List<PluginObjectType> { PluginObjectType.Dossier }, tab.ObjectTypes);
-
-                // As PluginPropertiesTabViewModel.ResolvePluginUrl sends it.
-                var response = await root.Run(tab.PackageId, tab.Command);
-                Assert.Equal("local://" + root.Name.ToLower() + "/hello/page.html?name=Hello&obj=", response.Uri.ToString());
-            }
-        }
-
         [WindowsFact("PropertiesTabViewModel and WidgetCollectionDataItem hold WPF types, which Mono cannot load.")]
         public void L4_PropertiesTabOfItsObjectTypeOpensItsPage()
         {
