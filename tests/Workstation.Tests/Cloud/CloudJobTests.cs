@@ -116,15 +116,15 @@ namespace Workstation.Tests.Cloud
         {
             using var srv = new LocalServer();
             srv.On("POST /sso/LoginUser", 200, LoginOk);
-            foreach (var action in new[] { "start", "stop", "restart", "terminate" })
-                srv.On("POST /api/environments/" + action, 200, "{\"success\":true,\"data\":{\"environmentId\":7,\"environmentState\":\"" + action + "\"}}");
+            foreach (var (action, state) in new[] { ("start", "Starting"), ("stop", "Stopping"), ("restart", "Rebooting"), ("terminate", "Terminating") })
+                srv.On("POST /api/environments/" + action, 200, "{\"success\":true,\"data\":{\"environmentId\":7,\"environmentState\":\"" + state + "\"}}");
             var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
             var envs = new List<CloudEnvironmentDTO> { new CloudEnvironmentDTO { Id = 7 } };
 
-            Assert.Equal(CloudEnvironmentState.Unknown, await service.StartEnvironments(envs)); // "start" is no state name
-            await service.StopEnvironments(envs);
-            await service.RestartEnvironments(envs);
-            await service.TerminateEnvironments(envs);
+            Assert.Equal(CloudEnvironmentState.Starting, await service.StartEnvironments(envs));
+            Assert.Equal(CloudEnvironmentState.Stopping, await service.StopEnvironments(envs));
+            Assert.Equal(CloudEnvironmentState.Rebooting, await service.RestartEnvironments(envs));
+            Assert.Equal(CloudEnvironmentState.Terminating, await service.TerminateEnvironments(envs));
 
             var posts = srv.Requests.Where(r => r.PathAndQuery.StartsWith("/api/")).ToList();
             Assert.Equal(new[] { "/api/environments/start", "/api/environments/stop", "/api/environments/restart", "/api/environments/terminate" }, posts.Select(r => r.PathAndQuery));
