@@ -1,16 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
 using Moq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Services;
-using Workstation.Model.Services.Converters;
 using Workstation.Model.Services.Infrastructures;
 using Workstation.Model.Services.Rest;
 using Workstation.Model.Services.Rest.Authentication;
@@ -21,6 +20,8 @@ using Workstation.Utils;
 using Workstation.Utils.Secure;
 using Workstation.View.Services;
 using Workstation.ViewModel;
+using Workstation.ViewModel.Interfaces;
+using Workstation.ViewModel.PropertiesViewModels;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
 using Workstation.ViewModel.Validators;
@@ -194,15 +195,32 @@ namespace Workstation.Tests.Environments
             Assert.Equal("4", change.WorkstationEnvironments.Values.Single().UniqueId);
         }
 
+        /// <summary>
+        /// The environment properties window's view model, set up as Initialize does for an environment that is not connected:
+        /// under Mono its constructor stops at the environment selector and Initialize at the source object (both WPF-typed),
+        /// so the steps of Initialize that B9 and B10 rest on are taken here.
+        /// </summary>
+        private static EnvironmentPropertiesViewModel PropertiesWindow(EnvironmentDTO env, IMessenger messenger, string tinyUrlApi = null)
+        {
+            var vm = PartlyConstructed.New<EnvironmentPropertiesViewModel>(null, null, null, null, messenger, RestSession.PlaceholderTexts().Object, null, null, null,
+                new HttpService(), null, Mock.Of<IPropertiesTabData>(), Mock.Of<ISettings>(s => s.TinyUrlApi == tinyUrlApi));
+            typeof(EnvironmentPropertiesViewModel).GetProperty("EnvironmentDTO", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, env);
+            vm.Name = env.EnvironmentName; // as the source object gives it
+            if (tinyUrlApi != null) typeof(EnvironmentPropertiesViewModel).GetMethod("GenerateMobileUrls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
+            return vm;
+        }
+
         [Fact] // B9 (and A3's import)
-        public void ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
+        public async Task ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
         {
             var env = RestSession.EnvironmentAt("https://lib.example.test/", AuthenticationMode.LDAP, 5);
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mstrc");
+            var messenger = new Messenger();
+            var vm = PropertiesWindow(env, messenger);
+            messenger.Register<CreateSystemSaveFileDialogMessage>(this, m => m.Execute(new Uri(file))); // the save dialog's answer
             try
             {
-                // As EnvironmentPropertiesViewModel.GenerateConnectionFile writes it.
-                File.WriteAllText(file, JsonConvert.SerializeObject(env, new JsonSerializerSettings { ContractResolver = new FileEnvSerializationContract() }));
+                vm.GenerateConnectionFileCommand.Execute(null);
                 var text = File.ReadAllText(file);
                 var read = new EnvHarness().Service.GetEnvironmentFromFile(new Uri(file));
 
@@ -215,15 +233,18 @@ namespace Workstation.Tests.Environments
         }
 
         [Fact] // B10
-        public async Task MobileLink_IsShortenedThroughTheConfiguredService()
+        public async Task MobileLinks_AreShortenedThroughTheConfiguredService()
         {
             using var srv = new LocalServer();
-            srv.On("GET /api-create.php", r => new LocalServer.Reply { Body = "short/" + Uri.UnescapeDataString(r.PathAndQuery.Split('=')[1]).Length });
-            var link = Constants.DossierMobileConfigConstant + "url=x&name=Prod";
+            srv.On("GET /api-create.php", 200, "https://tiny.example.test/x");
+            const string link = "://?url=https%3A%2F%2Flib.example.test%2Fapi%2Fconfig%2Fmobile%2Fdefault&append=true&name=test";
 
-            var shortened = await new HttpService().GetTextAsync(new Uri(string.Format(srv.BaseUrl + "api-create.php?url={0}", link)));
+            var vm = PropertiesWindow(RestSession.EnvironmentAt("https://lib.example.test/"), new Messenger(), srv.BaseUrl + "api-create.php?url={0}");
+            await Until(() => srv.Requests.Count == 2);
 
-            Assert.StartsWith("short/", shortened);
+            Assert.Equal(("dossier" + link, "hypermobile" + link), (vm.SelectedMobileConfigurationUrl, vm.SelectedHyperMobileConfigUrl));
+            // The short links come back through WorkstationDispatcher, which reads WPF's Application (Mono can't load it): the requests are checked.
+            Assert.Equal(new[] { "/api-create.php?url=dossier" + link, "/api-create.php?url=hypermobile" + link }, srv.Requests.Select(r => r.PathAndQuery).OrderBy(q => q));
         }
 
         [Fact] // B11
