@@ -16,6 +16,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Services.Rest;
 using Workstation.Tests.Support;
 using Workstation.ViewModel.Dialogs;
+using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Validators;
 using Xunit;
@@ -41,18 +42,28 @@ namespace Workstation.Tests.Applications
             session.Server.On("GET /api/iserver/default", 200, "{\"name\":\"is\",\"projects\":[{\"id\":\"P0\",\"name\":\"Other\"}]}")
                .On("POST /api/projects", 202, "")
                .On("GET /api/projects/Sales", 200, "{\"id\":\"P9\",\"name\":\"Sales\"}");
-            var env = session.Env;
-            var lookups = session.Lookups;
+            var vm = PartlyConstructed.New<CreateApplicationDialogViewModel>(session.Actions, session.Lookups, session.Environments.Object, session.Messenger,
+                session.Texts.Object, new CreateApplicationDialogViewModelValidator(session.Texts.Object));
 
-            // The calls CreateApplicationDialogViewModel makes: the names taken (for its validator), the create, the lookup.
-            Assert.Equal("Other", (await lookups.GetIServerDetails(env)).Projects.Single().Name);
-            await session.Actions.CreateNewApplication(env, "Sales", "d", true);
-            Assert.Equal("P9", (await lookups.GetProject(env, "Sales")).Id);
+            vm.SelectedEnvironment = session.Environment; // as its environment selector hands it on
+            await Until(() => vm.ProjectList.Count == 1);
+            vm.ApplicationName = "Sales";
+            vm.Description = "d";
+            vm.CreateApplicationCommand.Execute(null);
+            await Until(() => vm.CreationStatus == ProjectCreationStatus.Finish);
 
+            Assert.Equal("Other", vm.ProjectList.Single());
+            session.Environments.Verify(e => e.AddNewProjectToEnvironment(session.Environment, It.Is<ProjectDTO>(p => p.Id == "P9")));
             var post = session.Server.Requests.Single(r => r.Method == "POST");
             Assert.Equal("{\"name\":\"Sales\",\"description\":\"d\"}", post.Body);
             Assert.Equal("True", post.Headers["X-EVRELOR-AsyncMode"]);
             Assert.Equal("token-1", post.Headers["X-EVRELOR-AuthToken"]);
+        }
+
+        private static async Task Until(System.Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++) await Task.Delay(25);
+            Assert.True(condition());
         }
 
         [Fact]
