@@ -15,6 +15,7 @@ using Workstation.Model;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Rest;
 using Workstation.Tests.Support;
+using static Workstation.Tests.Support.Poll;
 using Workstation.ViewModel.Dialogs;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Services;
@@ -58,12 +59,6 @@ namespace Workstation.Tests.Applications
             Assert.Equal("{\"name\":\"Sales\",\"description\":\"d\"}", post.Body);
             Assert.Equal("True", post.Headers["X-EVRELOR-AsyncMode"]);
             Assert.Equal("token-1", post.Headers["X-EVRELOR-AuthToken"]);
-        }
-
-        private static async Task Until(System.Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++) await Task.Delay(25);
-            Assert.True(condition());
         }
 
         [Fact]

@@ -16,6 +16,7 @@ using Workstation.Model.Services.Rest.Authentication;
 using Workstation.Model.Utils;
 using Workstation.Model.Utils.ManifestTemplate;
 using Workstation.Tests.Support;
+using static Workstation.Tests.Support.Poll;
 using Workstation.Utils;
 using Workstation.Utils.Secure;
 using Workstation.View.Services;
@@ -39,12 +40,6 @@ namespace Workstation.Tests.Environments
             srv.On("POST /logout", 204, "");
             srv.On("GET /api/status", 200, "{\"webVersion\":\"11.3.0\",\"iServerVersion\":\"11.3.0.1\"}");
             return srv;
-        }
-
-        private static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++) await Task.Delay(25);
-            Assert.True(condition());
         }
 
         [Fact] // B1
