@@ -24,6 +24,8 @@ using Workstation.ViewModel.ConstantData;
 using Workstation.Model.Domain.Local;
 using Workstation.ViewModel.Classes;
 using Workstation.Tests.Support;
+using static Workstation.Tests.Support.Poll;
+using Workstation.ViewModel.Dialogs;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Operations;
 using Workstation.ViewModel.Services.Widgets;
@@ -343,21 +345,24 @@ namespace Workstation.Tests.Browsing
             f.Texts.Setup(t => t.EMAIL_RECEIVER_BODY).Returns("{0} shared {1} with you");
             f.Texts.Setup(t => t.EMAIL_GREETING).Returns("Hi {0}");
             SendEmailHelper.LocalizedConstantsService = f.Texts.Object;
-            var dossiers = new List<RestObject> { Dossier("D1", "Sales & Margin") };
-            var service = new PublishDossierService(messenger, new Mock<IEditingDossierService>().Object, f.Actions, f.Texts.Object, new Mock<ICertifyRestObjectService>().Object);
+            f.Environment.Owner = new UserInfoDTO { Id = "U1", Name = "Ann" };
+            var publish = new PublishDossierService(messenger, new Mock<IEditingDossierService>().Object, f.Actions, f.Texts.Object, new Mock<ICertifyRestObjectService>().Object);
+            var dialog = new SendToLibrariesDialogViewModel(f.Actions, messenger, null, publish, f.Texts.Object) { SourceObjects = new List<IWorkstationObject> { Dossier("D1", "Sales & Margin") } };
+            dialog.SelectedUsersOrUserGroups.Add(new EVRELORObjectDTO { Id = "U2", Name = "Bo" });
 
-            await service.Publish(dossiers, new List<IOwner> { new RecipientDTO("U2", "Bo") });
-            var email = SendEmailHelper.GenerateDossierReceiverEmailTemplate(dossiers, "Ann", "http://127.0.0.1/app/P1/D1/publish");
-            await f.Actions.SendEmail(f.Env, new List<string> { "U2" }, EmailNotificationType.DOSSIER_PUBLICATION, email.Subject, email.TransformText());
+            dialog.SendToLibrariesCommand.Execute(null);
+            await Until(() => f.Server.Requests.Count(r => r.PathAndQuery == "/api/emails") == 2);
 
-            Assert.Equal("{\"objectId\":\"D1\",\"recipients\":[{\"id\":\"U2\"}]}", f.Server.Requests.First(r => r.PathAndQuery == "/api/library").Body);
-            var sent = Body(f.Last("POST"));
+            // The publisher is given the dossier too, and gets a notice of its own.
+            Assert.Equal("{\"objectId\":\"D1\",\"recipients\":[{\"id\":\"U2\"},{\"id\":\"U1\"}]}", f.Server.Requests.First(r => r.PathAndQuery == "/api/library").Body);
+            var emails = f.Server.Requests.Where(r => r.PathAndQuery == "/api/emails").Select(Body).ToList();
+            Assert.Equal(new[] { "U1", "U2" }, emails.Select(e => (string)e["UserIds"].Single()));
+            var sent = emails[1];
             Assert.Equal("Ann shared a dossier", (string)sent["Subject"]);
-            Assert.Equal("U2", (string)sent["UserIds"][0]);
             var html = (string)sent["Content"];
             Assert.Contains("Ann shared Sales &amp; Margin with you", html);
             Assert.Contains("Hi {&amp;RecipientName}", html);
-            Assert.Contains("href=\"http://127.0.0.1/app/P1/D1/publish\"", html);
+            Assert.Contains("href=\"" + f.Server.BaseUrl + "app/publish\"", html);
         }
     }
 }
