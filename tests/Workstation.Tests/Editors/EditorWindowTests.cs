@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using GalaSoft.MvvmLight.Messaging;
 using Moq;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.DTO.Plugin;
+using Workstation.Tests.Plugins;
 using Workstation.Tests.Support;
 using Workstation.View.Services;
 using Workstation.ViewModel;
@@ -39,42 +39,27 @@ namespace Workstation.Tests.Editors
             Assert.False(vm.IsLoadingDesktopEditor);
         }
 
-        /// <summary>
-        /// HyperCardHelpers itself sizes the window from SystemParameters (WPF): this is the part below it, the
-        /// HyperCards plug-in found by its folder in the plug-in root with the editorWindow the helper reads, and
-        /// the helper's page address resolved on the dataset's server.
-        /// </summary>
+        /// <summary>H1: what HyperCardHelpers opens for a dataset. Mono can't run the helper (its method names WPF's SystemParameters),
+        /// so the test makes its calls: the plug-in by its folder, the editorWindow it declares, the window message for the dataset.</summary>
         [Fact]
         public void H1_HyperCardsPluginIsFoundWithItsEditorWindowAndPageOnTheDatasetsServer()
         {
-            var root = Path.Combine(Path.GetTempPath(), "ws-plugins-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(root, "HyperCards"));
-            File.WriteAllText(Path.Combine(root, "HyperCards", "workstation.json"),
-                "{\"name\":\"HyperCards\",\"contributions\":{\"windows\":[{\"key\":\"editorWindow\",\"isModal\":true,\"showMenus\":false}]}}");
-            var config = new Mock<IPluginConfiguration>();
-            config.SetupGet(c => c.RootFolder).Returns(root);
-            config.SetupGet(c => c.ConfigFile).Returns("workstation.json");
-            try
+            using (var plugins = new PluginsRoot())
+            using (var srv = new RestSession())
             {
-                using (var srv = new RestSession())
+                plugins.Add("HyperCards", "{\"name\":\"HyperCards\",\"contributions\":{\"windows\":[{\"key\":\"editorWindow\",\"isModal\":true,\"showMenus\":false}]}}");
+                var package = plugins.Start().FindPluginByFolderName("HyperCards");
+                var dataset = new RestDataset(srv.Project, new EVRELORObjectDTO { Id = "DS1", Name = "Orders" });
+                var message = new CreatePluginBrowserWindowMessage(package.Id, o => { })
                 {
-                    var package = new PluginLoader(config.Object).GetPluginPackages().Values.Single(p => p.Folder == "HyperCards");
-                    var dataset = new RestDataset(srv.Project, new EVRELORObjectDTO { Id = "DS1", Name = "Orders" });
-                    var message = new CreatePluginBrowserWindowMessage(package.Id, o => { })
-                    {
-                        SelectedObject = dataset,
-                        AddressToOpen = new Uri("/local/Plugins/HyperCards/index.html", UriKind.Relative)
-                    };
+                    SelectedObject = dataset,
+                    AddressToOpen = new Uri("/local/Plugins/HyperCards/index.html", UriKind.Relative)
+                };
 
-                    var window = package.Contributions.Windows.Single(w => w.Key == "editorWindow");
-                    Assert.True(window.IsModal);
-                    Assert.False(window.ShowMenus);
-                    Assert.Equal(srv.Server.BaseUrl + "local/Plugins/HyperCards/index.html", message.AddressToOpen.AbsoluteUri);
-                }
-            }
-            finally
-            {
-                Directory.Delete(root, true);
+                var window = package.Contributions.Windows.Single(w => w.Key == "editorWindow");
+                Assert.True(window.IsModal);
+                Assert.False(window.ShowMenus);
+                Assert.Equal(srv.Server.BaseUrl + "local/Plugins/HyperCards/index.html", message.AddressToOpen.AbsoluteUri);
             }
         }
     }
