@@ -206,7 +206,7 @@ namespace Workstation.Tests.Environments
         }
 
         [Fact] // B9 (and A3's import)
-        public async Task ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
+        public void ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
         {
             var env = RestSession.EnvironmentAt("https://lib.example.test/", AuthenticationMode.LDAP, 5);
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mstrc");
