@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Moq;
 using Workstation.Model.DTO.Cloud;
-using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
@@ -102,12 +101,12 @@ namespace Workstation.Tests.Cloud
             var cloudEnv = Assert.Single(list);
             Assert.Equal(CloudEnvironmentState.Running, cloudEnv.EnvironmentState);
 
-            // C5: ObjectsBrowsingViewModel.ConnectToNewRestEnvironment turns it into a new REST environment (B1/B2 follow).
-            var restEnv = new RestEnvironment(new EnvironmentDTO(cloudEnv.EnvironmentDTO) { Id = 0 });
-            Assert.Equal("Env7", restEnv.EnvironmentDTO.EnvironmentName);
-            Assert.Equal(AuthenticationMode.Standard, restEnv.EnvironmentDTO.AuthenticationMode);
-            Assert.Equal(34960, restEnv.EnvironmentDTO.Port);
-            var status = await RestSession.Service().GetServerApiStatus(restEnv.EnvironmentDTO.DossierServerURL);
+            // C5: ObjectsBrowsingViewModel hands this DTO to the connection window as a new REST environment (B1/B2 follow);
+            // Mono can't load that view model (its fields hold WPF types), so the test stops at the DTO.
+            Assert.Equal("Env7", cloudEnv.EnvironmentDTO.EnvironmentName);
+            Assert.Equal(AuthenticationMode.Standard, cloudEnv.EnvironmentDTO.AuthenticationMode);
+            Assert.Equal(34960, cloudEnv.EnvironmentDTO.Port);
+            var status = await RestSession.Service().GetServerApiStatus(cloudEnv.EnvironmentDTO.DossierServerURL);
             Assert.Equal("11.1.0", status.WebVersion);
         }
 
@@ -116,15 +115,15 @@ namespace Workstation.Tests.Cloud
         {
             using var srv = new LocalServer();
             srv.On("POST /sso/LoginUser", 200, LoginOk);
-            foreach (var action in new[] { "start", "stop", "restart", "terminate" })
-                srv.On("POST /api/environments/" + action, 200, "{\"success\":true,\"data\":{\"environmentId\":7,\"environmentState\":\"" + action + "\"}}");
+            foreach (var (action, state) in new[] { ("start", "Starting"), ("stop", "Stopping"), ("restart", "Rebooting"), ("terminate", "Terminating") })
+                srv.On("POST /api/environments/" + action, 200, "{\"success\":true,\"data\":{\"environmentId\":7,\"environmentState\":\"" + state + "\"}}");
             var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
             var envs = new List<CloudEnvironmentDTO> { new CloudEnvironmentDTO { Id = 7 } };
 
-            Assert.Equal(CloudEnvironmentState.Unknown, await service.StartEnvironments(envs)); // "start" is no state name
-            await service.StopEnvironments(envs);
-            await service.RestartEnvironments(envs);
-            await service.TerminateEnvironments(envs);
+            Assert.Equal(CloudEnvironmentState.Starting, await service.StartEnvironments(envs));
+            Assert.Equal(CloudEnvironmentState.Stopping, await service.StopEnvironments(envs));
+            Assert.Equal(CloudEnvironmentState.Rebooting, await service.RestartEnvironments(envs));
+            Assert.Equal(CloudEnvironmentState.Terminating, await service.TerminateEnvironments(envs));
 
             var posts = srv.Requests.Where(r => r.PathAndQuery.StartsWith("/api/")).ToList();
             Assert.Equal(new[] { "/api/environments/start", "/api/environments/stop", "/api/environments/restart", "/api/environments/terminate" }, posts.Select(r => r.PathAndQuery));
