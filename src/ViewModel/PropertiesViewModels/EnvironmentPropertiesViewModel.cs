@@ -150,7 +150,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
         {
             Uri uri = null;
             var url = $"{Constants.DossierMobileConfigConstant}{baseMobileConfigURL}";
-            var tinyURL = string.Format(_settings.TinyUrlApi, url);
+            var tinyURL = string.Format(_settings.TinyUrlApi, Uri.EscapeDataString(url));
             if (Uri.TryCreate(tinyURL, UriKind.RelativeOrAbsolute, out uri))
             {
                 // The list always holds the full link at 0 and the shortened-link slot at 1. The
@@ -170,7 +170,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
         {
             Uri uri = null;
             var url = $"{Constants.HyperMobileConfigConstant}{baseMobileConfigURL}";
-            var tinyURL = string.Format(_settings.TinyUrlApi, url);
+            var tinyURL = string.Format(_settings.TinyUrlApi, Uri.EscapeDataString(url));
             if (Uri.TryCreate(tinyURL, UriKind.RelativeOrAbsolute, out uri))
             {
                 // Keeps the same two-slot layout as the mobile list, with the full link at 0 and

@@ -238,8 +238,9 @@ namespace Workstation.Tests.Environments
             await Until(() => srv.Requests.Count == 2);
 
             Assert.Equal(("dossier" + link, "hypermobile" + link), (vm.SelectedMobileConfigurationUrl, vm.SelectedHyperMobileConfigUrl));
-            // The short links come back through WorkstationDispatcher, which reads WPF's Application (Mono can't load it): the requests are checked.
-            Assert.Equal(new[] { "/api-create.php?url=dossier" + link, "/api-create.php?url=hypermobile" + link }, srv.Requests.Select(r => r.PathAndQuery).OrderBy(q => q));
+            // The short links come back through WorkstationDispatcher, which reads WPF's Application (Mono can't load it): the requests are checked,
+            // each with the whole link as its one url parameter.
+            Assert.Equal(new[] { "dossier" + link, "hypermobile" + link }.Select(l => "/api-create.php?url=" + Uri.EscapeDataString(l)), srv.Requests.Select(r => r.PathAndQuery).OrderBy(q => q));
         }
 
         [Fact] // B11
