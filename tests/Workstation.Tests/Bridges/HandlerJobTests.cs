@@ -22,6 +22,7 @@ using Workstation.Model.DTO.Rest.Vldb;
 using Workstation.Model.Enums;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Infrastructures;
+using Workstation.Tests.Support;
 using Workstation.Utils;
 using Workstation.Utils.WebHandlers;
 using Workstation.View.Services;
@@ -273,7 +274,7 @@ namespace Workstation.Tests.Bridges
 
             try
             {
-                for (int i = 0; i < 100 && !(File.Exists(file) && new FileInfo(file).Length > 0); i++) { await Task.Delay(50); }
+                await Poll.Until(() => File.Exists(file) && new FileInfo(file).Length > 0);
                 Assert.Equal("Property Set,Property\r\nJoins,Join Type", Encoding.Unicode.GetString(File.ReadAllBytes(file)));
             }
             finally { File.Delete(file); }
