@@ -20,7 +20,9 @@ namespace Workstation.View.Widgets {
         // Start / Stop act on the service under the pointer, which the menu view model takes first.
         private void TreeView_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            var service = ((e.OriginalSource as System.Windows.FrameworkElement)?.DataContext as HierarchyWidgetCollectionDataItem<ITopologyObject>)?.DataItem as ConsulTopologyService;
+            // Over the label's text the source is one of its Runs, a content element.
+            var source = e.OriginalSource;
+            var service = (((source as System.Windows.FrameworkElement)?.DataContext ?? (source as System.Windows.FrameworkContentElement)?.DataContext) as HierarchyWidgetCollectionDataItem<ITopologyObject>)?.DataItem as ConsulTopologyService;
             var menuViewModel = (DataContext as TopologyMachinesViewModel)?.ContextMenuViewModel;
             if (service == null || menuViewModel == null)
             {
