@@ -31,5 +31,16 @@ namespace Workstation.View
 				RefreshButton.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
 			}
 		}
+
+		/// <summary>
+		/// A tree does not select on right-click, and the folder tree's menu acts on the selected node, so the
+		/// node under the pointer is selected before its menu opens. Marked handled, so the parent nodes it
+		/// bubbles to next are not selected instead.
+		/// </summary>
+		private void SelectTreeViewItemOnRightClick(object sender, MouseButtonEventArgs e)
+		{
+			((System.Windows.Controls.TreeViewItem)sender).IsSelected = true;
+			e.Handled = true;
+		}
 	}
 }

@@ -25,5 +25,16 @@ namespace Workstation.Desktop.View
 				RefreshButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 			}
 		}
+
+		/// <summary>
+		/// A tree does not select on right-click, and the folder tree's menu acts on the selected node, so the
+		/// node under the pointer is selected before its menu opens. Marked handled, so the parent nodes it
+		/// bubbles to next are not selected instead.
+		/// </summary>
+		private void SelectTreeViewItemOnRightClick(object sender, MouseButtonEventArgs e)
+		{
+			((TreeViewItem)sender).IsSelected = true;
+			e.Handled = true;
+		}
 	}
 }
