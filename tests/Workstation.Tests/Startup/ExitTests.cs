@@ -14,15 +14,16 @@ namespace Workstation.Tests.Startup
     /// <summary>A5: on exit every connected environment's session is closed, and only those.</summary>
     public class ExitTests
     {
+        // The status goes in as an int: under Mono, dotnet test drops rows holding the program's enum when it lists them.
         [Theory]
-        [InlineData(RestStatus.Success, true)]
-        [InlineData(RestStatus.Error, false)]
-        public async Task ExitClosesEveryConnectedSession(RestStatus logoutStatus, bool expected)
+        [InlineData((int)RestStatus.Success, true)]
+        [InlineData((int)RestStatus.Error, false)]
+        public async Task ExitClosesEveryConnectedSession(int logoutStatus, bool expected)
         {
             var connected = new EnvironmentDTO { Id = 1, DossierServerURL = "http://127.0.0.1:9/a", Status = ConnectionStatus.Connected };
             var disconnected = new EnvironmentDTO { Id = 2, DossierServerURL = "http://127.0.0.1:9/b", Status = ConnectionStatus.Disconnected };
             var rest = new Mock<IRestService>();
-            rest.Setup(r => r.CloseSession(It.IsAny<EnvironmentDTO>())).ReturnsAsync(new RestStatusResponse { Status = logoutStatus });
+            rest.Setup(r => r.CloseSession(It.IsAny<EnvironmentDTO>())).ReturnsAsync(new RestStatusResponse { Status = (RestStatus)logoutStatus });
             var service = new StartupEnvironmentService(rest: rest.Object)
             {
                 Cached = new Dictionary<string, IWorkstationEnvironment> { { "1", new RestEnvironment(connected) }, { "2", new RestEnvironment(disconnected) } }
