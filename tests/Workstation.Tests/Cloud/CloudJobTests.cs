@@ -3,12 +3,15 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Moq;
+using Workstation.Model.Domain.Cloud;
 using Workstation.Model.DTO.Cloud;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
+using Workstation.Model.Services;
 using Workstation.Model.Services.Cloud;
 using Workstation.Model.Services.Rest;
+using Workstation.Tests.Environments;
 using Workstation.Tests.Support;
 using Workstation.Utils.Secure;
 using Workstation.ViewModel;
@@ -23,7 +26,7 @@ using Xunit;
 namespace Workstation.Tests.Cloud
 {
     /// <summary>
-    /// C1–C5 through CloudManagerServices and CloudRestService against a cloud service on 127.0.0.1
+    /// C1–C5 through EnvironmentService, CloudManagerServices and CloudRestService against a cloud service on 127.0.0.1
     /// (the settings' ServerURL points there).
     /// </summary>
     public class CloudJobTests
@@ -33,8 +36,11 @@ namespace Workstation.Tests.Cloud
         const string EnvList = "{\"success\":true,\"data\":{\"environmentListSize\":1,\"environmentList\":[{\"environmentId\":7,\"environmentName\":\"Env7\",\"environmentState\":\"Running\"," +
                                "\"dossierConfiguration\":{\"DossierServerURL\":\"{url}\"},\"instanceList\":[{\"instancePublicIP\":\"1\",\"iServerPort\":34960,\"instancePurpose\":\"I-Server\"}]}]}}";
 
+        const string NoEnvs = "{\"success\":true,\"data\":{\"environmentList\":[]}}";
+
+        /// <summary>With a password, the settings of a user who has signed in (as SignIn leaves them).</summary>
         static CloudManagementSettingsDTO Settings(LocalServer srv, string email = null, string password = null) =>
-            new CloudManagementSettingsDTO { ServerURL = srv.BaseUrl, Email = email, EncryptedPassword = password?.ToSecureString().Encrypt() };
+            new CloudManagementSettingsDTO { ServerURL = srv.BaseUrl, Email = email, EncryptedPassword = password?.ToSecureString().Encrypt(), UserName = password == null ? null : "Ann B Lee" };
 
         static (CloudManagerServices, Mock<ISettings>) Services(CloudManagementSettingsDTO cloud)
         {
@@ -44,15 +50,23 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C1_SignInKeepsTheSessionInTheSettingsAndSignOutClearsIt()
+        public async Task C1_SignInKeepsTheSessionAndAddsTheCloudEnvironmentsAndSignOutClearsIt()
         {
             using var srv = new LocalServer();
-            srv.On("POST /sso/LoginUser", 200, LoginOk).On("POST /sso/GetPerson", 200, Person).On("POST /sso/LogoutUser", 200, "{}");
+            srv.On("POST /sso/LoginUser", 200, LoginOk).On("POST /sso/GetPerson", 200, Person).On("POST /sso/LogoutUser", 200, "{}")
+               .On("GET /api/environments", 200, EnvList.Replace("{url}", srv.BaseUrl));
             var cloud = Settings(srv);
             var (service, settings) = Services(cloud);
+            var envs = new EnvHarness(service);
+            await envs.Service.GetEnvironments(); // the main window lists the environments at start
+            ChangeEnvironmentMessage added = null;
+            envs.Messenger.Register<ChangeEnvironmentMessage>(this, m => added = m);
             string encrypted = "pw1".ToSecureString().Encrypt();
 
             Assert.True(await service.SignIn("ann@x.org", encrypted));
+            // As SecurityCloudSignInViewModel.SignInCommand after a sign-in: the broadcast makes EnvironmentService load the cloud's environments.
+            envs.Messenger.Send(new GenericMessage<CloudEnvironmentAction>(CloudEnvironmentAction.SignIn));
+            await Poll.Until(() => added != null);
 
             var login = srv.Requests.First(r => r.PathAndQuery == "/sso/LoginUser");
             Assert.Contains("\"email\":\"ann@x.org\"", login.Body);
@@ -62,6 +76,8 @@ namespace Workstation.Tests.Cloud
             Assert.Equal(encrypted, cloud.EncryptedPassword);
             Assert.Equal("Ann B Lee", service.LogonUserName);
             settings.Verify(s => s.Save(), Times.Once);
+            Assert.Equal(EnvironmentAction.Add, added.ChangeType);
+            Assert.Equal("Env7", Assert.Single(added.WorkstationEnvironments.Values).Name);
 
             Assert.True(await service.SignOut());
             Assert.Contains("\"token\":\"tok1\"", srv.Requests.First(r => r.PathAndQuery == "/sso/LogoutUser").Body);
@@ -84,21 +100,28 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C3_C5_ListsCloudEnvironmentsThatConnectAsRestEnvironments()
+        public async Task C3_C5_RefreshAddsANewCloudEnvironmentThatConnectsAsARestEnvironment()
         {
             using var srv = new LocalServer();
+            int gets = 0;
             srv.On("POST /sso/LoginUser", 200, LoginOk)
-               .On("GET /api/environments", 200, EnvList.Replace("{url}", srv.BaseUrl))
+               .On("GET /api/environments", r => new LocalServer.Reply { Body = ++gets == 1 ? NoEnvs : EnvList.Replace("{url}", srv.BaseUrl) })
                .On("GET /api/status", 200, "{\"webVersion\":\"11.1.0\",\"iServerVersion\":\"11.1.0\"}");
             var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
+            var envs = new EnvHarness(service);
+            await envs.Service.GetEnvironments(); // signed in: the cloud's list (empty yet) loads in the background
+            await Poll.Until(() => gets == 1);
+            ChangeEnvironmentMessage added = null;
+            envs.Messenger.Register<ChangeEnvironmentMessage>(this, m => added = m);
 
-            var list = await service.GetEnvironments();
+            await envs.Service.RefreshCloudEnvironments();
 
-            var get = srv.Requests.Single(r => r.Method == "GET");
+            var get = srv.Requests.Last(r => r.Method == "GET");
             Assert.Equal("/api/environments?sortBy=Name&onlyActiveEnvironments=true", get.PathAndQuery);
             Assert.Equal("tok1", get.Headers["token"]);
             Assert.Equal("0", get.Headers["appKey"]);
-            var cloudEnv = Assert.Single(list);
+            Assert.Equal(EnvironmentAction.Add, added.ChangeType);
+            var cloudEnv = (CloudEnvironment)Assert.Single(added.WorkstationEnvironments.Values);
             Assert.Equal(CloudEnvironmentState.Running, cloudEnv.EnvironmentState);
 
             // C5: ObjectsBrowsingViewModel hands this DTO to the connection window as a new REST environment (B1/B2 follow);
@@ -111,21 +134,29 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C4_StartStopRestartTerminatePostTheEnvironmentIds()
+        public async Task C4_StartStopRestartTerminatePostTheEnvironmentIdAndUpdateItsState()
         {
             using var srv = new LocalServer();
-            srv.On("POST /sso/LoginUser", 200, LoginOk);
+            srv.On("POST /sso/LoginUser", 200, LoginOk).On("GET /api/environments", 200, EnvList.Replace("{url}", srv.BaseUrl));
             foreach (var (action, state) in new[] { ("start", "Starting"), ("stop", "Stopping"), ("restart", "Rebooting"), ("terminate", "Terminating") })
                 srv.On("POST /api/environments/" + action, 200, "{\"success\":true,\"data\":{\"environmentId\":7,\"environmentState\":\"" + state + "\"}}");
             var (service, _) = Services(Settings(srv, "ann@x.org", "pw1"));
-            var envs = new List<CloudEnvironmentDTO> { new CloudEnvironmentDTO { Id = 7 } };
+            var envs = new EnvHarness(service);
+            ChangeEnvironmentMessage changed = null;
+            envs.Messenger.Register<ChangeEnvironmentMessage>(this, m => changed = m);
+            await envs.Service.GetEnvironments(); // signed in: the cloud's environments arrive in the background
+            await Poll.Until(() => changed != null);
+            var env7 = (CloudEnvironment)Assert.Single(changed.WorkstationEnvironments.Values);
 
-            Assert.Equal(CloudEnvironmentState.Starting, await service.StartEnvironments(envs));
-            Assert.Equal(CloudEnvironmentState.Stopping, await service.StopEnvironments(envs));
-            Assert.Equal(CloudEnvironmentState.Rebooting, await service.RestartEnvironments(envs));
-            Assert.Equal(CloudEnvironmentState.Terminating, await service.TerminateEnvironments(envs));
+            foreach (var (action, state) in new[] { (CloudEnvironmentAction.Start, CloudEnvironmentState.Starting), (CloudEnvironmentAction.Stop, CloudEnvironmentState.Stopping),
+                                                    (CloudEnvironmentAction.Restart, CloudEnvironmentState.Rebooting), (CloudEnvironmentAction.Terminate, CloudEnvironmentState.Terminating) })
+            {
+                Assert.True(await envs.Service.ManageCloudEnvironmentStatus(env7, action));
+                Assert.Equal(EnvironmentAction.Update, changed.ChangeType);
+                Assert.Equal(state, ((CloudEnvironment)await envs.Service.GetEnvironment("7")).EnvironmentState);
+            }
 
-            var posts = srv.Requests.Where(r => r.PathAndQuery.StartsWith("/api/")).ToList();
+            var posts = srv.Requests.Where(r => r.Method == "POST" && r.PathAndQuery.StartsWith("/api/")).ToList();
             Assert.Equal(new[] { "/api/environments/start", "/api/environments/stop", "/api/environments/restart", "/api/environments/terminate" }, posts.Select(r => r.PathAndQuery));
             Assert.All(posts, r => Assert.Equal("[7]", r.Body));
             Assert.All(posts, r => Assert.Equal("tok1", r.Headers["token"]));

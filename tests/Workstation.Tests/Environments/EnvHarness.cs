@@ -36,7 +36,8 @@ namespace Workstation.Tests.Environments
             Workstation.Utils.Constants.LocalizedConstantsService = RestSession.PlaceholderTexts().Object;
         }
 
-        public EnvHarness()
+        /// <param name="cloud">The cloud service (C1, C3, C4); a mock when none is given.</param>
+        public EnvHarness(ICloudManagerServices cloud = null)
         {
             var constants = RestSession.PlaceholderTexts().Object;
             var settings = new Mock<ISettings>();
@@ -44,7 +45,7 @@ namespace Workstation.Tests.Environments
             Db.Setup(d => d.GetEnvironments()).ReturnsAsync(new List<EnvironmentDTO>());
             Db.Setup(d => d.UpsertEnvironmentDTO(It.IsAny<EnvironmentDTO>())).ReturnsAsync((EnvironmentDTO e) => new EnvironmentDTO(e) { Id = e.Id > 0 ? e.Id : 7 });
             var locator = new Mock<IWorkstationServiceLocator>();
-            Service = new Located(settings.Object, Db.Object, Messenger, new Mock<ICloudManagerServices>().Object, constants,
+            Service = new Located(settings.Object, Db.Object, Messenger, cloud ?? new Mock<ICloudManagerServices>().Object, constants,
                 new RestEnvironmentPAManageService(constants, Messenger), locator.Object);
             Rest = RestSession.Service(Service, Messenger);
             locator.Setup(l => l.GetInstance<IRestService>()).Returns(Rest);
