@@ -20,6 +20,7 @@ using Workstation.Model.Services.Rest;
 using Workstation.Model.Services.RestServer;
 using Workstation.Model.Utils;
 using Workstation.Utils;
+using Workstation.ViewModel;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.ConstantData;
 using Workstation.Model.Domain.Local;
@@ -28,6 +29,7 @@ using Workstation.Tests.Support;
 using static Workstation.Tests.Support.Poll;
 using Workstation.ViewModel.Dialogs;
 using Workstation.ViewModel.Services;
+using Workstation.ViewModel.Services.Messages;
 using Workstation.ViewModel.Services.Operations;
 using Workstation.ViewModel.Services.Widgets;
 using Xunit;
@@ -108,14 +110,20 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public void D4_SearchKeywordMatchesNamesAndFolderModeHasItsArrangeList()
+        public void D4_SearchBoxSendsItsKeywordsToItsWindowAndFolderModeHasItsArrangeList()
         {
             var data = new ArrangeByData();
             var arrange = new ArrangeByService(data);
+            var search = new SearchCtrlViewModel(messenger) { WindowId = "w1" };
+            search.Initialize(new MainViewModelStatus());
+            var searches = new List<object>();
+            messenger.Register<MainViewModelStatusChangedMsg>(this, "w1", m => { if (m.ChangedUIElement == ChangedStatusElement.SearchBy) searches.Add(m.NewValue); });
 
-            Assert.True("Quarterly Sales".Contains("sales", SearchOptions.Default));
-            Assert.False("Quarterly Sales".Contains("sales", SearchOptions.CaseSensitive));
-            Assert.True("Anything".Contains("", SearchOptions.Default));
+            search.SearchKeyWords = "sales";
+            search.SearchCommand.Execute(null);
+            search.CleanKeyWordsCommand.Execute(null);
+
+            Assert.Equal(new object[] { new KeyValuePair<string, SearchOptions>("sales", SearchOptions.Default), new KeyValuePair<string, SearchOptions>("", SearchOptions.Default) }, searches);
             Assert.Same(data.FolderModeArrangeByList, arrange.GetData(SmartFolder.Folder, null));
             Assert.Same(data.MyLibraryArrangeByList, arrange.GetData(SmartFolder.MyLibrary, null));
         }
@@ -224,18 +232,17 @@ namespace Workstation.Tests.Browsing
             var aWider = new AccessControlListDTO { TrusteeId = "A", Rights = AccessPermission.FullPermission, Type = TrusteeType.User };
             var everyone = ACLHelper.GetEveryOneGroupDeniedDTO();
 
-            // The Security tab's search, as ObjectPropertiesViewModel.Search runs it; the trustee it finds is added
-            // as ACLManagementViewModel.AddNewTrusteeCommand adds one.
-            var found = Assert.Single(await new RestAPIUserGroupServiceLookups(f.Rest, f.Texts.Object).SearchUsersAndUserGroupsByName(f.Env, "Bob"));
+            // ACLManagementViewModel can't run under Mono (its trustee items, WidgetCollectionDataItem, hold a WPF Visibility): the search and the PUT get plain data.
+            Assert.Equal("Bob", Assert.Single(await new RestAPIUserGroupServiceLookups(f.Rest, f.Texts.Object).SearchUsersAndUserGroupsByName(f.Env, "Bob")).Name);
             var added = new[] { aWider }.ToACLDataObjects();
-            added.Add(new AccessControlListDataObject { Id = found.Id, TrusteeName = found.Name, TrusteeType = (TrusteeType)found.Subtype, ACLGroup = AccessControlGroup.View });
+            added.Add(new AccessControlListDataObject { Id = "B", TrusteeType = TrusteeType.User, ACLGroup = AccessControlGroup.View });
             await f.Actions.UpdateEVRELORObjectACL(f.Env, f.Project.ProjectDTO, Dossier("D1", "Sales").EVRELORObjectDTO,
                 new[] { a, everyone }.ToACLDataObjects(), added);
 
             Assert.StartsWith("/api/searches/results?type=34&", f.Last("GET").PathAndQuery);
             Assert.Contains("name=Bob", f.Last("GET").PathAndQuery);
             var ops = ((JArray)Body(f.Last("PUT"))["acl"]).Select(o => (string)o["op"] + " " + (string)o["trustee"] + " " + (bool)o["denied"]).ToList();
-            // A new trustee starts at View: browse, read, use and execute granted, the rest denied.
+            // View: browse, read, use and execute granted, the rest denied.
             Assert.Equal(new[] { "REPLACE A False", "ADD B False", "ADD B True", "REMOVE " + UserManagementConstants.EVERYONE_GROUP_ID + " True" }, ops);
         }
 
