@@ -43,7 +43,8 @@ namespace Workstation.Tests.Editors
                 srv.Server.On("POST /servlet/taskProc", 200, "{\"cubeId\":\"C7\"}");
                 var vm = NewViewModel(srv);
 
-                Assert.NotNull(vm.Initialize("main", srv.Project, "Orders", DatasetWindowType.ImportDatasetWindow));
+                // With no name, as SmartFolderCtrlViewModel and DataEditorHelpers open it.
+                Assert.NotNull(vm.Initialize("main", srv.Project, null, DatasetWindowType.ImportDatasetWindow));
                 _datasetApi.Title = "Orders import";
                 var answer = await vm.SendAsync("{\"taskId\":\"ImportFile\",\"fileName\":\"orders.csv\",\"myFile\":\"" +
                     Convert.ToBase64String(Encoding.UTF8.GetBytes("id,qty\n1,5")) + "\"}");
@@ -90,7 +91,7 @@ namespace Workstation.Tests.Editors
             using (var srv = new RestSession())
             {
                 var vm = NewViewModel(srv);
-                vm.Initialize("main", srv.Project, "Orders", DatasetWindowType.ImportDatasetWindow);
+                vm.Initialize("main", srv.Project, null, DatasetWindowType.ImportDatasetWindow);
 
                 var answer = await vm.SendAsync(body);
 
