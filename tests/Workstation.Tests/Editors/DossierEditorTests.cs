@@ -17,7 +17,8 @@ using Xunit;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>F1, F2, F3, F5, F6, F7: the dossier editor's view model, the component being a mock.</summary>
+    /// <summary>F1, F2, F3, F5, F6, F7: the dossier editor's view model, the component being a mock.
+    /// F8 (the editor's menus passed to the component) has no test: DossierMenuItemViewModel builds them as MenuDataItems, which hold a WPF Visibility Mono cannot load.</summary>
     public class DossierEditorTests
     {
         private readonly Mock<IOnetierSingleInstance> _onetier = new Mock<IOnetierSingleInstance>();
