@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -6,16 +7,20 @@ using System.Threading.Tasks;
 using Moq;
 using Newtonsoft.Json.Linq;
 using Workstation.Model;
+using Workstation.Model.Domain;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
 using Workstation.Tests.Support;
+using Workstation.Utils;
 using Workstation.View.Services;
+using Workstation.View.Services.BrowsingDialogMessages;
 using Workstation.ViewModel.Enums;
 using Workstation.ViewModel.Managers;
 using Workstation.ViewModel.Services;
 using Workstation.ViewModel.Services.Menu;
+using Workstation.ViewModel.Services.Operations;
 using Workstation.ViewModel.Widgets.Menus;
 using Workstation_Integration;
 using Xunit;
@@ -23,11 +28,15 @@ using Xunit;
 namespace Workstation.Tests.Editors
 {
     /// <summary>
-    /// I1, I2: a script's bytes go to the server and come back, through the REST data service the
-    /// command manager calls (its dialogs and busy indicator need the WPF dispatcher).
+    /// I1, I2: a script's bytes go to the server (through the command manager, its dialogs answered
+    /// as messages) and come back through the REST data service the command manager calls.
     /// </summary>
     public class ScriptTests
     {
+        /// <summary>
+        /// I1's command: its open and save dialogs are answered as WindowService answers them when
+        /// the user picks a file, then a folder and a name.
+        /// </summary>
         [Fact]
         public async Task I1_UploadedScriptIsSavedInTheChosenFolder()
         {
@@ -35,11 +44,23 @@ namespace Workstation.Tests.Editors
             {
                 srv.Server.On("POST /api/scripts/", 200, "{\"id\":\"S9\"}");
                 var code = Encoding.UTF8.GetBytes("print('ok')\n");
+                var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".py");
+                File.WriteAllBytes(file, code);
+                Constants.LocalizedConstantsService = srv.Texts.Object;
+                srv.Messenger.Register<CreateSystemOpenFileDialogMessage>(this, m => m.Execute(new Uri(file)));
+                srv.Messenger.Register<CreateGenericSaveDialogMessage>(this, m =>
+                    m.Execute(new RestFolder(srv.Project, new FolderDTO { Id = "F1" }), "clean", false, PromptOption.ShowPromptAndDiscardCurrentAnswers, false));
+                try
+                {
+                    await new CommandManagerService(srv.Actions, Mock.Of<ICertifyRestObjectService>(), srv.Texts.Object, srv.Messenger)
+                        .UploadScript(new List<IWorkstationEnvironment> { srv.Environment }, "main");
+                    await Poll.Until(() => srv.Server.Requests.Count == 1);
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
 
-                var id = await srv.Actions.SaveScriptContent(srv.Environment.EnvironmentDTO, srv.Project.ProjectDTO, new FolderDTO { Id = "F1" },
-                    "clean", Convert.ToBase64String(code), ClientObjectType.PythonScript);
-
-                Assert.Equal("S9", id);
                 var body = JObject.Parse(srv.Server.Requests.Single().Body);
                 Assert.Equal("python", (string)body["type"]);
                 Assert.Equal("F1", (string)body["folderId"]);

@@ -58,6 +58,7 @@ namespace Workstation.ViewModel.Services.Menu
             topFileMenu.MenuList.AddItemToSection(MenuSectionType.Create, _menuFactory.GetMenu(MenuItems.FileNewFolder));
             topFileMenu.MenuList.AddItemToSection(MenuSectionType.Create, _menuFactory.GetMenu(MenuItems.FileNewDossier));
             topFileMenu.MenuList.AddItemToSection(MenuSectionType.Create, _menuFactory.GetMenu(MenuItems.FileNewHyperCard));
+            topFileMenu.MenuList.AddItemToSection(MenuSectionType.Create, _menuFactory.GetMenu(MenuItems.FileUploadScript));
             topFileMenu.MenuList.AddItemToSection(MenuSectionType.Create, _menuFactory.GetMenu(MenuItems.FileNewApplicationWindow));
 
             topFileMenu.MenuList.AddItemToSection(MenuSectionType.Execute, _menuFactory.GetMenu(MenuItems.FileOpenLocalDossier));
