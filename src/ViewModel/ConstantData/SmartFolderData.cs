@@ -29,6 +29,8 @@ namespace Workstation.ViewModel.ConstantData
                 new WidgetCollectionDataItem<SmartFolder>() {GroupName = Constants.DOCUMENTS, DataItem = SmartFolder.HyperCards},
                 new WidgetCollectionDataItem<SmartFolder>() {GroupName = Constants.DOCUMENTS, DataItem = SmartFolder.Reports},
                 new WidgetCollectionDataItem<SmartFolder>() {GroupName = Constants.DOCUMENTS, DataItem = SmartFolder.Datasets},
+                new WidgetCollectionDataItem<SmartFolder>() {GroupName = Constants.DOCUMENTS, DataItem = SmartFolder.DataPrep},
+                new WidgetCollectionDataItem<SmartFolder>() {GroupName = Constants.DOCUMENTS, DataItem = SmartFolder.Scripts},
 
                 //Manage
                 new WidgetCollectionDataItem<SmartFolder>() {GroupName = Constants.MANAGE, DataItem = SmartFolder.Environments},
