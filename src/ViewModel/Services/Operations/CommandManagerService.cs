@@ -142,6 +142,7 @@ namespace Workstation.ViewModel.Services.Operations
             var extension = _fileExtensionToClientTypeDict
                 .FirstOrDefault(x => x.Value == restScript.WorkstationObjectType).Key;
             // Create temp file
+            Directory.CreateDirectory($"{Path.GetTempPath()}{Constants.SCHEMA_DOMAIN}");
             var tempFile = $"{Path.GetTempPath()}{Constants.SCHEMA_DOMAIN}\\{restScript.Name.ConvertToValidFileName()}{extension}";
             
             var result = await DownloadScriptToLocal(restScript, tempFile, windowId);
