@@ -320,6 +320,7 @@ namespace Workstation.ViewModel.Widgets
             // _filterViews stays null when filtering is refused. Every listed trustee is
             // rechecked, and a trustee whose stored filter is empty gets no applied flag.
             AclInfo?.TrusteeList?.Select(item => item.DataItem)?.ForEach(acl => acl.IsRowLevelFilterApplied = IsRowLevelFilterExisting(acl.Id, _filterViews));
+            RemoveRowLevelFilterCommand.RaiseCanExecuteChanged();
         }
 
         private async Task AddRowLevelFilterInfo(AccessControlListDataObject newTrustee)
@@ -340,6 +341,7 @@ namespace Workstation.ViewModel.Widgets
                 {
                     _filterViews[newTrustee.Id] = filterViewDTO.Views[newTrustee.Id];
                     newTrustee.IsRowLevelFilterApplied = true;
+                    RemoveRowLevelFilterCommand.RaiseCanExecuteChanged();
                 }
             }
         }
@@ -466,6 +468,7 @@ namespace Workstation.ViewModel.Widgets
             {
                 //when the user is the trustee we need to set the icon
                 itemInfo.DataItem.IsRowLevelFilterApplied = !newFilterDTO.IsEmpty();
+                RemoveRowLevelFilterCommand.RaiseCanExecuteChanged();
             }
         }
 
