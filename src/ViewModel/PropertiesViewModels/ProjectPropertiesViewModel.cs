@@ -37,8 +37,8 @@ namespace Workstation.ViewModel.PropertiesViewModels
 {
     /// <summary>
     /// View model for the project properties dialog. Each tab (cache, dataset quota, application
-    /// access) loads lazily the first time it is selected. Apply saves only the sections whose
-    /// changed flag is set.
+    /// access) loads lazily the first time it is selected, and again after Refresh. Apply saves only
+    /// the sections whose changed flag is set.
     /// </summary>
     public class ProjectPropertiesViewModel : PropertiesViewModelBase<ProjectPropertiesViewModel>, IDisposable
     {
@@ -440,7 +440,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
                 _IsCacheGoverningSettingsChanged = false;
                 ApplyChangesCommand.RaiseCanExecuteChanged();
 
-                // The tab loads only once per dialog. Switching back to it keeps the user's
+                // The tab loads only once until Refresh. Switching back to it keeps the user's
                 // unsaved edits and does not fetch again.
                 _isCacheGoverningSettingsLoaded = true;
             }
@@ -461,6 +461,15 @@ namespace Workstation.ViewModel.PropertiesViewModels
 
                 IsApplicationAccessInfoLoaded = true;
             } 
+        }
+
+        protected override void Reload()
+        {
+            // The tabs load again when next shown, the one on view at once, as on opening.
+            _isCacheGoverningSettingsLoaded = _isQuotaLoaded = IsApplicationAccessInfoLoaded = false;
+            base.Reload();
+            if (SelectedTab != null)
+                LoadExtraProperties(SelectedTab.DataItem.TabType).RunAsyncNoAwait();
         }
 
         #region Cache Governing
@@ -543,7 +552,7 @@ namespace Workstation.ViewModel.PropertiesViewModels
                 var projectQuota = await _projectPropertiesService.GetProjectQuotaSetting(environmentDTO, projectDTO);
                 ProjectDataQuota = projectQuota;
                 var usersQuotaSetting = await _projectPropertiesService.GetUsersQuotaSetting(environmentDTO, projectDTO);
-
+                UsersQuotaList.Clear();
                  foreach (var item in usersQuotaSetting)
                 {
                     var newItem = new UserQuotaDataItem(new UserQuotaDTO()

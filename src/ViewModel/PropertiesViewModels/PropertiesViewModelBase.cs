@@ -283,10 +283,13 @@ namespace Workstation.ViewModel.PropertiesViewModels
         private RelayCommand _refresh;
 
         /// <summary>
-        /// Loads the source object again, as opening the window does: setting it fills the name,
-        /// title and id, and the derived view models fetch its details from the server again.
+        /// Loads what the window shows again, as opening it does: setting the source object again
+        /// fills the name, title and id (the object and project windows then fetch its details
+        /// from the server again), and a derived view model reloads the rest in Reload.
         /// </summary>
-        public RelayCommand Refresh => _refresh ?? (_refresh = new RelayCommand(() => SourceObject = SourceObject));
+        public RelayCommand Refresh => _refresh ?? (_refresh = new RelayCommand(Reload));
+
+        protected virtual void Reload() => SourceObject = SourceObject;
 
         //
         // This will be used by all the property tabs...

@@ -9,6 +9,7 @@ using Workstation.Model.Services;
 using Workstation.Model.Utils.UserManagement;
 using Workstation.ViewModel.Classes;
 using Workstation.ViewModel.Enums;
+using Workstation.ViewModel.Extensions;
 using Workstation.ViewModel.Interfaces;
 using Workstation.ViewModel.Managers;
 using Workstation.ViewModel.Services;
@@ -61,6 +62,12 @@ namespace Workstation.ViewModel.PropertiesViewModels
 
       // Plugin tabs are loaded before the email lookup so they do not wait on the server call.
       await FillAdditionalInfo(restUser);
+    }
+
+    protected override void Reload()
+    {
+      base.Reload();
+      FillAdditionalInfo(RestUser).RunAsyncNoAwait();
     }
 
     public new RestUser RestUser
