@@ -273,6 +273,7 @@ namespace Workstation.Utils
         public static readonly string FILTER_VALUES = "FilterValues";
         public static readonly string TABLE_OF_CONTENTS_KEY = "ui.toc";
         public static readonly string LIBRARY_URL_CUSTOMIZATION_OPTIONS = "CustomizationOptions";
+        public static readonly string LIBRARY_URL = "LibraryUrl";
         /// <summary>
         /// JSON passed as a query value; the quotes and braces rely on being escaped when the query
         /// string is built.

@@ -85,6 +85,7 @@ namespace Workstation.Model.Utils
                                                 {
                                                     { Constants.OBJECT_ID, platformAnalyticsDossierId },
                                                     { Constants.PROJECT_ID, platformAnalyticsProjectId },
+                                                    { Constants.LIBRARY_URL, dossierServerURL },
                                                     { Constants.FILTER_KEY, platformAnalyticsFilterKey },
                                                     { Constants.LIBRARY_URL_CUSTOMIZATION_OPTIONS, customizationOptions.ToQueryString() },
                                                     { Constants.FILTER_VALUES,  
@@ -125,6 +126,7 @@ namespace Workstation.Model.Utils
                                                         {
                                                             { Constants.OBJECT_ID, platformAnalyticsDossierId },
                                                             { Constants.PROJECT_ID, platformAnalyticsProjectId },
+                                                            { Constants.LIBRARY_URL, dossierServerURL },
                                                             { Constants.LIBRARY_URL_CUSTOMIZATION_OPTIONS, customizationOptions.ToQueryString() },
                                                         };
 
@@ -157,6 +159,7 @@ namespace Workstation.Model.Utils
                                                 {
                                                     { Constants.OBJECT_ID, platformAnalyticsDossierId },
                                                     { Constants.PROJECT_ID, platformAnalyticsProjectId },
+                                                    { Constants.LIBRARY_URL, dossierServerURL },
                                                     { Constants.FILTER_KEY, Constants.PA_USER_ACTIVITY_FILTER_KEY },
                                                     { Constants.LIBRARY_URL_CUSTOMIZATION_OPTIONS, customizationOptions.ToQueryString() },
                                                     { Constants.FILTER_VALUES,  

@@ -302,6 +302,7 @@ namespace Workstation.Tests.Browsing
             Assert.StartsWith("http://127.0.0.1:8080/Assets/Embedded/ProjectAnalytics.html?", url);
             var q = Uri.UnescapeDataString(url);
             Assert.Contains("ProjectId=PA1", q);
+            Assert.Contains("LibraryUrl=http://127.0.0.1:8080/Library/", q);
             Assert.Contains("META\\:P1\\:D1", q);
         }
 
