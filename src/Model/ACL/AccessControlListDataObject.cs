@@ -297,10 +297,8 @@ namespace Workstation.Model.ACL
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.</returns>
         public override int GetHashCode()
         {
-            // Uses TrusteeName, which Equals ignores, so objects that are equal may hash
-            // differently.
-            return (((2 | (int)TrusteeType) << 1 | (TrusteeName == null ? 1 : TrusteeName.GetHashCode())) << 1 |
-                    (Id == null ? 1 : Id.GetHashCode()));
+            // Uses only the fields that Equals compares, so equal objects hash alike.
+            return Id == null ? 1 : ((2 | (int)TrusteeType) << 1 | Id.GetHashCode());
         }
 		#endregion
 	}
