@@ -209,9 +209,9 @@ namespace Workstation.Model.DTO.Cloud
                         // Purpose matching is case-insensitive and by substring, so any purpose
                         // containing the tag qualifies; the first match wins.
                         var iServer = instances.Where(ci => ci.instancePurpose != null && ci.instancePurpose.ToLower().Contains(ISERVER_PURPOSE_TEXT)).FirstOrDefault();
-                        // The server name is always the local address once any instance exists,
-                        // whatever instance was found.
-                        _environmentDTO.IServerName = _DEFAULT_IServerAddress;
+                        // The server name is the matched instance's public IP, or the local address
+                        // when no instance matches.
+                        _environmentDTO.IServerName = iServer != null ? iServer.instancePublicIP : _DEFAULT_IServerAddress;
                         
                         if (iServer != null)
                         {                          
