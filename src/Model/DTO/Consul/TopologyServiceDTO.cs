@@ -46,7 +46,7 @@ namespace Workstation.Model.DTO.Consul
         {
             // Matching ids let services of the same type share one instance, e.g. ids 5 and 5 are
             // shared, 5 and 7 are rejected.
-            if (_serviceType.Id == 0 || serviceType?.Id == _serviceType.Id) {
+            if (serviceType != null && (_serviceType.Id == 0 || serviceType.Id == _serviceType.Id)) {
                 _serviceType = serviceType;
                 return true;
             }
