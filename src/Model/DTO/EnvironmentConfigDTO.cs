@@ -20,7 +20,7 @@ namespace Workstation.Model.DTO
             set
             {
                 // A "null" text gives null paInfo and leaves both properties null.
-                var paInfo = JsonConvert.DeserializeObject<PlatformAnalyticsEnvInfoDTO>(value);
+                var paInfo = value == null ? null : JsonConvert.DeserializeObject<PlatformAnalyticsEnvInfoDTO>(value);
                 PAConfigEnvironmentUrl = paInfo?.EnvironmentURL;
                 PAConfigProjectId = paInfo?.ProjectId;
             }
