@@ -41,12 +41,12 @@ namespace Workstation.Model.DTO
         public string ProjectId { get; set; }
 
         /// <summary>
-        /// Owner and Author are IOwner arrays filled through ConcreteConverter as UserDTO.
+        /// Owner and Author are IOwner arrays filled through ConcreteConverter as UserDTO[].
         /// </summary>
-        [JsonConverter(typeof(ConcreteConverter<UserDTO>))]
+        [JsonConverter(typeof(ConcreteConverter<UserDTO[]>))]
         public IOwner[] Owner { get; set; }
 
-        [JsonConverter(typeof(ConcreteConverter<UserDTO>))]
+        [JsonConverter(typeof(ConcreteConverter<UserDTO[]>))]
         public IOwner[] Author { get; set; }
 
         /// <summary>

@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using Workstation.Model;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
+using Workstation.Model.DTO.UserManagement;
 using Workstation.Model.Enums;
 using Workstation.Model.Extensions;
 using Workstation.Model.Exceptions;
@@ -88,6 +89,17 @@ namespace Workstation.Tests.Browsing
             var ex = await Record.ExceptionAsync(async () => Assert.Null(await f.Actions.GetPublishInformation(f.Env, f.Project.ProjectDTO, "D1")));
 
             Assert.Equal(throws, ex is WorkstationWebException);
+        }
+
+        [Fact]
+        public async Task PublishInformationReadsItsOwnerAndAuthorLists()
+        {
+            f.Server.On("GET /api/library/D1", 200, "{\"id\":\"D1\",\"owner\":[{\"id\":\"U1\",\"name\":\"Ann\"}],\"author\":[{\"id\":\"U2\",\"name\":\"Bo\"}]}");
+
+            var info = await f.Actions.GetPublishInformation(f.Env, f.Project.ProjectDTO, "D1");
+
+            Assert.Equal("U1", Assert.IsType<UserDTO>(Assert.Single(info.Owner)).Id);
+            Assert.Equal("U2", Assert.IsType<UserDTO>(Assert.Single(info.Author)).Id);
         }
 
         [Fact]
