@@ -117,6 +117,9 @@ namespace Workstation.Model.DTO.UserManagement
                 Login                = usr.Login;
                 DefaultEmailAddress  = usr.DefaultEmailAddress;
                 IsEnabled            = usr.IsEnabled;
+                UseStandardAuthentication = usr.UseStandardAuthentication;
+                Initials             = usr.Initials;
+                Source               = usr.Source;
 
                 // The list is copied so the two users can add or remove groups independently. The
                 // group objects themselves are still shared.
