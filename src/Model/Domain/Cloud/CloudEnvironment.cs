@@ -168,8 +168,8 @@ namespace Workstation.Model.Domain.Cloud
                 return false;
             }
 
-            // Equality depends only on the wrapped EnvironmentDTO, while GetHashCode also mixes in
-            // the name, id and creation date.
+            // Equality depends only on the wrapped EnvironmentDTO, and GetHashCode hashes that same
+            // DTO.
             if (!object.Equals(this.EnvironmentDTO, env.EnvironmentDTO))
             {
                 return false;
@@ -180,9 +180,8 @@ namespace Workstation.Model.Domain.Cloud
 
         public override int GetHashCode()
         {
-            // Hashes are folded with shift and xor, and each null part contributes 1.
-            return (((2 ^ DateCreated.ToString().GetHashCode()) << 1 ^(Name == null ? 1:Name.GetHashCode())) << 1 ^(EnvironmentDTO == null ? 1:EnvironmentDTO.GetHashCode()))
-                << 1 ^(Id == null ? 1:Id.GetHashCode());
+            // A null DTO contributes 1.
+            return 2 ^ (EnvironmentDTO == null ? 1 : EnvironmentDTO.GetHashCode());
         }
     }
 }

@@ -129,8 +129,8 @@ namespace Workstation.Model.Domain.Local
         }
 
         /// <summary>
-        /// Every LocalProject is equal to every other, matching the single fixed Id. The hash still
-        /// varies by DateCreated and Name, so equal instances can hash differently.
+        /// Every LocalProject is equal to every other, matching the single fixed Id. The hash is
+        /// taken from that Id, so equal instances hash alike.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -144,7 +144,7 @@ namespace Workstation.Model.Domain.Local
 
         public override int GetHashCode()
         {
-            return (2 ^ DateCreated.ToString().GetHashCode()) << 1 ^ ((Name != null) ? Name.GetHashCode() : 1);
+            return Id.GetHashCode();
         }
 
         public string Id

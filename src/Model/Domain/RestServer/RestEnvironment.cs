@@ -150,10 +150,8 @@ namespace Workstation.Model.Domain.RestServer
 
         public override int GetHashCode()
         {
-            // Calls Id.GetHashCode through the DTO Id, and includes DateCreated's text form in the
-            // hash.
-            return (((2 ^ DateCreated.ToString().GetHashCode()) << 1 ^ EnvironmentDTO.GetHashCode()) << 1 ^
-                (Id == null ? 1 : Id.GetHashCode()));
+            // Uses only the DTO and its Id, which Equals compares, so equal environments hash alike.
+            return (2 ^ EnvironmentDTO.GetHashCode()) << 1 ^ (Id == null ? 1 : Id.GetHashCode());
         }
 
         public ConfigurationProject ConfigurationProject { get; private set; }
