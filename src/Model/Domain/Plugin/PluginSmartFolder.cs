@@ -223,7 +223,7 @@ namespace Workstation.Model.Domain.Plugin
         private void HandlePropertyMenuIsEnabledChanged(object sender, PropertyChangedEventArgs e)
         {
             // The enabled state is tracked only while the button is shown. When it becomes visible
-            // again, it keeps the last enabled value it tracked.
+            // again, the enabled value is read again.
             if (this.CanShowPluginFolderCreateButton && this._linkedPlusButtonMenu != null)
             {
                 this.CanTriggerPluginFolderCreateButton = this._linkedPlusButtonMenu.IsEnabled;
@@ -235,6 +235,10 @@ namespace Workstation.Model.Domain.Plugin
             if (this._linkedPlusButtonMenu != null)
             {
                 this.CanShowPluginFolderCreateButton = this._linkedPlusButtonMenu.IsVisible;
+                if (this.CanShowPluginFolderCreateButton)
+                {
+                    this.CanTriggerPluginFolderCreateButton = this._linkedPlusButtonMenu.IsEnabled;
+                }
             }
         }
 
