@@ -31,6 +31,10 @@ namespace Workstation.Model.Domain.RestServer
                 {
                     throw new ArgumentNullException(nameof(EVRELORObjectDTO));
                 }
+
+                _evrelorObjectDTO = value;
+                RaisePropertyChanged(nameof(EVRELORObjectDTO));
+                RaisePropertyChanged(nameof(Description));
             }
         }
 
