@@ -226,14 +226,11 @@ namespace Workstation.Model.Domain.RestServer
         }
 
         /// <summary>
-        /// Each operand is shifted left one bit before combining, e.g. ((2 ^ h1) &lt;&lt; 1 ^ h2)
-        /// &lt;&lt; 1 ^ h3.
+        /// The hash is taken from UniqueId, the same value that Equals compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return (((2 ^ (EVRELORObjectDTO == null ? 1 : EVRELORObjectDTO.GetHashCode())) << 1 ^
-            (ParentDataObject == null ? 1 : ParentDataObject.GetHashCode())) << 1 ^
-            (Project != null ? Project.GetHashCode() : 1));
+            return Project == null && String.IsNullOrEmpty(_uniqueId) ? 1 : UniqueId.GetHashCode();
         }
     }
 }
