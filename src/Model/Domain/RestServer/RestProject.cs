@@ -108,9 +108,9 @@ namespace Workstation.Model.Domain.RestServer
                 Children = newChildren;
                 return;
             }
-            // An empty list throws here, as does a list whose first item belongs to another
-            // project. The comparison is by reference, unlike the setter, which uses Equals.
-            if (newChildren.Count > 0 && newChildren[0].Project == Project)
+            // An empty list adds nothing, and a list whose first item belongs to another
+            // project throws. The comparison is by reference, unlike the setter, which uses Equals.
+            if (newChildren.Count == 0 || newChildren[0].Project == Project)
             {
                 Children.AddRange(newChildren);
             }
