@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using Workstation.Model.Enums;
 
 namespace Workstation.Model.Exceptions
@@ -16,6 +17,18 @@ namespace Workstation.Model.Exceptions
             ErrorCode = (uint)errorCode;
         }
 
+        protected InvalidDossierOperationException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ErrorCode = info.GetUInt32(nameof(ErrorCode));
+        }
+
         public uint ErrorCode { get; }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue(nameof(ErrorCode), ErrorCode);
+        }
     }
 }

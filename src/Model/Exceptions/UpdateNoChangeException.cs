@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Workstation.Model.Exceptions
 {
@@ -18,6 +19,10 @@ namespace Workstation.Model.Exceptions
         }
         public UpdateNoChangeException(string message, Exception innerException)
             : base(message, innerException)
+        {
+        }
+        protected UpdateNoChangeException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
     }
