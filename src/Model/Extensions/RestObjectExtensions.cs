@@ -21,7 +21,7 @@ namespace Workstation.Model.Extensions
         /// Ancestors will be the instance of the folder1 followed by the instance of the Folder2
         /// 2. We are interested to get the next-level parent node of the dataObject, which is provided at the end of the Ancestors array
         /// 3. The Ancestors list is always sorted in ascending order, hence the top level folder containing the given dataObject will be at the 0th position followed by its the child node
-        /// hence the dataObject's parent will be the last entry OR the entry with the highest hierarchy "level" value
+        /// hence the dataObject's parent will be the last entry OR the entry with the lowest hierarchy "level" value
         /// 4. "level" is the value defined by Platform API
         /// <returns>returns the next level container node i.e. the parent of the given instance. E.g For an instance of a REport object(such as grid/prompt) the returned instance will be of the RestFolder</returns>
         /// 5. For restObject instance of RestProject this call will return the instance of RestEnvironmentDTO
@@ -38,7 +38,7 @@ namespace Workstation.Model.Extensions
                 // Costs a server round trip each call; the folder branch below does not.
                 var restObjectFromURL = await apiServiceActions.GetExtraInformation<EVRELORObjectDTO>(project.EnvironmentDTO, project.ProjectDTO, restObject.EVRELORObjectDTO);
                 //return the last of the ordered ancestors
-                parentDTO = restObjectFromURL?.Ancestors?.OrderByDescending(p => p.Level).Last();
+                parentDTO = restObjectFromURL?.Ancestors?.OrderByDescending(p => p.Level).LastOrDefault();
             }
             else
             {

@@ -222,7 +222,7 @@ namespace Workstation.ViewModel.WebBrowserBridges
             // level as the parent folder.
             var restObject = extraInfo?.Ancestors?.
                                         OrderByDescending(p => p.Level)
-                                       .Last();
+                                       .LastOrDefault();
 
             // No ancestors gives a null container.
             var restFolder = restObject != null
