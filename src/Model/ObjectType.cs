@@ -67,7 +67,7 @@ namespace Workstation.Model
         ServerDefiniton = 33,
         [Description("User")]
         User = 34,
-        Configuration = 35,
+        Configuration = 36,
         Request = 37,
         Script = 38,
         [Description("Search")]
