@@ -77,9 +77,9 @@ namespace Workstation.Model.Services.Cloud
 
                 // session opened use new settings data
                 _settings.CloudManager.Email = newUser.Email;
-                // userDetails is null when the SSO call returns no body, so this line throws in
-                // that case even though a session was created.
-                _settings.CloudManager.UserName = userDetails.DisplayName;
+                // userDetails is null when the SSO call returns no body; the email then stands in
+                // for the user name, so the session that was created counts as signed in.
+                _settings.CloudManager.UserName = userDetails?.DisplayName ?? newUser.Email;
                 _settings.CloudManager.EncryptedPassword = encryptedPassword;
                 _settings.CloudManager.LastSignInDate = DateTime.Now;
 
