@@ -214,6 +214,28 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
+        public async Task EachSignedInUserIsSentWithItsOwnSessionToken()
+        {
+            using var srv = new LocalServer();
+            srv.On("POST /sso/LoginUser", r => new LocalServer.Reply { Body = "{\"ResponseCode\":0,\"ResponseBody\":\"" + (r.Body.Contains("ann@x.org") ? "tokA" : "tokB") + "\"}" })
+               .On("GET /api/environments", 200, NoEnvs);
+            var rest = new CloudRestService(new HttpClient());
+            CloudManagerServices For(string email)
+            {
+                var settings = new Mock<ISettings>();
+                settings.Setup(s => s.CloudManager).Returns(Settings(srv, email, "pw1"));
+                return new CloudManagerServices(rest, settings.Object);
+            }
+            var (ann, bob) = (For("ann@x.org"), For("bob@x.org"));
+
+            await ann.GetEnvironments();
+            await bob.GetEnvironments();
+            await ann.GetEnvironments(); // ann's token is cached: she does not sign in again
+
+            Assert.Equal(new[] { "tokA", "tokB", "tokA" }, srv.Requests.Where(r => r.Method == "GET").Select(r => r.Headers["token"]));
+        }
+
+        [Fact]
         public async Task CloudErrorResponseThrowsItsMessage()
         {
             using var srv = new LocalServer();

@@ -112,9 +112,8 @@ namespace Workstation.Model.Services.Cloud
         /// </summary>
         private void EnsureClientHeaders()
         {
-            // The header removal is needed because GetClient skips adding headers while
-            // APP_HEADER_NAME is present. Removing both lets the next token-bearing call install
-            // the token returned by sign-in. It also keeps the sign-in request itself from
+            // Removing both headers lets the next token-bearing call install the app header
+            // and the token returned by sign-in. It also keeps the sign-in request itself from
             // carrying an old session header.
             _clientToUse.DefaultRequestHeaders.Remove(APP_HEADER_NAME);
             _clientToUse.DefaultRequestHeaders.Remove(SESSION_HEADER_NAME);
@@ -139,7 +138,10 @@ namespace Workstation.Model.Services.Cloud
                     var json = JsonConvert.SerializeObject(new { appKey = APP_KEY, token = _connections[key] });
                     // The token is removed from the cache before the sign-out request is sent. The
                     // local session is dropped even if the request then throws.
-                    _connections.Remove(key);
+                    lock (_connections)
+                    {
+                        _connections.Remove(key);
+                    }
                     var response = await GetClient().PostAsync(cloudSettings?.ServerURL.ToURI(CloudManagementServicesURI.SignOut), new StringContent(json, Encoding.UTF8, "application/json"));
                     // Success is set whenever PostAsync returns. The HTTP status of the sign-out
                     // response is not inspected.
@@ -373,12 +375,16 @@ namespace Workstation.Model.Services.Cloud
                 // _clientToUse is static and shared by every instance and user. The token written
                 // here goes onto default headers that all later requests on this client send.
                 var defaultRequestHeaders = _clientToUse.DefaultRequestHeaders;
-                // Headers are added only when the app header is missing. If a stale token header
-                // is already present, a new sessionToken is not applied until EnsureClientHeaders
-                // removes both headers.
+                // The app header is added only when missing. The session header is replaced
+                // whenever it holds another token, so the given sessionToken is the one sent.
                 if (!defaultRequestHeaders.Contains(APP_HEADER_NAME))
                 {
                     defaultRequestHeaders.TryAddWithoutValidation(APP_HEADER_NAME, APP_KEY.ToString());
+                }
+                IEnumerable<string> currentToken;
+                if (!defaultRequestHeaders.TryGetValues(SESSION_HEADER_NAME, out currentToken) || string.Join(",", currentToken) != sessionToken)
+                {
+                    defaultRequestHeaders.Remove(SESSION_HEADER_NAME);
                     defaultRequestHeaders.TryAddWithoutValidation(SESSION_HEADER_NAME, sessionToken);
                 }
             }
@@ -474,11 +480,11 @@ namespace Workstation.Model.Services.Cloud
             string key = cloudSettings.Email;
             // A cached token is trusted as-is. Expiry is detected only later by RetryTask, through
             // a 401 or a session error code.
-            if (_connections.ContainsKey(key))
+            lock (_connections)
             {
-                currentSession = _connections[key];
+                _connections.TryGetValue(key, out currentSession);
             }
-            else
+            if (currentSession == null)
             {
                 // try logging in automatically
                 string response = await CreateSession(cloudSettings);
@@ -584,7 +590,10 @@ namespace Workstation.Model.Services.Cloud
                     // Dropping the cached token makes the next attempt's GetConnection call
                     // CreateSession again, so each retry signs in afresh. This runs for the GET
                     // timeout case too.
-                    _connections.Remove(cacheKey);
+                    lock (_connections)
+                    {
+                        _connections.Remove(cacheKey);
+                    }
                     // The delay grows linearly with the attempt index. With RETRY_DELAY_MM = 1000,
                     // waits run 0, 1000 and 2000 ms before attempts two to four. The first retry
                     // is immediate, because currentRetry is 0 there.
