@@ -5,9 +5,11 @@ using GalaSoft.MvvmLight.Messaging;
 using Moq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Workstation.Model.Domain;
 using Workstation.Model.Domain.RestServer;
 using Workstation.Model.DTO;
 using Workstation.Model.DTO.Rest.Dataset;
+using Workstation.Model.Enums;
 using Workstation.Model.Exceptions;
 using Workstation.Model.Services;
 using Workstation.Model.Services.Rest;
@@ -22,6 +24,18 @@ namespace Workstation.Tests.Bridges
     /// <summary>The error branches the bridge handlers rest on.</summary>
     public class HandlerFaultTests
     {
+        [Fact]
+        public void EnvironmentHandlerAnswersAnEmptyListWhenNoServerIsDisconnected()
+        {
+            var envs = new Mock<IEnvironmentService>();
+            envs.Setup(s => s.GetEnvironments(It.IsAny<ConnectionStatus>())).ReturnsAsync(new Dictionary<string, IWorkstationEnvironment>());
+            var ok = new Callback();
+
+            new EnvironmentHandler(new Messenger(), envs.Object).GetAvailableEnvironments(ok, new Callback());
+
+            Assert.Empty(JArray.Parse((string)ok.Answer[0]));
+        }
+
         [Fact]
         public void ServerErrorIsAnsweredThroughTheRejectCallbackWithItsCode()
         {

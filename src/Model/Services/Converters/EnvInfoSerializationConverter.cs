@@ -31,8 +31,8 @@ namespace Workstation.Model.Services.Converters
             var restServers = servers
                 ?.Where(x => x is Domain.RestServer.RestEnvironment).ToList();
 
-            // When the list is null or has no RestEnvironment, nothing is written. The property
-            // name may already have been written, which would leave it without a value.
+            // When the list is null, null is written; when it has no RestEnvironment, an empty
+            // array is written, so the property name always gets a value.
             if (!restServers.IsEmpty())
             {
                 var information = restServers.Select(x =>
@@ -50,6 +50,15 @@ namespace Workstation.Model.Services.Converters
                 });
 
                 serializer.Serialize(writer, information);
+            }
+            else if (servers == null)
+            {
+                writer.WriteNull();
+            }
+            else
+            {
+                writer.WriteStartArray();
+                writer.WriteEndArray();
             }
         }
     }
