@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 
 namespace Workstation.Model.Services.Converters
 {
@@ -14,16 +15,16 @@ namespace Workstation.Model.Services.Converters
 
 		public override object ReadJson (JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
-			var strVal = reader.Value?.ToString();
-			long ticks = 0;
+			var strVal = Convert.ToString (reader.Value, CultureInfo.InvariantCulture);
+			double ticks = 0;
 			// Reads the value as milliseconds since the Unix epoch in UTC; for example 86400000
 			// gives 1970-01-02 00:00 UTC.
-			if (long.TryParse(strVal, out ticks)) {
+			if (double.TryParse(strVal, NumberStyles.Float, CultureInfo.InvariantCulture, out ticks)) {
 				var rtn = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 				return rtn.AddMilliseconds (ticks);
 			}
 
-			// A missing or non-integer value becomes DateTime.MinValue instead of an error.
+			// A missing or non-numeric value becomes DateTime.MinValue instead of an error.
 			return default(DateTime);
 		}
 
