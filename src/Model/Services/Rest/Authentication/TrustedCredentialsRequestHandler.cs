@@ -38,9 +38,9 @@ namespace Workstation.Model.Services.Rest.Authentication
                         var msg = new GenericMessage<WindowActions>(WindowActions.Close);
                         _messengerInstance.Send(msg, WindowId);
                     }
-                    // Returning true on the matching response hands it back to CefSharp as
-                    // handled, even when no close message is sent.
-                    return true;
+                    // Returning false on the matching response lets CefSharp continue loading
+                    // it, even when no close message is sent.
+                    return false;
                 }
             }
 
