@@ -99,6 +99,32 @@ namespace Workstation.Tests.Environments
         }
 
         [Fact]
+        public async Task SettingsTest_RejectedBasicLogin_LeavesTheEnvironmentConnected()
+        {
+            var (srv, rest, environments, env) = Connected(AuthenticationMode.Basic);
+            using var _ = srv;
+            srv.On("POST /api/auth/login", 401, "{\"code\":\"ERR003\",\"message\":\"bad credentials\"}");
+
+            var test = await rest.TestEnvironmentSettings(env);
+
+            Assert.NotEqual(ConnectionTestResultValue.AllTestPassed, test.Status);
+            environments.Verify(e => e.DisconnectFromEnvironment(It.IsAny<EnvironmentDTO>()), Times.Never());
+        }
+
+        [Theory]
+        [InlineData("<html><body>401 Authorization Required</body></html>", "text/html")]
+        [InlineData("Unauthorized", "text/plain")]
+        public async Task AuthModes_401WithABodyThatIsNotJson_FallBackToBasic(string body, string contentType)
+        {
+            using var srv = new LocalServer();
+            srv.On("GET /api/config/authModes", r => Reply(401, body, contentType));
+
+            var info = await RestSession.Service().GetAuthenticationInformation(srv.BaseUrl);
+
+            Assert.Equal(AuthenticationMode.Basic, Assert.Single(info.AvailableAuthenticationModes));
+        }
+
+        [Fact]
         public async Task PagedAnswer_TakesItsTotalFromTheHeader()
         {
             var (srv, rest, environments, env) = Connected();

@@ -314,7 +314,7 @@ namespace Workstation.Model.Services.Rest
         /// The browser dialog supplies the first tokens. These are set as headers without cookies
         /// so that the CreateSession POST is authenticated, and its response tokens replace them.
         /// </summary>
-        private async Task<RestSecurityTokens> CreateTrustedSession(EnvironmentDTO env)
+        private async Task<RestSecurityTokens> CreateTrustedSession(EnvironmentDTO env, bool disconnectOnError = true)
         {
             TaskCompletionSource<RestSecurityTokens> callBackTask = new TaskCompletionSource<RestSecurityTokens>();
 
@@ -329,7 +329,7 @@ namespace Workstation.Model.Services.Rest
             SetSessionTokens(env, restSecurityTokens, false);
 
             var sessionParametersContent = new FormUrlEncodedContent(sessionParameters);
-            HttpResponseHeaders headers = await PostAsync(AdminRestServicesURI.CreateSession, env, sessionParametersContent, true);
+            HttpResponseHeaders headers = await PostAsync(AdminRestServicesURI.CreateSession, env, sessionParametersContent, disconnectOnError);
 
             restSecurityTokens = ParseTokens(env, headers);
 
@@ -340,7 +340,7 @@ namespace Workstation.Model.Services.Rest
         /// Basic mode first makes a plain GET to the server root, then creates the session with the
         /// Authorization header set only for the duration of that POST.
         /// </summary>
-        private async Task<RestSecurityTokens> CreateBasicSession(EnvironmentDTO env)
+        private async Task<RestSecurityTokens> CreateBasicSession(EnvironmentDTO env, bool disconnectOnError = true)
         {
             string password = env.EncryptedPassword.DecryptToUnsecureString();
 
@@ -355,7 +355,7 @@ namespace Workstation.Model.Services.Rest
             clientToUse.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", System.Convert.ToBase64String(userNameBytes));
 
             var sessionParametersContent = new FormUrlEncodedContent(GetNewSessionParameters(env));
-            HttpResponseHeaders headers = await PostAsync(AdminRestServicesURI.CreateSession, env, sessionParametersContent, true, clientToUse);
+            HttpResponseHeaders headers = await PostAsync(AdminRestServicesURI.CreateSession, env, sessionParametersContent, disconnectOnError, clientToUse);
 
             // Removes the basic authentication.
             clientToUse.DefaultRequestHeaders.Authorization = null;
@@ -423,7 +423,7 @@ namespace Workstation.Model.Services.Rest
 					parameters.Add(new KeyValuePair<string, string>("password", password));
 					break;
 				case AuthenticationMode.Basic:
-					newTokenSessions = await CreateBasicSession(env);
+					newTokenSessions = await CreateBasicSession(env, disconnectOnError);
 					SetSessionTokens(env, newTokenSessions);
 					return newTokenSessions;
 
@@ -437,7 +437,7 @@ namespace Workstation.Model.Services.Rest
 					SetSessionTokens(env, newTokenSessions);
 					return newTokenSessions;
 				case AuthenticationMode.Trusted:
-					newTokenSessions = await CreateTrustedSession(env);
+					newTokenSessions = await CreateTrustedSession(env, disconnectOnError);
 					SetSessionTokens(env, newTokenSessions);
 					return newTokenSessions;
 
@@ -868,8 +868,8 @@ namespace Workstation.Model.Services.Rest
 
         /// <summary>
         /// This sends without the retry wrapper, so it is used for login and token calls where a
-        /// retry would recurse into session creation. A transport failure always disconnects the
-        /// environment, regardless of disconnectOnError.
+        /// retry would recurse into session creation. A transport failure disconnects the
+        /// environment only when disconnectOnError is set.
         /// </summary>
         private async Task<HttpResponseHeaders> PostAsync(string requestUrl, EnvironmentDTO env, HttpContent serializedContent, bool disconnectOnError, WorkstationHttpClient clientToUse = null)
         {
@@ -887,7 +887,8 @@ namespace Workstation.Model.Services.Rest
                 }
                 catch (HttpRequestException)
                 {
-                    await _envService.DisconnectFromEnvironment(env);
+                    if (disconnectOnError)
+                        await _envService.DisconnectFromEnvironment(env);
                     throw;
                 }
             }
@@ -1000,7 +1001,15 @@ namespace Workstation.Model.Services.Rest
                 {
                     if (!string.IsNullOrEmpty(contentResponse))
                     {
-                        var isWorkstationNormalError = JsonConvert.DeserializeObject<RestError>(contentResponse)?.Code;
+                        string isWorkstationNormalError = null;
+                        try
+                        {
+                            isWorkstationNormalError = JsonConvert.DeserializeObject<RestError>(contentResponse)?.Code;
+                        }
+                        catch (JsonException)
+                        {
+                            // Not a JSON body: it falls back to Basic below.
+                        }
 
                         if (!string.IsNullOrEmpty(isWorkstationNormalError))
                         {
