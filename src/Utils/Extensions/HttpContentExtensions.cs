@@ -119,7 +119,24 @@ namespace Workstation.Utils.Extensions
         /// <returns></returns>
         public static async Task<MultipartFormDataContent> Clone(this MultipartFormDataContent content)
         {
-            return await Clone(content, new MultipartFormDataContent());
+            string boundary = GetBoundary(content);
+            return await Clone(content, boundary == null ? new MultipartFormDataContent() : new MultipartFormDataContent(boundary));
+        }
+
+        private static string GetBoundary(MultipartContent content)
+        {
+            var parameters = content?.Headers.ContentType?.Parameters;
+            if (parameters != null)
+            {
+                foreach (var parameter in parameters)
+                {
+                    if (string.Equals(parameter.Name, "boundary", StringComparison.OrdinalIgnoreCase))
+                    {
+                        return parameter.Value?.Trim('"');
+                    }
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -150,7 +167,8 @@ namespace Workstation.Utils.Extensions
         /// <returns></returns>
         public static async Task<MultipartContent> Clone(this MultipartContent content)
         {
-            return await Clone(content, new MultipartContent());
+            string boundary = GetBoundary(content);
+            return await Clone(content, boundary == null ? new MultipartContent() : new MultipartContent("mixed", boundary));
         }
 
         public static string GetMediaType(this HttpContent httpContent)

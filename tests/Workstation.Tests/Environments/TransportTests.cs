@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Moq;
@@ -80,6 +82,23 @@ namespace Workstation.Tests.Environments
             Assert.Equal("tok2", srv.Requests.Last(r => r.PathAndQuery == "/api/sessions/user").Headers["X-EVRELOR-AuthToken"]);
             if (mode == AuthenticationMode.Basic)
                 Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("alice:pw")), srv.Requests.Last(r => r.PathAndQuery == "/api/auth/login").Headers["Authorization"]);
+        }
+
+        [Fact]
+        public async Task SessionError_OnAMultipartForm_RepeatsTheFormUnderTheBoundaryItsHeaderNames()
+        {
+            var (srv, rest, environments, env) = Connected();
+            using var _ = srv;
+            int calls = 0;
+            srv.On("POST /servlet/taskProc", r => ++calls == 1 ? Reply(401, "{\"code\":\"ERR009\"}") : Reply(200, "{}"));
+
+            await rest.PostMultipartFormAsync<JsonDataDTO>(SDKTasksURI.TaskProc, env, new ProjectDTO { Id = "P1" }, null,
+                new Dictionary<string, string> { ["taskId"] = "demo" });
+
+            var repeated = srv.Requests.Last(r => r.PathAndQuery.StartsWith("/servlet/taskProc"));
+            var boundary = MediaTypeHeaderValue.Parse(repeated.Headers["Content-Type"]).Parameters.Single(p => p.Name == "boundary").Value.Trim('"');
+            Assert.StartsWith("--" + boundary + "\r\n", repeated.Body);
+            Assert.Contains("demo", repeated.Body);
         }
 
         [Theory]
