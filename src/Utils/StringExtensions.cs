@@ -413,9 +413,10 @@ namespace Workstation.Utils
             }
             
 
-            // This is a plain prefix test, so a sibling folder whose name starts with the app
-            // folder's name also passes.
-            return Path.GetFullPath(Path.Combine(tempPath, secret, path)).StartsWith(Path.GetFullPath(tempPath));
+            // The app folder is compared with a trailing separator, so a sibling folder whose name
+            // starts with the app folder's name does not pass.
+            string root = Path.GetFullPath(tempPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return Path.GetFullPath(Path.Combine(tempPath, secret, path)).StartsWith(root);
         }
 
         public static string AppendSlashIfNecessary(this string url)
