@@ -39,7 +39,7 @@ namespace Workstation.Utils.WebHandlers
             {
                 // The whole input buffer is reported as consumed, so the original response body is
                 // discarded rather than passed through.
-                dataInRead = dataIn.Length;
+                dataInRead = dataIn?.Length ?? 0;
                 var resource = $"Workstation.{ERROR_PAGE_LOCATION.Replace("/", ".")}";
                 // When the error page is embedded, it replaces the response body in full.
                 // Otherwise the original bytes are copied through unchanged.
@@ -53,8 +53,8 @@ namespace Workstation.Utils.WebHandlers
                 }
                 else
                 {
-                    dataIn.CopyTo(dataOut);
-                    dataOutWritten = dataIn.Length;
+                    dataIn?.CopyTo(dataOut);
+                    dataOutWritten = dataIn?.Length ?? 0;
                 }
                 // Done is returned after one call, so the error page must fit in the output buffer
                 // handed to this call.
@@ -65,8 +65,8 @@ namespace Workstation.Utils.WebHandlers
                 _logger.Error("Error while reading response data ", ex);
                 // The out parameters must be assigned on every path, including this one, before
                 // returning.
-                dataInRead = dataIn.Length;
-                dataOutWritten = dataIn.Length;
+                dataInRead = dataIn?.Length ?? 0;
+                dataOutWritten = dataIn?.Length ?? 0;
                 return FilterStatus.Error;
             }
         }
