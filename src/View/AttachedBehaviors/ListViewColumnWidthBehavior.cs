@@ -67,7 +67,7 @@ namespace Workstation.View.AttachedBehaviors
         {
             // Marking the event handled and cancelling the drag stops the resize before any width
             // change.
-            if (!AllowColumnResize)
+            if (!AllowColumnResize && (e.OriginalSource as Thumb)?.TemplatedParent is GridViewColumnHeader)
             {
                 e.Handled = true;
                 ((Thumb)e.OriginalSource).CancelDrag();
