@@ -32,7 +32,7 @@ namespace Workstation.View.AttachedProperties
 
             // Only GridViewColumnHeader targets react. On any other element the value is stored
             // and has no effect.
-            if (gridViewColumnHeader != null)
+            if (gridViewColumnHeader != null && gridViewColumnHeader.Column != null)
             {
                 if (newColumnWidth != oldColumnWidth)
                 {
