@@ -54,7 +54,7 @@ namespace Workstation.View.AttachedProperties
             return (double)uiElement.GetValue(ScrollOffsetProperty);
         }
 
-        public static void SetScrollOffset(UIElement uiElement, ScrollViewer value)
+        public static void SetScrollOffset(UIElement uiElement, double value)
         {
             uiElement.SetValue(ScrollOffsetProperty, value);
         }
