@@ -53,7 +53,7 @@ namespace Workstation.View.Converters
                 // Clamped at zero: value 10, parameter 25 without the swap gives 0, not -15.
                 if (difference < 0)
                 {
-                    return 0;
+                    return 0d;
                 }
 
                 return difference;
