@@ -80,11 +80,11 @@ namespace Workstation.View.Converters
                 // covers items not yet rendered.
                 if (!item.IsRendered)
                 {
-                    // The cast assumes every item has a generated container; with recycling, an
-                    // item far off screen may not have one.
+                    // With recycling, an item far off screen may have no generated container; such
+                    // an item is treated as not visible.
                     var element = (FrameworkElement)parent.ItemContainerGenerator.ContainerFromItem(item);
 
-                    if (!isVisibilityEnded && IsUserVisible(element, scrollView))
+                    if (!isVisibilityEnded && element != null && IsUserVisible(element, scrollView))
                     {
                         isVisibilityStarted = true;
                     }
