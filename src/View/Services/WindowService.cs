@@ -724,8 +724,8 @@ namespace Workstation.View.Services
 
             RestEnvironment env = selectedObject.GetEnvironment() as RestEnvironment;
             RestSecurityRole secRole = selectedObject as RestSecurityRole;
-            // The window is only shown when initialization succeeds. On failure it is never shown,
-            // so its Closed handler never runs and the view model stays registered.
+            // The window is only shown when initialization succeeds. On failure Initialize has already
+            // sent Close to WindowId; closing the unshown window raises Closed, which unregisters the view model.
             bool success = await viewModel.Initialize(env, secRole);
             if (success)
             {
@@ -753,9 +753,9 @@ namespace Workstation.View.Services
                 viewModel.RestObject = restObject;
                 if (restObject.SupportsVLDBProperties())
                 {
-                    // The VLDB summary is keyed by message.Id rather than windowId, so all objects
-                    // in one properties request share one summary instance.
-                    VLDBSummaryViewModel summaryVLDB = _workstationServiceLocator.GetInstance<VLDBSummaryViewModel>(message.Id);
+                    // The VLDB summary is keyed by windowId, so each object in one properties
+                    // request gets its own summary instance.
+                    VLDBSummaryViewModel summaryVLDB = _workstationServiceLocator.GetInstance<VLDBSummaryViewModel>(windowId);
                     await summaryVLDB.Initiate(restObject);
                     summaryVLDB.WebBrowserBridge = new VLDBSummaryBridge(summaryVLDB, message.Id, Messenger.Default);
                     viewModel.VLDBSummary = summaryVLDB;
@@ -779,6 +779,7 @@ namespace Workstation.View.Services
                 // The ACL view model was registered under the same windowId and is unregistered
                 // together with its parent.
                 viewModel.Unregister<ACLManagementViewModel>();
+                viewModel.Unregister<VLDBSummaryViewModel>();
             };
 
             newWindow.DataContext = viewModel;
@@ -1967,7 +1968,7 @@ namespace Workstation.View.Services
 
             newWindow.Closed += (sender, e) =>
             {
-                viewModel.Unregister<PasswordChangeDialogWindow>();
+                viewModel.Unregister<PasswordChangeDialogViewModel>();
             };
 
             newWindow.Owner = GetWindow(message.ParentWindowId);
@@ -2106,7 +2107,7 @@ namespace Workstation.View.Services
                 // The lookup table and data list are always reported when the window closes,
                 // whatever button closed it.
                 message.Execute(viewModel.LookUpTable, viewModel.PutDataList);
-                viewModel.Unregister<VLDBEditorWindow>();
+                viewModel.Unregister<VLDBEditorViewModel>();
             };
 
             newWindow.Owner = GetWindow(message.ParentWindowId);
