@@ -96,10 +96,15 @@ namespace Workstation.View.Widgets
             Action saveDialogCanceled = () =>
             {
                 // On cancel the window reopens modally only if a REST environment is available;
-                // otherwise it stays hidden and the callback never runs.
+                // otherwise it keeps the callback and closes with a negative result.
                 if (vm?.AnyRestEnvironmentAvailable ?? false)
                 {
                     ShowModal(Owner, callback);
+                }
+                else
+                {
+                    _callback = callback;
+                    CloseWindow(false);
                 }
             };
 
