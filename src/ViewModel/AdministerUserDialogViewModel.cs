@@ -591,7 +591,7 @@ namespace Workstation.ViewModel
                 // When the only group is Everyone, no memberships are sent. When other groups were
                 // picked, Everyone is removed from the list first, which leaves only user groups
                 // for the cast to UserGroupDTO.
-                if (SelectedUserGroups.Count > 1)
+                if (SelectedUserGroups.Any(g => !g.Equals(UserManagementConstants.EVERYONE_GROUP_DTO)))
                 {
                     SelectedUserGroups.Remove(UserManagementConstants.EVERYONE_GROUP_DTO);
                     UserDto.Memberships = SelectedUserGroups.Cast<UserGroupDTO>().ToList();
