@@ -72,7 +72,7 @@ namespace Workstation.ViewModel {
 					// The dialog closes before the error is shown, and false tells the caller that
 					// initialisation did not complete.
 					MessengerInstance.Send(new GenericMessage<WindowActions>(WindowActions.Close), WindowId);
-					MessageBoxHelpers.PopupErrorMessage(e, _localizedConstantsService.CANNOT_GET_USER_GROUP_INFO_MESSAGE, WindowId, MessengerInstance);
+					MessageBoxHelpers.PopupErrorMessage(e, _localizedConstantsService.CANNOT_GET_USER_GROUP_INFO_MESSAGE, ParentWindowId, MessengerInstance);
 					return false;
 				}
 			} else {
