@@ -87,20 +87,41 @@ namespace Workstation.ViewModel
                     // State is the pipeServer object that instigated the async wait
                     NamedPipeServerStream ps = (NamedPipeServerStream)state.AsyncState;
 
-                    ps.EndWaitForConnection(state);
-                    // Handle processing from another instance
-                    BinaryFormatter formatter = new BinaryFormatter();
-                    formatter.Binder = new StringArrayBinder();
-                    string[] args = (string[])formatter.Deserialize(ps);
-                    ps.Disconnect();
-                    ps.Dispose();
+                    string[] args = null;
+                    try
+                    {
+                        ps.EndWaitForConnection(state);
+                        // Handle processing from another instance
+                        BinaryFormatter formatter = new BinaryFormatter();
+                        formatter.Binder = new StringArrayBinder();
+                        args = (string[])formatter.Deserialize(ps);
+                        ps.Disconnect();
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Error("Failed to read arguments from another instance", ex);
+                    }
+                    finally
+                    {
+                        ps.Dispose();
+                    }
 
-                    vm._applicationInstance.InvokeAsync(() =>
-                        {
-                            vm.HandleArgumentsFormOtherInstances(args);
-                        });
+                    if (args != null)
+                    {
+                        vm._applicationInstance.InvokeAsync(() =>
+                            {
+                                vm.HandleArgumentsFormOtherInstances(args);
+                            });
+                    }
 
-                    ListenForOtherInstances(appGuid, vm);
+                    try
+                    {
+                        ListenForOtherInstances(appGuid, vm);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Error("Failed to resume listening for other instances", ex);
+                    }
                 },
                 pipeServer);
 
