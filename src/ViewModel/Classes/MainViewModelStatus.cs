@@ -64,11 +64,13 @@ namespace Workstation.ViewModel.Classes
 
         /// <summary>
         /// HasConnected, WindowContext and AdditionalInfo take no part in equality. A null or
-        /// non-status argument throws.
+        /// non-status argument is not equal.
         /// </summary>
         public override bool Equals(object obj)
         {
             var status = obj as MainViewModelStatus;
+            if (status == null)
+                return false;
 
             if (this.ViewStyle != status.ViewStyle ||
                 this.ArrangeBy != status.ArrangeBy ||
