@@ -41,9 +41,12 @@ namespace Workstation.ViewModel.Classes
 
                 }
                 _securityRoles = value;
-                // Runs after the field is set because it reads SecurityRoles; a null value makes
-                // it throw.
-                RememberOriginalSelection();
+                // Runs after the field is set because it reads SecurityRoles; a null value leaves
+                // an empty baseline instead.
+                if (value != null)
+                    RememberOriginalSelection();
+                else
+                    _OriginalSelectedRoleIds = new List<string>();
             }
         }
 
