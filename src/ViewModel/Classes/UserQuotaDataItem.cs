@@ -72,7 +72,7 @@ namespace Workstation.ViewModel.Classes
 		{
 			// Accepts the localized Unlimited or DefaultQuota words, or a whole number of at least
 			// 1; "0", "-5" and "1.5" are invalid.
-			if (quota.Equals(_localizedConstantsService.Unlimited) || quota.Equals(_localizedConstantsService.DefaultQuota))
+			if (string.Equals(quota, _localizedConstantsService.Unlimited) || string.Equals(quota, _localizedConstantsService.DefaultQuota))
 			{
 				return true;
 			}

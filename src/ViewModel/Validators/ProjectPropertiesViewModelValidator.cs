@@ -42,7 +42,7 @@ namespace Workstation.ViewModel.Validators
 
             // The Unlimited and DefaultQuota texts are accepted as is; any other value must be an
             // integer of at least 1.
-            When(vm => vm.IsQuotaLoaded && !(vm.ProjectDataQuota.Equals(_constantsService.Unlimited) || vm.ProjectDataQuota.Equals(_constantsService.DefaultQuota)), () =>
+            When(vm => vm.IsQuotaLoaded && !(string.Equals(vm.ProjectDataQuota, _constantsService.Unlimited) || string.Equals(vm.ProjectDataQuota, _constantsService.DefaultQuota)), () =>
                 {
                     RuleFor(vm => vm.ProjectDataQuota)
                         .Must((val) => { int out_val; return int.TryParse(val, out out_val) && out_val >= 1; })
