@@ -48,6 +48,9 @@ namespace Workstation.ViewModel.Classes
             get { return _dataItem; }
             set
             {
+                var oldItem = _dataItem as INotifyPropertyChanged;
+                if (oldItem != null)
+                    PropertyChangedEventManager.RemoveHandler(oldItem, HandlePropertyChanged, _isVisibleProperty);
                 _dataItem = value;
                 AddHandlers();
                 RaisePropertyChanged("DataItem");
