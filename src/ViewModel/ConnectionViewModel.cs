@@ -598,9 +598,10 @@ namespace Workstation.ViewModel
             // against this one.
             AuthenticationMode = AuthenticationMode.Unknown;
             // The error is attached to ServerUrl, so it shows beside the address field. Refreshing
-            // SaveConnection disables saving while the error stands.
+            // SaveConnection and ContinueCommand disable saving and continuing while the error stands.
             DisplayValidationFailure(new FluentValidation.Results.ValidationFailure(nameof(ServerUrl), errorMessage));
             SaveConnection.RaiseCanExecuteChanged();
+            ContinueCommand.RaiseCanExecuteChanged();
         }
 
         public void Dispose()
