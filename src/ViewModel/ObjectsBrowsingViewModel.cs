@@ -336,14 +336,20 @@ namespace Workstation.ViewModel
 
         private async Task RefreshBrowsingObjects(SmartFolder browsingObjectKey, IWorkstationContainer parentBrowsingNode)
         {
-            // Re-entrant refreshes are dropped while one is running. The flag is reset only after
-            // navigation completes.
+            // Re-entrant refreshes are dropped while one is running. The flag is reset when
+            // navigation ends, whether it completes or fails.
             if (_isRefreshing)
                 return;
             _isRefreshing = true;
-            await NavigationToObjectBrowsing(browsingObjectKey, parentBrowsingNode, _cancellationTokenHelper.MutexCancellationToken);
-            this.RaiseBrowsingPropertyChanged(browsingObjectKey);
-            _isRefreshing = false;
+            try
+            {
+                await NavigationToObjectBrowsing(browsingObjectKey, parentBrowsingNode, _cancellationTokenHelper.MutexCancellationToken);
+                this.RaiseBrowsingPropertyChanged(browsingObjectKey);
+            }
+            finally
+            {
+                _isRefreshing = false;
+            }
         }
 
         /// <summary>
@@ -1692,6 +1698,10 @@ namespace Workstation.ViewModel
             PluginObjectEditors = _pluginManager.GetObjectEditorDTOs().ToList();
             await SetStatus(newStatus);
             MessengerInstance.Register<MainViewModelStatusChangedMsg>(this, WindowId, async msg => await HandleUIChangedMsg(msg));
+            MessengerInstance.Unregister<GenericMessage<WorkStationObjectAction>>(this);
+            MessengerInstance.Unregister<DataObjectOperation>(this);
+            MessengerInstance.Unregister<ChangeEnvironmentMessage>(this);
+            MessengerInstance.Unregister<GenericMessage<CloudEnvironmentAction>>(this);
 
             //global operation
             MessengerInstance.Register<GenericMessage<WorkStationObjectAction>>(this, WindowId, async msg =>
