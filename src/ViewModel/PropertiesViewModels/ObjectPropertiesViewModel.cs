@@ -490,9 +490,12 @@ namespace Workstation.ViewModel.PropertiesViewModels
             if (isSuccessUpdateACLs)
             {
                 var fullObjectInfo = await GetAdditionalInfo(restObject);
-                // If the refetch fails, GetAdditionalInfo returns null, and the DTO is set to
-                // null. Later calls that read EVRELORObjectDTO.Type would then throw.
-                restObject.EVRELORObjectDTO = fullObjectInfo?.Instance;
+                // If the refetch fails, GetAdditionalInfo returns null, and the current DTO is
+                // kept.
+                if (fullObjectInfo?.Instance != null)
+                {
+                    restObject.EVRELORObjectDTO = fullObjectInfo.Instance;
+                }
             }
 
             return true;
