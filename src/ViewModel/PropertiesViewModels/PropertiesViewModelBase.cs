@@ -317,11 +317,12 @@ namespace Workstation.ViewModel.PropertiesViewModels
                 t.DataItem.Initialize();
                 return true;
             });
-            PropertiesTabs = allTabs;
-            // HasPluginTabs is assigned after PropertiesTabs, and its setter raises no change
+            // HasPluginTabs is assigned before PropertiesTabs, and its setter raises no change
             // notification, so bindings read it when the PropertiesTabs notification refreshes
             // them.
             HasPluginTabs = allTabs.Any(t => t.DataItem.TabType == TabControlSelection.PluginTab);
+            PropertiesTabs = allTabs;
+            ApplyChangesCommand.RaiseCanExecuteChanged();
             // Selection prefers the tab matching the current TabControlSelectedValue and otherwise
             // falls back to the first tab. It is null only when the list is empty.
             SelectedTab = PropertiesTabs?.Where(t => t.DataItem.TabType == TabControlSelectedValue)
