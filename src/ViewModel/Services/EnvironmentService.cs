@@ -295,7 +295,7 @@ namespace Workstation.ViewModel.Services
 
 			// The recent list, then the cache, then the broadcast: subscribers that react to the
 			// message find the cache already updated.
-			AddToRecent(env); // Add or Update
+			AddToRecent(env.IsRememberMeChecked ? env : new EnvironmentDTO(env) { UserName = null, EncryptedPassword = null }); // Add or Update
 			await UpdateCachedEnvironments(restEnv, action);
 			_messenger.Send(new ChangeEnvironmentMessage(restEnv, action));
 
@@ -883,14 +883,15 @@ namespace Workstation.ViewModel.Services
 
 			// A source of token we could control lifecycle
 			var connectCts = new CancellationTokenSource();
+			var connectToken = connectCts.Token;
 			// Cancelling and disposing any earlier source for this Id aborts a connect that is
 			// still running for the same environment before the new one is stored.
 			ReleaseTokens(resolvedEnvDTO.Id);
 			_connectionTokenSources[resolvedEnvDTO.Id] = connectCts;
 
-			// An Inconclusive result counts as failure, so the credential and settings tests below
-			// are skipped and the error dialog shows the Inconclusive text.
-			var serverSupportedResult = await CheckServerVersionSupported(resolvedEnvDTO.DossierServerURL, windowToken, connectCts.Token);
+			// An Inconclusive result does not fail the connect, so the credential and settings
+			// tests below still run.
+			var serverSupportedResult = await CheckServerVersionSupported(resolvedEnvDTO.DossierServerURL, windowToken, connectToken);
 
 			var testResult = serverSupportedResult;
 			if (testResult.IsSuccess)
@@ -921,9 +922,16 @@ namespace Workstation.ViewModel.Services
 			    }
             } 
 
+			// A newer connect, a removal or a disconnect of this environment cancelled this one
+			// while it waited; that call now owns the environment's state.
+			if (connectToken.IsCancellationRequested)
+			{
+				return false;
+			}
+
 			if (testResult.IsSuccess)
 			{
-				return await Connect(resolvedEnvDTO, windowToken, connectCts.Token);
+				return await Connect(resolvedEnvDTO, windowToken, connectToken);
 			}
 
 			await UpdateEnvironmentStatus(resolvedEnvDTO, ConnectionStatus.Disconnected);
@@ -1141,7 +1149,7 @@ namespace Workstation.ViewModel.Services
 				return false;
 			}
 
-			if (!newRestEnv.ApiStatus.IsWebVersionSupported())
+			if (newRestEnv.ApiStatus != null && !newRestEnv.ApiStatus.IsWebVersionSupported())
 			{
 				var message = GetServerOutdatedMessage(windowToken, newRestEnv.ApiStatus.GetWebVersion());
 				_messenger.Send(message);

@@ -62,7 +62,11 @@ namespace Workstation.Tests.Environments
             Assert.Equal("tok1", test.Tokens.AuthenticationToken);
             Assert.Equal(7, env.Id);
             h.Db.Verify(d => d.UpsertEnvironmentDTO(It.Is<EnvironmentDTO>(e => e.DossierServerURL == srv.BaseUrl && e.UserName == null)));
-            Assert.Equal("Prod", h.Recent.Single().EnvironmentName);
+            var recent = h.Recent.Single();
+            Assert.Equal("Prod", recent.EnvironmentName);
+            Assert.Null(recent.UserName); // remember-me is off: the recent list keeps no credentials either
+            Assert.Null(recent.EncryptedPassword);
+            Assert.Equal("alice", env.UserName);
         }
 
         [Fact] // B2
