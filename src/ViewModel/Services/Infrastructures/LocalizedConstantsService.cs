@@ -78,7 +78,7 @@ namespace Workstation.ViewModel.Services.Infrastructures
 
         /// <summary>
         /// Adds the strings of every enabled plugin package, in the current display locale, to the
-        /// resource set held in the field. Each key is the package key followed directly by the
+        /// resource set that LocalizedConstantResources returns. Each key is the package key followed directly by the
         /// entry key, with no separator. For example, package "Sales" with entry "Title" becomes
         /// "SalesTitle". A null manager or a null package dictionary leaves the set unchanged, and
         /// the method returns it as it is.
@@ -103,10 +103,9 @@ namespace Workstation.ViewModel.Services.Infrastructures
                                 // skipped, so a plugin cannot add a blank label.
                                 if (!string.IsNullOrWhiteSpace(stringEntry?.Key) && !string.IsNullOrWhiteSpace(stringEntry.Value))
                                 {
-                                    // Writes into the field directly, not through
-                                    // LocalizedConstantResources. The strings land in whichever
-                                    // set is held at this moment.
-                                    this._localizedResources.AddResource($"{package.Key}{stringEntry.Key}", $"{stringEntry.Value}");
+                                    // Writes through LocalizedConstantResources, so the set for
+                                    // the current display locale is loaded first if needed.
+                                    this.LocalizedConstantResources.AddResource($"{package.Key}{stringEntry.Key}", $"{stringEntry.Value}");
                                 }
                             }
                         }
