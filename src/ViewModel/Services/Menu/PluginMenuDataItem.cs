@@ -249,11 +249,11 @@ namespace Workstation.ViewModel.Services.Menu
             }
 
             // The label template is kept from construction, so each refresh rebuilds the text from
-            // "{objName}" rather than from the previous object's name. A null selected object with
-            // such a template would fail here.
+            // "{objName}" rather than from the previous object's name. With no selected object the
+            // placeholder is replaced by nothing.
             if (!String.IsNullOrWhiteSpace(namePlaceholder))
             {
-                Text = namePlaceholder.Replace(NAME_PLACEHOLDER, context.Name);
+                Text = namePlaceholder.Replace(NAME_PLACEHOLDER, context?.Name);
             }
         }
 
