@@ -859,7 +859,8 @@ namespace Workstation.ViewModel.Services.Operations
                 {
                     var fetchedChildren = await FetchContentOfRestContainer(currentContainer, token);
                     // The fetched list replaces the cached children. If the fetch was cancelled,
-                    // it returns null. Children then become null and the next lookup throws.
+                    // it returns null, and the search stops with a cancellation instead.
+                    token.ThrowIfCancellationRequested();
                     currentContainer.Children = fetchedChildren;
                     foundObject = fetchedChildren.FirstOrDefault(c => (c is IRestContainer) && c.Id == currentParent.Id);
                 }
@@ -875,6 +876,7 @@ namespace Workstation.ViewModel.Services.Operations
             if (currentContainer.Children.FirstOrDefault(obj => obj.Id == restObject.Id) == null)
             {
                 var fetchedChildren = await FetchContentOfRestContainer(currentContainer, token);
+                token.ThrowIfCancellationRequested();
                 currentContainer.Children = fetchedChildren;
             }
             return currentContainer;
