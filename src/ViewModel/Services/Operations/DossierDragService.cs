@@ -122,9 +122,9 @@ namespace Workstation.ViewModel.Services.Operations
             }
             IEnumerable<WidgetCollectionDataItem<IWorkstationObject>> objects = selectedObjects;
             // With no selection, the item under the cursor is used. If it is not a
-            // WidgetCollectionDataItem it becomes null, and the Where below would throw.
+            // WidgetCollectionDataItem it becomes null and is left out, so nothing is dragged.
             if (selectedObjects.Count() == 0)
-                objects = new List<WidgetCollectionDataItem<IWorkstationObject>> { dragInfo.SourceItem as WidgetCollectionDataItem<IWorkstationObject> };
+                objects = new List<WidgetCollectionDataItem<IWorkstationObject>> { dragInfo.SourceItem as WidgetCollectionDataItem<IWorkstationObject> }.Where(p => p != null);
             List<IWorkstationObject> list;
             return CanDrag(objects, out list);
         }
