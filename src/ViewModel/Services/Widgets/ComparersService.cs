@@ -307,19 +307,20 @@ namespace Workstation.ViewModel.Services.Widgets
         #region Public func
 
         /// <summary>
-        /// Comparers are cached by sort key only, not by T, so a key first built for one item type
-        /// returns that same comparer for every other type.
+        /// Comparers are cached by sort key; a cached comparer built for a different item type is
+        /// rebuilt for the requested type and replaces the cached one.
         /// </summary>
         public IComparer GetBrowsingObjectsSortComparer<T>(KeyValuePair<SortByOrder, bool> sortValue) where T : ISortableObject
         {
-            if (_browsingObjectsComparerDictionary.ContainsKey(sortValue))
+            if (_browsingObjectsComparerDictionary.TryGetValue(sortValue, out var cachedComparer) &&
+                cachedComparer is Comparer<WidgetCollectionDataItem<T>>)
             {
-                return _browsingObjectsComparerDictionary[sortValue];
+                return cachedComparer;
             }
 
             var comparer = GetBrowsingObjectsCustomComparer<T>(sortValue);
 
-            _browsingObjectsComparerDictionary.Add(sortValue, comparer);
+            _browsingObjectsComparerDictionary[sortValue] = comparer;
 
             return comparer;
         }
