@@ -86,6 +86,9 @@ namespace Workstation.ViewModel
                 // Reference comparison. Reselecting the same item sends nothing, which avoids a
                 // loop between this panel and the main window.
                 if (_selectedViewObject == value) return;
+                // A list that clears its selection passes null; no folder was chosen, so nothing
+                // is sent.
+                if (value == null) return;
 
                 // The message carries the old and new folder. The old one is read before the field
                 // is overwritten below, so receivers get the real previous value.
@@ -483,11 +486,12 @@ namespace Workstation.ViewModel
             // Unregister before registering so repeated Initialize calls leave exactly one handler
             // for this window instead of stacking duplicates.
             MessengerInstance.Unregister<MainViewModelStatusChangedMsg>(this);
-            _browseObjectList = _service.GetData(initialSmartFolder, FileDialogType, this);
+            BrowseObjectList = _service.GetData(initialSmartFolder, FileDialogType, this);
             // Assigns the backing field directly: the SelectedViewObject setter would broadcast a
-            // status message for the initial selection. It also skips BrowseObjectList's setter,
-            // so no grouped view is built here; BrowseObjects builds it lazily from this list.
+            // status message for the initial selection. The list goes through BrowseObjectList's
+            // setter, so the grouped view is rebuilt for the new list.
             _selectedViewObject = BrowseObjectList.Find(e => e.DataItem == initialSmartFolder); // dont use SelectViewItem setter as it will send a undesired message.
+            RaisePropertyChanged("SelectedViewObject");
             // Registered only after the list and selection exist, so an incoming message cannot
             // search a list that has not been loaded yet.
             MessengerInstance.Register<MainViewModelStatusChangedMsg>(this, WindowId, HandleUIChangedMsg);
