@@ -24,7 +24,7 @@ namespace Workstation.ViewModel.Validators
         {
             // The ID is lower-cased before the lookup, so "JSmith" and "jsmith" are checked as the
             // same login.
-            var loginID = instance.LoginID.ToLower();
+            var loginID = instance.LoginID?.ToLower();
             var restEnv = instance.SelectedEnvironment as RestEnvironment;
 
             // A blank login ID or an environment that is not a RestEnvironment counts as
