@@ -32,9 +32,8 @@ namespace Workstation.ViewModel {
             _smartFolder = initialStatus.BrowseObjectKey;
             _parentBrowsingNode = initialStatus.ParentBrowsingNode;
             if (_viewStyleService != null) {
-                // The parent node is not passed here, unlike LoadData, so a LocalProject-specific
-                // list only appears after the node changes.
-                _candidateList = _viewStyleService.GetData(_smartFolder, null);
+                // The parent node is passed here, as in LoadData.
+                _candidateList = _viewStyleService.GetData(_smartFolder, _parentBrowsingNode);
                 _viewStyle = initialStatus.ViewStyle;
                 _selectedItem = FindItem(ViewStyle);
                 RefreshCandidateList();
