@@ -44,6 +44,7 @@ namespace Workstation.ViewModel.Widgets
         SortByOrder _sortValue = new SortByOrder(SortBy.ByExpirationDate, isAscending: true);
         Dictionary<int, ServiceTypeDto> _metadataDictionary;
         bool _isLoading;
+        int _loadVersion;
         readonly string _uniqueId = Guid.NewGuid().ToString();
         private string _lastError = string.Empty;
 
@@ -266,6 +267,7 @@ namespace Workstation.ViewModel.Widgets
 
         private async Task GetCertificates(RestEnvironment env)
         {
+            var loadVersion = ++_loadVersion;
             try
             {
                 LastError = string.Empty;
@@ -280,6 +282,8 @@ namespace Workstation.ViewModel.Widgets
                     TopologyServices = new List<ConsulTopologyService>();
                     await LoadMetadata(env);
                     List<CertificateServiceDTO> topologyDataDTO = await _apiDataServiceLookups.GetServiceCertificates(env.EnvironmentDTO);
+                    if (loadVersion != _loadVersion)
+                        return;
                     if (!topologyDataDTO.IsEmpty())
                     {
                         // Services whose discovery state is NotApplicable produce no row at all.
@@ -300,7 +304,8 @@ namespace Workstation.ViewModel.Widgets
             }
             catch (Exception ex)
             {
-                LastError = ex.GenerateErrorString(_localizedConstantsService.InnerExceptionInfo);
+                if (loadVersion == _loadVersion)
+                    LastError = ex.GenerateErrorString(_localizedConstantsService.InnerExceptionInfo);
             }
         }
 
@@ -310,7 +315,10 @@ namespace Workstation.ViewModel.Widgets
             {
                 if (_metadataDictionary == null)
                 {
+                    var loadVersion = _loadVersion;
                     var metadata = await _consulActionsService.GetTopologyServicesMetadata(env.ConsulProject.EnvironmentDTO, env.ConsulProject.ProjectDTO);
+                    if (loadVersion != _loadVersion)
+                        return;
                     // ToDictionary throws on a duplicate Id. That lands in the catch below and
                     // leaves the metadata unset. A null response also leaves it null, and it is
                     // fetched again on the next load.
