@@ -70,6 +70,9 @@ namespace Workstation.ViewModel.Widgets
 				// Both tasks run at once; the metadata task defaults to an empty result so this
 				// await never waits on a null task.
 				await Task.WhenAll(nodes, getMetadataTask);
+				// Another environment was chosen while this one loaded; its own reload fills the view.
+				if (_consulProject != consulProject)
+					return;
 
 				// ToDictionary throws if two service types share an Id. With no metadata, services
 				// are tagged against an empty dictionary.

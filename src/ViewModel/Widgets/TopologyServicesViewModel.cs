@@ -60,6 +60,9 @@ namespace Workstation.ViewModel.Widgets
 			// Both tasks are awaited together so a failure in either surfaces before any grouping
 			// is done.
 			await Task.WhenAll(getMetadataTask, servicesTask);
+			// Another environment was chosen while this one loaded; its own reload fills the view.
+			if (this._consulProject != restEnvironment.ConsulProject)
+				return;
 			var registeredServiceTypes = await servicesTask;
 			// update total service instances count
 			var registeredServiceTypesCount = 0;

@@ -124,7 +124,9 @@ namespace Workstation.ViewModel.Widgets
 
                     // Caches the result only after both loads have finished; if either throws, the
                     // cache stays null and the next refresh fetches again.
-                    _cachedServiceMetadata = await metadataTask;
+                    ServicesMetadataDTO metadata = await metadataTask;
+                    if (EnvironmentSelectorVM?.SelectedItem?.DataItem == selectedEnvironment)
+                        _cachedServiceMetadata = metadata;
                 }
             }
             catch (Exception e)
