@@ -521,7 +521,7 @@ namespace Workstation.ViewModel.Widgets
             }
             catch (Exception ex)
             {
-                var error = string.Format(_localizedConstantsService.ERROR_GENERIC, objectToDelete.Subtype == ObjectSubtype.User ? UserManagementObjectAction.DeleteUser : UserManagementObjectAction.DeleteGroup);
+                var error = string.Format(_localizedConstantsService.ERROR_GENERIC, objectToDelete?.Subtype == ObjectSubtype.User ? UserManagementObjectAction.DeleteUser : UserManagementObjectAction.DeleteGroup);
                 MessageBoxHelpers.PopupErrorMessage(ex, error, WindowId, MessengerInstance);
             }
         }
