@@ -131,9 +131,9 @@ namespace Workstation.i18N
             //Deal with Chinese, which has two versions, Traditional and Simplified.
             if (locale == "zh")
             {
-                // Chinese is told apart by display name, so "zh-TW" maps to zh-Hant and any other
-                // "zh" maps to zh-Hans. The check depends on an English display name.
-                if (localeCulture.DisplayName.Contains("Traditional"))
+                // Chinese is told apart by the culture's parent chain, so cultures under zh-Hant
+                // ("zh-TW", "zh-HK", "zh-MO") map to zh-Hant and any other "zh" maps to zh-Hans.
+                if (IsTraditionalChinese(localeCulture))
                 {
                     locale = TRADITIONAL_CHINESE_LOCALE_NAME;
                 }
@@ -145,6 +145,17 @@ namespace Workstation.i18N
             }
 
             return locale;
+        }
+
+        private static bool IsTraditionalChinese(CultureInfo culture)
+        {
+            for (var c = culture; c != null && !string.IsNullOrEmpty(c.Name); c = c.Parent)
+            {
+                if (c.Name.Equals(TRADITIONAL_CHINESE_LOCALE_NAME, StringComparison.OrdinalIgnoreCase) ||
+                    c.Name.Equals("zh-CHT", StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            return false;
         }
 
         private static bool TryGetLocaleByName(CultureInfo localeCulture)
@@ -188,8 +199,8 @@ namespace Workstation.i18N
             int index = -1;
             for (int i = 0; i < resources.MergedDictionaries.Count; i++)
             {
-                // A merged dictionary with a null Source would throw here.
-                if (resources.MergedDictionaries[i].Source.OriginalString.Contains(".Localization."))
+                // A merged dictionary with a null Source is skipped.
+                if (resources.MergedDictionaries[i].Source?.OriginalString.Contains(".Localization.") == true)
                 {
                     index = i;
                     break;
