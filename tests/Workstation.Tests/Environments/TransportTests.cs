@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Moq;
@@ -82,6 +84,23 @@ namespace Workstation.Tests.Environments
                 Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("alice:pw")), srv.Requests.Last(r => r.PathAndQuery == "/api/auth/login").Headers["Authorization"]);
         }
 
+        [Fact]
+        public async Task SessionError_OnAMultipartForm_RepeatsTheFormUnderTheBoundaryItsHeaderNames()
+        {
+            var (srv, rest, environments, env) = Connected();
+            using var _ = srv;
+            int calls = 0;
+            srv.On("POST /servlet/taskProc", r => ++calls == 1 ? Reply(401, "{\"code\":\"ERR009\"}") : Reply(200, "{}"));
+
+            await rest.PostMultipartFormAsync<JsonDataDTO>(SDKTasksURI.TaskProc, env, new ProjectDTO { Id = "P1" }, null,
+                new Dictionary<string, string> { ["taskId"] = "demo" });
+
+            var repeated = srv.Requests.Last(r => r.PathAndQuery.StartsWith("/servlet/taskProc"));
+            var boundary = MediaTypeHeaderValue.Parse(repeated.Headers["Content-Type"]).Parameters.Single(p => p.Name == "boundary").Value.Trim('"');
+            Assert.StartsWith("--" + boundary + "\r\n", repeated.Body);
+            Assert.Contains("demo", repeated.Body);
+        }
+
         [Theory]
         [InlineData(401, "")]
         [InlineData(502, "")]
@@ -96,6 +115,32 @@ namespace Workstation.Tests.Environments
             Assert.NotNull(await Record.ExceptionAsync(() => rest.GetAsync<UserInfoDTO>(env, AdminRestServicesURI.GetUserInfo)));
 
             environments.Verify(e => e.DisconnectFromEnvironment(env), Times.Once());
+        }
+
+        [Fact]
+        public async Task SettingsTest_RejectedBasicLogin_LeavesTheEnvironmentConnected()
+        {
+            var (srv, rest, environments, env) = Connected(AuthenticationMode.Basic);
+            using var _ = srv;
+            srv.On("POST /api/auth/login", 401, "{\"code\":\"ERR003\",\"message\":\"bad credentials\"}");
+
+            var test = await rest.TestEnvironmentSettings(env);
+
+            Assert.NotEqual(ConnectionTestResultValue.AllTestPassed, test.Status);
+            environments.Verify(e => e.DisconnectFromEnvironment(It.IsAny<EnvironmentDTO>()), Times.Never());
+        }
+
+        [Theory]
+        [InlineData("<html><body>401 Authorization Required</body></html>", "text/html")]
+        [InlineData("Unauthorized", "text/plain")]
+        public async Task AuthModes_401WithABodyThatIsNotJson_FallBackToBasic(string body, string contentType)
+        {
+            using var srv = new LocalServer();
+            srv.On("GET /api/config/authModes", r => Reply(401, body, contentType));
+
+            var info = await RestSession.Service().GetAuthenticationInformation(srv.BaseUrl);
+
+            Assert.Equal(AuthenticationMode.Basic, Assert.Single(info.AvailableAuthenticationModes));
         }
 
         [Fact]
