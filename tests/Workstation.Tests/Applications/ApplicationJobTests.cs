@@ -25,7 +25,7 @@ using Xunit;
 namespace Workstation.Tests.Applications
 {
     /// <summary>
-    /// E1–E5 through the dialog view model, ProjectPropertiesService and the REST services, against a server on 127.0.0.1.
+    /// The application jobs through the dialog view model, ProjectPropertiesService and the REST services, against a server on 127.0.0.1.
     /// </summary>
     public class ApplicationJobTests
     {
@@ -37,7 +37,7 @@ namespace Workstation.Tests.Applications
             new ProjectPropertiesService(new RestAPIServerConfigService(session.Rest, session.Texts.Object), session.Texts.Object);
 
         [Fact]
-        public async Task E1_CreateApplicationPostsTheNewProjectAndFindsIt()
+        public async Task CreateApplicationPostsTheNewProjectAndFindsIt()
         {
             using var session = new RestSession();
             session.Server.On("GET /api/iserver/default", 200, "{\"name\":\"is\",\"projects\":[{\"id\":\"P0\",\"name\":\"Other\"}]}")
@@ -62,7 +62,7 @@ namespace Workstation.Tests.Applications
         }
 
         [Fact]
-        public async Task E2_CacheSettingsReadAndSaveThroughTheProjectSettings()
+        public async Task CacheSettingsReadAndSaveThroughTheProjectSettings()
         {
             using var session = new RestSession();
             session.Server.On("GET /api/projects/P1/settings", 200, Settings).On("PUT /api/projects/P1/settings", 200, "{}");
@@ -89,7 +89,7 @@ namespace Workstation.Tests.Applications
         }
 
         [Fact]
-        public async Task E3_QuotasReadInMegabytesAndSaveInBytes()
+        public async Task QuotasReadInMegabytesAndSaveInBytes()
         {
             using var session = new RestSession();
             session.Server.On("GET /api/projects/P1/quotas", 200, "{\"size\":\"1048576000\"}")
@@ -114,7 +114,7 @@ namespace Workstation.Tests.Applications
         }
 
         [Fact]
-        public async Task E4_ApplicationAccessListsRoleMembersAndTheirRoles()
+        public async Task ApplicationAccessListsRoleMembersAndTheirRoles()
         {
             using var session = new RestSession();
             session.Server.On("GET /api/securityRoles", 200, "[{\"id\":\"R1\",\"name\":\"Admin\"}]")
@@ -134,7 +134,7 @@ namespace Workstation.Tests.Applications
         }
 
         [Fact]
-        public async Task E5_DataEngineVersionReadAndUpdatedInTheProjectPropertySet()
+        public async Task DataEngineVersionReadAndUpdatedInTheProjectPropertySet()
         {
             using var session = new RestSession();
             session.Server.On("GET /api/projects/P1/settings/engine", 200, "{\"engine\":{\"versionProperties\":[{\"id\":8,\"value\":2,\"description\":\"v2\"},{\"id\":9,\"value\":3,\"description\":\"v3\"}]}}")

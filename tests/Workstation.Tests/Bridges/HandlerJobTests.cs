@@ -41,11 +41,11 @@ using Xunit;
 
 namespace Workstation.Tests.Bridges
 {
-    /// <summary>M1–M12: each handler called as a page calls it, answering from the program's services.</summary>
+    /// <summary>Each handler called as a page calls it, answering from the program's services.</summary>
     public class HandlerJobTests
     {
         [Fact]
-        public void M1_EnvironmentHandler_AnswersTheSavedEnvironments()
+        public void EnvironmentHandler_AnswersTheSavedEnvironments()
         {
             var env = new RestEnvironment(Server.Environment());
             var envs = new Mock<IEnvironmentService>();
@@ -62,7 +62,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M2_DialogHandler_ShowSaveDialog_ResolvesTheChosenFolderAndName()
+        public void DialogHandler_ShowSaveDialog_ResolvesTheChosenFolderAndName()
         {
             Constants.LocalizedConstantsService = Mock.Of<ILocalizedConstantsService>();
             var messenger = new Messenger();
@@ -81,7 +81,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M3_SelectedObjectHandler_AnswersTheServersInformationOnTheSelection()
+        public void SelectedObjectHandler_AnswersTheServersInformationOnTheSelection()
         {
             var project = Server.Project();
             var dto = new EVRELORObjectDTO { Id = "O1", Name = "Sales", Type = ObjectType.DocumentDefinition };
@@ -102,7 +102,7 @@ namespace Workstation.Tests.Bridges
         /// that Mono cannot load, so the test hands the command to TriggerEvent itself.
         /// </summary>
         [Fact]
-        public void M4_MenuHandler_PassesThePagesAnswerToThePendingCommand()
+        public void MenuHandler_PassesThePagesAnswerToThePendingCommand()
         {
             var plugins = new Mock<IPluginManager>();
             plugins.Setup(p => p.RootFolder).Returns(Path.GetTempPath());
@@ -125,7 +125,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M5_WindowObjectHandler_PostsAMessageToEveryWindowOfThePlugin()
+        public void WindowObjectHandler_PostsAMessageToEveryWindowOfThePlugin()
         {
             var messenger = new Messenger();
             var senderPage = new Page("w1");
@@ -141,7 +141,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M6_UtilitiesHandler_AnswersTheWindowsEnvironmentVersionAndUrl()
+        public void UtilitiesHandler_AnswersTheWindowsEnvironmentVersionAndUrl()
         {
             var envDto = Server.Environment();
             var envs = new Mock<IEnvironmentService>();
@@ -157,7 +157,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M7_DataHandler_HeaderThePageAddsGoesOnItsRequests()
+        public void DataHandler_HeaderThePageAddsGoesOnItsRequests()
         {
             var ioc = new SimpleIoc();
             ioc.Register<DataHandler>();
@@ -182,7 +182,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M8_MessageBundleHandler_AnswersTheComponentsStringsForTheDisplayLocale()
+        public void MessageBundleHandler_AnswersTheComponentsStringsForTheDisplayLocale()
         {
             var onetier = new Mock<IOnetierSingleInstance>();
             onetier.Setup(o => o.GetMessageBundle(1031, 1031)).Returns("{\"Save\":\"Speichern\"}");
@@ -196,7 +196,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public async Task M9_CoverPageWindowHandler_SavesTheNewCoverOnTheServerAndCloses()
+        public async Task CoverPageWindowHandler_SavesTheNewCoverOnTheServerAndCloses()
         {
             var messenger = new Messenger();
             var project = Server.Project();
@@ -219,7 +219,7 @@ namespace Workstation.Tests.Bridges
         }
 
         [Fact]
-        public void M10_RowLevelFilterEditorHandler_AnswersTheAttributesElements()
+        public void RowLevelFilterEditorHandler_AnswersTheAttributesElements()
         {
             var project = Server.Project();
             var api = new Mock<IAPIDataServiceActions>();

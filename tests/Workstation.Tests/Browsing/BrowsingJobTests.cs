@@ -36,7 +36,7 @@ using Xunit;
 
 namespace Workstation.Tests.Browsing
 {
-    /// <summary>One test per browsing job D1–D21, through the program's services against a LocalServer.</summary>
+    /// <summary>One test per browsing job, through the program's services against a LocalServer.</summary>
     public class BrowsingJobTests : IDisposable
     {
         private readonly RestSession f = new RestSession();
@@ -61,7 +61,7 @@ namespace Workstation.Tests.Browsing
         private static JObject Body(LocalServer.Request r) => JObject.Parse(r.Body);
 
         [Fact]
-        public async Task D1_SmartFolderListsDossiersOfEachProject()
+        public async Task SmartFolderListsDossiersOfEachProject()
         {
             f.Server.On("GET /api/searches/results", 200, "{\"result\":[{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"viewMedia\":1879048192},{\"id\":\"R1\",\"name\":\"Doc\",\"type\":55,\"subtype\":14081,\"viewMedia\":0}],\"totalItems\":2}");
             f.Environment.Children = new List<IWorkstationObject> { f.Project };
@@ -78,7 +78,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D2_ProjectRootListsFoldersAndMyPersonalObjects()
+        public async Task ProjectRootListsFoldersAndMyPersonalObjects()
         {
             f.Server.On("GET /api/folders", 200, "[{\"id\":\"F1\",\"name\":\"Shared Reports\",\"type\":8,\"subtype\":2048},{\"id\":\"H1\",\"name\":\"hidden\",\"type\":8,\"subtype\":2048,\"hidden\":true}]");
             f.Server.On("GET /api/objects/folders/19", 200, "{\"id\":\"MY\",\"name\":\"x\",\"type\":8,\"subtype\":2048,\"acl\":[]}");
@@ -93,7 +93,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D3_MyLibraryListsActiveShortcutsAndRemovesOne()
+        public async Task MyLibraryListsActiveShortcutsAndRemovesOne()
         {
             f.Server.On("GET /api/library/", 200, "[{\"id\":\"S1\",\"name\":\"Sales\",\"active\":true,\"projectId\":\"P1\",\"target\":{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081}},{\"id\":\"S2\",\"name\":\"Old\",\"active\":false,\"projectId\":\"P1\"}]");
             f.Server.On("DELETE /api/dossierPersonalView/", 204, "");
@@ -110,7 +110,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public void D4_SearchBoxSendsItsKeywordsToItsWindowAndFolderModeHasItsArrangeList()
+        public void SearchBoxSendsItsKeywordsToItsWindowAndFolderModeHasItsArrangeList()
         {
             var data = new ArrangeByData();
             var arrange = new ArrangeByService(data);
@@ -129,7 +129,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D5_NewFolderIsPostedUnderTheParent()
+        public async Task NewFolderIsPostedUnderTheParent()
         {
             f.Server.On("POST /api/folders", 201, "{\"id\":\"F9\",\"name\":\"New Folder 1\",\"type\":8,\"subtype\":2048}");
 
@@ -141,7 +141,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D6_RenameSendsOnlyTheNewName()
+        public async Task RenameSendsOnlyTheNewName()
         {
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Q3 Sales\",\"type\":55,\"subtype\":14081}");
 
@@ -154,7 +154,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D7_DeleteRemovesEachObjectOnTheServer()
+        public async Task DeleteRemovesEachObjectOnTheServer()
         {
             f.Server.On("DELETE /api/objects/D1", 204, "");
             f.Server.On("DELETE /api/objects/D2", 204, "");
@@ -168,7 +168,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D8_PasteCopiesIntoTheTargetFolder()
+        public async Task PasteCopiesIntoTheTargetFolder()
         {
             f.Server.On("POST /api/objects/D1/copy", 200, "{\"id\":\"D1C\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"viewMedia\":1879048192}");
             var target = Folder("F2");
@@ -183,7 +183,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D9_MoveToPutsTheDestinationFolder()
+        public async Task MoveToPutsTheDestinationFolder()
         {
             f.Server.On("PUT /api/objects/D1", 204, "");
             var target = Folder("F2");
@@ -196,7 +196,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D10_CertifySendsTheFlagForEachObject()
+        public async Task CertifySendsTheFlagForEachObject()
         {
             f.Server.On("PUT /api/objects/D1/certify", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"certifiedInfo\":{\"certified\":true}}");
             var sent = new List<DataObjectOperation>();
@@ -209,7 +209,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D11_PropertiesReadTheObjectAndApplyNameAndDescription()
+        public async Task PropertiesReadTheObjectAndApplyNameAndDescription()
         {
             f.Server.On("GET /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"subtype\":14081,\"description\":\"old\",\"acl\":[{\"trusteeId\":\"U1\",\"rights\":255}]}");
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales 2\",\"type\":55}");
@@ -224,7 +224,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D12_AclChangesAreSentAsReplaceAddAndRemove()
+        public async Task AclChangesAreSentAsReplaceAddAndRemove()
         {
             f.Server.On("GET /api/searches/results", 200, "{\"result\":[{\"id\":\"B\",\"name\":\"Bob\",\"type\":34,\"subtype\":8704}],\"totalItems\":1}");
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"type\":55}");
@@ -247,7 +247,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D13_RowLevelFilterIsReadPerUserAndSaved()
+        public async Task RowLevelFilterIsReadPerUserAndSaved()
         {
             f.Server.On("GET /api/datasets/DS/securityFilterViews", 200, "{\"securityFilterViews\":{\"U1\":{\"content\":\"Region=East\"}}}");
             f.Server.On("PUT /api/datasets/DS/securityFilterViewsPerUser/U1", 204, "");
@@ -260,7 +260,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D14_VldbPropertySetsAreReadEditedAndReset()
+        public async Task VldbPropertySetsAreReadEditedAndReset()
         {
             f.Server.On("GET /api/objects/R1/vldb/propertySets", 200, "[{\"name\":\"Joins\",\"properties\":[{\"name\":\"Cartesian\",\"value\":1,\"defaultValue\":0}]}]");
             f.Server.On("PUT /api/objects/R1/vldb/propertySets/Joins", 204, "");
@@ -277,7 +277,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D15_CoverPageIsSavedAsTheIconPath()
+        public async Task CoverPageIsSavedAsTheIconPath()
         {
             f.Server.On("PUT /api/objects/D1", 200, "{\"id\":\"D1\",\"name\":\"Sales\",\"type\":55,\"iconPath\":\"https://covers.test/22.jpg\"}");
 
@@ -288,7 +288,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D16_RelatedContentKeepsRecommendationsOfKnownProjects()
+        public async Task RelatedContentKeepsRecommendationsOfKnownProjects()
         {
             f.Server.On("GET /api/objects/D1/recommendations", 200, "{\"result\":[{\"id\":\"D7\",\"name\":\"Margins\",\"type\":55,\"subtype\":14081,\"projectId\":\"P1\"},{\"id\":\"X\",\"name\":\"Other\",\"type\":55,\"subtype\":14081,\"projectId\":\"P9\"}],\"totalItems\":2}");
             var got = new List<IWorkstationObject>();
@@ -300,7 +300,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public void D17_UsageAnalyticsUrlPointsAtTheEmbeddedPageWithTheObjectFilter()
+        public void UsageAnalyticsUrlPointsAtTheEmbeddedPageWithTheObjectFilter()
         {
             f.Environment.MetaDataId = "META";
 
@@ -314,7 +314,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D18_DownloadWritesTheDossierBinaryToTheChosenFile()
+        public async Task DownloadWritesTheDossierBinaryToTheChosenFile()
         {
             var bytes = new byte[] { 1, 2, 3, 250 };
             f.Server.On("GET /api/dashboards/D1", 200, "{\"data\":\"" + Convert.ToBase64String(bytes) + "\"}");
@@ -332,7 +332,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D19_ShareLinkAndTheIdentityTokenItCarries()
+        public async Task ShareLinkAndTheIdentityTokenItCarries()
         {
             f.Server.On("POST /api/auth/identityToken", r => new LocalServer.Reply { Status = 204, Headers = { ["X-EVRELOR-IdentityToken"] = "ID42" } });
 
@@ -345,7 +345,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public void D20_DocumentLinkPointsAtTheServersPublishPage()
+        public void DocumentLinkPointsAtTheServersPublishPage()
         {
             f.Env.DossierServerURL = "http://127.0.0.1:8080/Library/";
             var doc = new EVRELORObjectDTO { Id = "R1", Name = "Doc", Type = ObjectType.DocumentDefinition, Subtype = ObjectSubtype.ReportWritingDocument }.Create(f.Project);
@@ -354,7 +354,7 @@ namespace Workstation.Tests.Browsing
         }
 
         [Fact]
-        public async Task D21_PublishPostsRecipientsAndTheEmailCarriesTheDossier()
+        public async Task PublishPostsRecipientsAndTheEmailCarriesTheDossier()
         {
             f.Server.On("POST /api/library", 204, "");
             f.Server.On("POST /api/emails", 204, "");

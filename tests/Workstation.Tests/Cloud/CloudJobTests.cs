@@ -26,7 +26,7 @@ using Xunit;
 namespace Workstation.Tests.Cloud
 {
     /// <summary>
-    /// C1–C5 through EnvironmentService, CloudManagerServices and CloudRestService against a cloud service on 127.0.0.1
+    /// The cloud jobs through EnvironmentService, CloudManagerServices and CloudRestService against a cloud service on 127.0.0.1
     /// (the settings' ServerURL points there).
     /// </summary>
     public class CloudJobTests
@@ -50,7 +50,7 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C1_SignInKeepsTheSessionAndAddsTheCloudEnvironmentsAndSignOutClearsIt()
+        public async Task SignInKeepsTheSessionAndAddsTheCloudEnvironmentsAndSignOutClearsIt()
         {
             using var srv = new LocalServer();
             srv.On("POST /sso/LoginUser", 200, LoginOk).On("POST /sso/GetPerson", 200, Person).On("POST /sso/LogoutUser", 200, "{}")
@@ -87,7 +87,7 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C2_ResetPasswordSendsTheEmail()
+        public async Task ResetPasswordSendsTheEmail()
         {
             using var srv = new LocalServer();
             srv.On("POST /sso/ResetPassword", 200, "{\"IsAvailable\":true,\"ReturnInformation\":\"sent\"}");
@@ -100,7 +100,7 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C3_C5_RefreshAddsANewCloudEnvironmentThatConnectsAsARestEnvironment()
+        public async Task RefreshAddsANewCloudEnvironmentThatConnectsAsARestEnvironment()
         {
             using var srv = new LocalServer();
             int gets = 0;
@@ -124,7 +124,7 @@ namespace Workstation.Tests.Cloud
             var cloudEnv = (CloudEnvironment)Assert.Single(added.WorkstationEnvironments.Values);
             Assert.Equal(CloudEnvironmentState.Running, cloudEnv.EnvironmentState);
 
-            // C5: ObjectsBrowsingViewModel hands this DTO to the connection window as a new REST environment (B1/B2 follow);
+            // ObjectsBrowsingViewModel hands this DTO to the connection window as a new REST environment (adding and connecting follow);
             // Mono can't load that view model (its fields hold WPF types), so the test stops at the DTO.
             Assert.Equal("Env7", cloudEnv.EnvironmentDTO.EnvironmentName);
             Assert.Equal(AuthenticationMode.Standard, cloudEnv.EnvironmentDTO.AuthenticationMode);
@@ -134,7 +134,7 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public async Task C4_StartStopRestartTerminatePostTheEnvironmentIdAndUpdateItsState()
+        public async Task StartStopRestartTerminatePostTheEnvironmentIdAndUpdateItsState()
         {
             using var srv = new LocalServer();
             srv.On("POST /sso/LoginUser", 200, LoginOk).On("GET /api/environments", 200, EnvList.Replace("{url}", srv.BaseUrl));
@@ -163,7 +163,7 @@ namespace Workstation.Tests.Cloud
         }
 
         [Fact]
-        public void C6_NewCloudEnvironmentOpensTheCloudSiteFromTheSettings()
+        public void NewCloudEnvironmentOpensTheCloudSiteFromTheSettings()
         {
             var cloud = new CloudManagementSettingsDTO { ServerURL = "http://127.0.0.1:9/" };
             var messenger = new Messenger();

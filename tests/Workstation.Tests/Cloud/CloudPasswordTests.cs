@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Workstation.Tests.Cloud
 {
-    /// <summary>C1: the cloud password is kept encrypted in the settings and read back.</summary>
+    /// <summary>The cloud password is kept encrypted in the settings and read back.</summary>
     public class CloudPasswordTests
     {
         [Fact]

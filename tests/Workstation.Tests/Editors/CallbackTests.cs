@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>F6: the component's requests answered by the dossier editor and by the dataset API it hands out; their error answers.</summary>
+    /// <summary>The component's requests answered by the dossier editor and by the dataset API it hands out; their error answers.</summary>
     public class CallbackTests
     {
         private static DossierEditorViewModel OpenedOn(RestSession srv)

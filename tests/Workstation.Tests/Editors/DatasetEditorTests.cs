@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>G1, G2: the dataset editor's view model opening the component's data import window and relaying its tasks.</summary>
+    /// <summary>The dataset editor's view model opening the component's data import window and relaying its tasks.</summary>
     public class DatasetEditorTests
     {
         private readonly Mock<IOnetierSingleInstance> _onetier = new Mock<IOnetierSingleInstance>();
@@ -36,7 +36,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task G1_NewDatasetImportGetsTheSessionAndItsFileReachesTheServer()
+        public async Task NewDatasetImportGetsTheSessionAndItsFileReachesTheServer()
         {
             using (var srv = new RestSession())
             {
@@ -64,7 +64,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task G2_RefreshWindowIsOpenedForTheDatasetInItsFolder()
+        public async Task RefreshWindowIsOpenedForTheDatasetInItsFolder()
         {
             using (var srv = new RestSession())
             {

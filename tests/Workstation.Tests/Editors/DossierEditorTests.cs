@@ -17,8 +17,8 @@ using Xunit;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>F1, F2, F3, F5, F6, F7: the dossier editor's view model, the component being a mock.
-    /// F8 (the editor's menus passed to the component) has no test: DossierMenuItemViewModel builds them as MenuDataItems, which hold a WPF Visibility Mono cannot load.</summary>
+    /// <summary>The dossier editor's view model, the component being a mock.
+    /// The editor's menus passed to the component have no test: DossierMenuItemViewModel builds them as MenuDataItems, which hold a WPF Visibility Mono cannot load.</summary>
     public class DossierEditorTests
     {
         private readonly Mock<IOnetierSingleInstance> _onetier = new Mock<IOnetierSingleInstance>();
@@ -48,7 +48,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task F1_NewDossierFromADatasetIsCreatedOnTheServer()
+        public async Task NewDossierFromADatasetIsCreatedOnTheServer()
         {
             using (var srv = new RestSession())
             {
@@ -70,7 +70,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task F2_PauseModeDossierOpensLiveWithoutData()
+        public async Task PauseModeDossierOpensLiveWithoutData()
         {
             using (var srv = new RestSession())
             {
@@ -84,7 +84,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public void F3_LocalDossierFileNamedOnTheCommandLineOpensInTheEditor()
+        public void LocalDossierFileNamedOnTheCommandLineOpensInTheEditor()
         {
             using (var srv = new RestSession())
             {
@@ -100,7 +100,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task F5_ExportToPdfOfTheOpenInstance()
+        public async Task ExportToPdfOfTheOpenInstance()
         {
             using (var srv = new RestSession())
             {
@@ -116,7 +116,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task F6_ComponentCallbacksAreAnsweredFromTheServer()
+        public async Task ComponentCallbacksAreAnsweredFromTheServer()
         {
             using (var srv = new RestSession())
             {
@@ -140,7 +140,7 @@ namespace Workstation.Tests.Editors
         /// through the dialog message as the window service hands it on, and a dropped one takes the same way in.
         /// </summary>
         [Fact]
-        public async Task F7_DatasetPickedInTheInsertDialogOrDroppedIsInsertedIntoTheLiveDossier()
+        public async Task DatasetPickedInTheInsertDialogOrDroppedIsInsertedIntoTheLiveDossier()
         {
             using (var srv = new RestSession())
             {

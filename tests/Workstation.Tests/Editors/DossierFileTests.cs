@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>F4: saving a dossier's binary to the server and to a local .evrelor file; the file service's faults.</summary>
+    /// <summary>Saving a dossier's binary to the server and to a local .evrelor file; the file service's faults.</summary>
     public class DossierFileTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ws-editors-" + Guid.NewGuid().ToString("N"));
@@ -38,7 +38,7 @@ namespace Workstation.Tests.Editors
         private static string Base64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
         [Fact]
-        public async Task F4_SaveDossierBinaryToTheServerAndToALocalFile()
+        public async Task SaveDossierBinaryToTheServerAndToALocalFile()
         {
             using (var srv = new RestSession())
             {

@@ -17,11 +17,11 @@ using Xunit;
 
 namespace Workstation.Tests.Editors
 {
-    /// <summary>F9, H1: the editors the program opens in their own windows (the Viz Builder, the HyperCards plug-in page).</summary>
+    /// <summary>The editors the program opens in their own windows (the Viz Builder, the HyperCards plug-in page).</summary>
     public class EditorWindowTests
     {
         [Fact]
-        public void F9_VizBuilderGetsTheComponentsEditorAndStopsLoadingWhenItIsShown()
+        public void VizBuilderGetsTheComponentsEditorAndStopsLoadingWhenItIsShown()
         {
             var onetier = new Mock<IOnetierSingleInstance>();
             var editor = new Mock<IDossierEditor>();
@@ -39,10 +39,10 @@ namespace Workstation.Tests.Editors
             Assert.False(vm.IsLoadingDesktopEditor);
         }
 
-        /// <summary>H1: what HyperCardHelpers opens for a dataset. Mono can't run the helper (its method names WPF's SystemParameters),
+        /// <summary>What HyperCardHelpers opens for a dataset. Mono can't run the helper (its method names WPF's SystemParameters),
         /// so the test makes its calls: the plug-in by its folder, the editorWindow it declares, the window message for the dataset.</summary>
         [Fact]
-        public void H1_HyperCardsPluginIsFoundWithItsEditorWindowAndPageOnTheDatasetsServer()
+        public void HyperCardsPluginIsFoundWithItsEditorWindowAndPageOnTheDatasetsServer()
         {
             using (var plugins = new PluginsRoot())
             using (var srv = new RestSession())

@@ -28,17 +28,17 @@ using Xunit;
 namespace Workstation.Tests.Editors
 {
     /// <summary>
-    /// I1, I2: a script's bytes go to the server (through the command manager, its dialogs answered
+    /// A script's bytes go to the server (through the command manager, its dialogs answered
     /// as messages) and come back through the REST data service the command manager calls.
     /// </summary>
     public class ScriptTests
     {
         /// <summary>
-        /// I1's command: its open and save dialogs are answered as WindowService answers them when
+        /// Upload Script: its open and save dialogs are answered as WindowService answers them when
         /// the user picks a file, then a folder and a name.
         /// </summary>
         [Fact]
-        public async Task I1_UploadedScriptIsSavedInTheChosenFolder()
+        public async Task UploadedScriptIsSavedInTheChosenFolder()
         {
             using (var srv = new RestSession())
             {
@@ -70,7 +70,7 @@ namespace Workstation.Tests.Editors
         }
 
         [Fact]
-        public async Task I2_DownloadedScriptContentIsTheScriptsBytes()
+        public async Task DownloadedScriptContentIsTheScriptsBytes()
         {
             using (var srv = new RestSession())
             {
@@ -84,11 +84,11 @@ namespace Workstation.Tests.Editors
         }
 
         /// <summary>
-        /// I2's start: the context menu of a selected script, the object menu the menu service builds
+        /// Open Script's start: the context menu of a selected script, the object menu the menu service builds
         /// for its type, offers Open and Download through the menu view model's own commands.
         /// </summary>
         [WindowsFact("MenuDataItem holds a WPF Visibility, which Mono cannot load.")]
-        public void I2_ContextMenuOfAScriptOffersOpenAndDownload()
+        public void ContextMenuOfAScriptOffersOpenAndDownload()
         {
             using (var srv = new RestSession())
             {

@@ -36,7 +36,7 @@ namespace Workstation.Tests.Environments
             Workstation.Utils.Constants.LocalizedConstantsService = RestSession.PlaceholderTexts().Object;
         }
 
-        /// <param name="cloud">The cloud service (C1, C3, C4); a mock when none is given.</param>
+        /// <param name="cloud">The cloud service; a mock when none is given.</param>
         public EnvHarness(ICloudManagerServices cloud = null)
         {
             var constants = RestSession.PlaceholderTexts().Object;

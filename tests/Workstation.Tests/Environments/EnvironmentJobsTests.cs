@@ -30,7 +30,7 @@ using Xunit;
 
 namespace Workstation.Tests.Environments
 {
-    /// <summary>B1–B13: each job through the program's own services against a REST server on 127.0.0.1.</summary>
+    /// <summary>Each environment job through the program's own services against a REST server on 127.0.0.1.</summary>
     public class EnvironmentJobsTests
     {
         private static LocalServer Server()
@@ -42,7 +42,7 @@ namespace Workstation.Tests.Environments
             return srv;
         }
 
-        [Fact] // B1
+        [Fact]
         public async Task AddEnvironment_TypedUrlReadsModes_SessionIsTested_EnvironmentIsSavedAndRecent()
         {
             using var srv = Server();
@@ -69,7 +69,7 @@ namespace Workstation.Tests.Environments
             Assert.Equal("alice", env.UserName);
         }
 
-        [Fact] // B2
+        [Fact]
         public async Task Connect_ReadsProjectsPrivilegesUserAndConfiguration_WithTheSessionToken()
         {
             using var srv = Server();
@@ -100,7 +100,7 @@ namespace Workstation.Tests.Environments
             Assert.All(srv.Requests.Where(r => r.Method == "GET"), r => Assert.Equal("tok1", r.Headers["X-EVRELOR-AuthToken"]));
         }
 
-        [Fact] // B3
+        [Fact]
         public async Task TrustedLogin_TakesTheBrowserSessionCookie_ThenLogsInWithIt()
         {
             using var srv = Server();
@@ -125,7 +125,7 @@ namespace Workstation.Tests.Environments
             Assert.Contains("loginMode=64", login.Body);
         }
 
-        [Fact] // B4
+        [Fact]
         public async Task ExpiredPassword_IsReported_ThenTheNewPasswordIsSentWithTheLogin()
         {
             using var srv = Server();
@@ -145,7 +145,7 @@ namespace Workstation.Tests.Environments
             Assert.Contains("changePassword=true", login);
         }
 
-        [Fact] // B6
+        [Fact]
         public async Task Disconnect_MarksDisconnected_AndLogsTheSessionOut()
         {
             using var srv = Server();
@@ -160,7 +160,7 @@ namespace Workstation.Tests.Environments
             Assert.Equal("tok1", srv.Requests.Single(r => r.PathAndQuery == "/logout").Headers["X-EVRELOR-AuthToken"]);
         }
 
-        [Fact] // B7
+        [Fact]
         public async Task EditEnvironment_LoadsItIntoTheDialog_AndSavesAnUpdate()
         {
             var h = new EnvHarness();
@@ -179,7 +179,7 @@ namespace Workstation.Tests.Environments
             Assert.Equal(EnvironmentAction.Update, change.ChangeType);
         }
 
-        [Fact] // B8
+        [Fact]
         public async Task RemoveEnvironment_DeletesItAndAnnouncesTheDeletion()
         {
             var h = new EnvHarness();
@@ -197,7 +197,7 @@ namespace Workstation.Tests.Environments
         /// <summary>
         /// The environment properties window's view model, set up as Initialize does for an environment that is not connected:
         /// under Mono its constructor stops at the environment selector and Initialize at the source object (both WPF-typed),
-        /// so the steps of Initialize that B9 and B10 rest on are taken here.
+        /// so the steps of Initialize that the connection file and the mobile links rest on are taken here.
         /// </summary>
         private static EnvironmentPropertiesViewModel PropertiesWindow(EnvironmentDTO env, IMessenger messenger, string tinyUrlApi = null)
         {
@@ -209,7 +209,7 @@ namespace Workstation.Tests.Environments
             return vm;
         }
 
-        [Fact] // B9 (and A3's import)
+        [Fact] // also covers importing a connection file given at start
         public void ConnectionFile_KeepsOnlyNameUrlModeAndDates_AndReadsBack()
         {
             var env = RestSession.EnvironmentAt("https://lib.example.test/", AuthenticationMode.LDAP, 5);
@@ -231,7 +231,7 @@ namespace Workstation.Tests.Environments
             finally { File.Delete(file); }
         }
 
-        [Fact] // B10
+        [Fact]
         public async Task MobileLinks_AreShortenedThroughTheConfiguredService()
         {
             using var srv = new LocalServer();
@@ -247,7 +247,7 @@ namespace Workstation.Tests.Environments
             Assert.Equal(new[] { "dossier" + link, "hypermobile" + link }.Select(l => "/api-create.php?url=" + Uri.EscapeDataString(l)), srv.Requests.Select(r => r.PathAndQuery).OrderBy(q => q));
         }
 
-        [Fact] // B11
+        [Fact]
         public async Task PlatformAnalyticsSource_IsPutAsJsonText_AndReadBack()
         {
             using var srv = Server();
@@ -266,7 +266,7 @@ namespace Workstation.Tests.Environments
             Assert.Equal(("M1", "https://pa.example.test/", "PA1"), (read.MetaDataId, read.PAConfigEnvironmentUrl, read.PAConfigProjectId));
         }
 
-        [Fact] // B12
+        [Fact]
         public async Task SendDiagnostics_RunsTheDossier_AndUploadsEveryVisualization()
         {
             using var srv = Server();
@@ -292,7 +292,7 @@ namespace Workstation.Tests.Environments
             Assert.All(srv.Requests.Where(r => r.PathAndQuery.StartsWith("/api/d")), r => Assert.Equal("PA1", r.Headers["X-EVRELOR-ProjectID"]));
         }
 
-        [Fact] // B13
+        [Fact]
         public void OfficeManifest_PointsEveryResourceAtTheServer()
         {
             var manifest = new CreateManifestFileTemplate { EnvironmentUrl = "https://lib.example.test/", IdTag = "<Id>0f7a</Id>" }

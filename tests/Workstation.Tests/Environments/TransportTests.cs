@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Workstation.Tests.Environments
 {
-    /// <summary>§0.2: the rules of the REST transport (RestService over WorkstationHttpClient) that every job rests on.</summary>
+    /// <summary>The rules of the REST transport (RestService over WorkstationHttpClient) that every job rests on.</summary>
     public class TransportTests
     {
         private static (LocalServer, RestService, Mock<IEnvironmentService>, EnvironmentDTO) Connected(AuthenticationMode mode = AuthenticationMode.Standard)

@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Workstation.Tests.Maintenance
 {
-    /// <summary>K1–K4: ConsulService/ConsulActionsService on the admin registration paths, certificates and the licence analytics URL.</summary>
+    /// <summary>ConsulService/ConsulActionsService on the admin registration paths, certificates and the licence analytics URL.</summary>
     public class MaintenanceJobTests : IDisposable
     {
         private const string TestNodePath = "GET /Library/api/admin/registrations/nodes/ANotExistingRegisteredNodeWeDonotCareInWinWorkstation";
@@ -30,7 +30,7 @@ namespace Workstation.Tests.Maintenance
         public void Dispose() => _f.Dispose();
 
         [Fact]
-        public async Task K1_ConsulLoginPassesWhenTheServerTakesTheCredentials()
+        public async Task ConsulLoginPassesWhenTheServerTakesTheCredentials()
         {
             _f.Server.On(TestNodePath, 404, "{\"code\":\"ERR004\",\"message\":\"Node not found\"}");
 
@@ -42,7 +42,7 @@ namespace Workstation.Tests.Maintenance
         }
 
         [Fact]
-        public async Task K2_TopologyInMaintenanceModeListsNodesAndStartsAService()
+        public async Task TopologyInMaintenanceModeListsNodesAndStartsAService()
         {
             _f.Env.Status = ConnectionStatus.MaintenanceMode;
             _f.Server.On("GET /Library/api/admin/registrations/nodes", 200,
@@ -70,7 +70,7 @@ namespace Workstation.Tests.Maintenance
         }
 
         [Fact]
-        public async Task K3_ServiceCertificatesAndOneCertificateDownload()
+        public async Task ServiceCertificatesAndOneCertificateDownload()
         {
             _f.Server.On("GET /Library/api/serviceCertificates", 200,
                 "{\"services\":[{\"id\":\"S1\",\"serviceName\":\"Library\",\"node\":\"n1\",\"ipPort\":443,\"serviceTypeId\":5," +
@@ -89,7 +89,7 @@ namespace Workstation.Tests.Maintenance
         }
 
         [Fact]
-        public void K4_LicenceAnalyticsUrlPointsAtTheLicenceDossierOnTheServer()
+        public void LicenceAnalyticsUrlPointsAtTheLicenceDossierOnTheServer()
         {
             var url = new Uri(PlatformAnalyticsHelper.GetLicenseAnalyticsUrl(_f.Env.DossierServerURL, "PA-PROJECT"));
 

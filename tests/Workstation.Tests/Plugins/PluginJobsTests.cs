@@ -26,7 +26,7 @@ using Xunit;
 
 namespace Workstation.Tests.Plugins
 {
-    /// <summary>L1–L6: plug-ins loaded from a temporary plug-ins root and run through plugin_loader.js and node.</summary>
+    /// <summary>Plug-ins loaded from a temporary plug-ins root and run through plugin_loader.js and node.</summary>
     public class PluginJobsTests
     {
         private const string Main = @"
@@ -37,7 +37,7 @@ exports.nothing = () => {};
 exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');";
 
         [Fact]
-        public void L1_LoadsEachPluginFolderWithItsJsonAndStrings()
+        public void LoadsEachPluginFolderWithItsJsonAndStrings()
         {
             using (var root = new PluginsRoot())
             {
@@ -60,7 +60,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
         }
 
         [Fact]
-        public async Task L2_MenuCommandRunsThePluginsMainJs()
+        public async Task MenuCommandRunsThePluginsMainJs()
         {
             using (var root = new PluginsRoot())
             {
@@ -76,7 +76,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
         }
 
         [WindowsFact("PluginSmartFolderDTO has a System.Windows.Media.Color, which Mono cannot load.")]
-        public async Task L3_SmartFolderFromTheJsonResolvesItsPage()
+        public async Task SmartFolderFromTheJsonResolvesItsPage()
         {
             using (var root = new PluginsRoot())
             {
@@ -98,7 +98,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
             { ""key"": ""t1"", ""command"": ""open"", ""objectTypes"": ""Dossier"" } ] } } }";
 
         [WindowsFact("PropertiesTabViewModel and WidgetCollectionDataItem hold WPF types, which Mono cannot load.")]
-        public void L4_PropertiesTabOfItsObjectTypeOpensItsPage()
+        public void PropertiesTabOfItsObjectTypeOpensItsPage()
         {
             // The tab sends through the default messenger, as in the program.
             using (var root = new PluginsRoot(GalaSoft.MvvmLight.Messaging.Messenger.Default))
@@ -128,7 +128,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
         }
 
         [Fact]
-        public async Task L5_PluginDecidesWhichObjectsItsEditorOpens()
+        public async Task PluginDecidesWhichObjectsItsEditorOpens()
         {
             using (var root = new PluginsRoot())
             {
@@ -141,7 +141,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
         }
 
         [WindowsFact("CreatePluginBrowserWindowMessage reads WPF SystemParameters, which Mono cannot load.")]
-        public async Task L5_DoubleClickOpensTheObjectInThePluginsEditorWindow()
+        public async Task DoubleClickOpensTheObjectInThePluginsEditorWindow()
         {
             using (var root = new PluginsRoot())
             {
@@ -160,7 +160,7 @@ exports._evict = () => require('fs').writeFileSync(__dirname + '/evicted', '');"
         }
 
         [Fact]
-        public async Task L6_DisablingOnePluginEvictsItAndLeavesTheOthersRunning()
+        public async Task DisablingOnePluginEvictsItAndLeavesTheOthersRunning()
         {
             using (var root = new PluginsRoot())
             {

@@ -84,7 +84,7 @@ namespace Workstation.Tests.Startup
             Assert.False(reloaded.CanEscapeMessageNextTime(MessageCategory.Default));
         }
 
-        /// <summary>J1, K2 and the other combos: each member of every enum the views hand to LocalizedTextResourceConverter
+        /// <summary>Each member of every enum the views hand to LocalizedTextResourceConverter
         /// has a source text under the key the program builds for it, so no entry shows blank.</summary>
         [Fact]
         public void EveryEnumTheViewsLocalizeHasASourceText()

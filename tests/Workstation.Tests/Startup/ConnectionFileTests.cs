@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Workstation.Tests.Startup
 {
-    /// <summary>A3: a connection file given at start fills the connection dialog from its JSON.</summary>
+    /// <summary>A connection file given at start fills the connection dialog from its JSON.</summary>
     public class ConnectionFileTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Workstation.Tests.Startup
 {
-    /// <summary>A1, B1: Entity Framework finds the provider services for the local store's connection, as the program's own
+    /// <summary>Entity Framework finds the provider services for the local store's connection, as the program's own
     /// configuration (src/App.config, built beside the program as Workstation.exe.config) sets it up. No database is opened.</summary>
     public class EntityProviderTests
     {

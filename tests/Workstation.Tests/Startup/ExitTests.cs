@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Workstation.Tests.Startup
 {
-    /// <summary>A5: on exit every connected environment's session is closed, and only those.</summary>
+    /// <summary>On exit every connected environment's session is closed, and only those.</summary>
     public class ExitTests
     {
         // The status goes in as an int: under Mono, dotnet test drops rows holding the program's enum when it lists them.

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Workstation.Tests.Startup
 {
-    /// <summary>A1: the standard start loads the saved environments from the local store, which the first open creates.</summary>
+    /// <summary>The standard start loads the saved environments from the local store, which the first open creates.</summary>
     public class LocalStoreTests
     {
         [WindowsFact("The SQLite store's native part (SQLite.Interop.dll) ships for x86-64 Windows only, and under Mono EF cannot scan the program assembly past its WPF types.", needsX64: true)]

@@ -5,7 +5,7 @@ using Xunit;
 namespace Workstation.Tests.Startup
 {
     /// <summary>
-    /// A4: a second launch finds the first one's named mutex taken (and so hands its arguments over
+    /// A second launch finds the first one's named mutex taken (and so hands its arguments over
     /// the named pipe); once the first cleans up, a new launch runs on its own. The pipe hand-over
     /// itself lives in AppViewModel, which needs the WPF application (Windows only).
     /// </summary>

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Workstation.Tests.Startup
 {
-    /// <summary>A2: the command line read at start (and again for a second launch's arguments, A4).</summary>
+    /// <summary>The command line read at start (and again for a second launch's arguments).</summary>
     public class StartupOptionsTests
     {
         [Fact]

@@ -25,7 +25,7 @@ using Xunit;
 
 namespace Workstation.Tests.Users
 {
-    /// <summary>J1–J6 through RestAPIUserGroupServiceLookups and UserManagementService to a LocalServer.</summary>
+    /// <summary>The user management jobs through RestAPIUserGroupServiceLookups and UserManagementService to a LocalServer.</summary>
     public class UserManagementJobTests : IDisposable
     {
         private const string Everyone = "C82C6B1011D2894CC0009D9F29718E4F";
@@ -45,7 +45,7 @@ namespace Workstation.Tests.Users
         private static JToken Body(LocalServer.Request r) => JToken.Parse(r.Body);
 
         [Fact]
-        public async Task J1_BrowseUsersGroupsAndRoles()
+        public async Task BrowseUsersGroupsAndRoles()
         {
             _f.Server.On($"GET /Library/api/usergroups/{Everyone}/members", 200,
                 "[{\"id\":\"U2\",\"name\":\"Zed\",\"type\":34,\"subtype\":8704},{\"id\":\"U1\",\"name\":\"Ann\",\"type\":34,\"subtype\":8704}]");
@@ -66,7 +66,7 @@ namespace Workstation.Tests.Users
         }
 
         [Fact]
-        public async Task J2_CreateUserWithAddressAndWelcomeEmail()
+        public async Task CreateUserWithAddressAndWelcomeEmail()
         {
             _f.Server.On("POST /Library/api/users/", 201, "{\"id\":\"U9\",\"name\":\"Ann Lee\",\"username\":\"ann\"}");
             _f.Server.On("POST /Library/api/users/U9/addresses", 201, "{\"addresses\":[{\"id\":\"A1\",\"value\":\"ann@example.com\",\"isDefault\":true}]}");
@@ -97,7 +97,7 @@ namespace Workstation.Tests.Users
         }
 
         [Fact]
-        public async Task J3_CreateThenEditUserGroup()
+        public async Task CreateThenEditUserGroup()
         {
             _f.Server.On("POST /Library/api/usergroups/", 201, "{\"id\":\"G7\",\"name\":\"Ops\"}");
             _f.Server.On("PATCH /Library/api/usergroups/G7", 200, "{\"id\":\"G7\",\"name\":\"Ops team\"}");
@@ -121,11 +121,11 @@ namespace Workstation.Tests.Users
             Assert.Equal("/Library/api/usergroups/G7/securityRoles", _f.Last("GET").PathAndQuery);
         }
 
-        /// <summary>J4: Delete on a user or group of the groups tree asks for the single delete, which reads the tree's selection;
+        /// <summary>Delete on a user or group of the groups tree asks for the single delete, which reads the tree's selection;
         /// the users list's Delete asks for the list's. Mono can't load UserManagementCtrlViewModel (its ListCollectionView),
         /// so the test makes the service calls it makes for each.</summary>
         [Fact]
-        public async Task J4_DeleteUserAndGroup()
+        public async Task DeleteUserAndGroup()
         {
             _f.Server.On("DELETE /Library/api/objects/U1", 204, "");
             _f.Server.On("DELETE /Library/api/objects/G1", 204, "");
@@ -155,7 +155,7 @@ namespace Workstation.Tests.Users
         }
 
         [Fact]
-        public async Task J5_CreateEditAndDeleteSecurityRole()
+        public async Task CreateEditAndDeleteSecurityRole()
         {
             var first = Enum.GetValues(typeof(UserPrivilegeTypes)).Cast<UserPrivilegeTypes>().First();
             _f.Server.On("POST /Library/api/securityRoles", 201, "{\"id\":\"R5\"}");
@@ -183,7 +183,7 @@ namespace Workstation.Tests.Users
         }
 
         [Fact]
-        public async Task J6_PropertiesDisableUserAndChangeDescription()
+        public async Task PropertiesDisableUserAndChangeDescription()
         {
             _f.Server.On("GET /Library/api/users/U1/addresses", 200, "{\"addresses\":[{\"id\":\"A1\",\"value\":\"ann@example.com\",\"isDefault\":true}]}");
             _f.Server.On("PATCH /Library/api/users/U1", 200, "{\"id\":\"U1\",\"name\":\"Ann\",\"enabled\":false}");
