@@ -264,33 +264,33 @@ namespace Workstation.Model.ACL
             return false;
         }
 
-        /// <summary>Equalses the specified RGH.</summary>
-        /// <param name="rgh">The RGH.</param>
+        /// <summary>Compares this entry with the other one.</summary>
+        /// <param name="other">The other entry.</param>
         /// <returns></returns>
-        private bool Equals(AccessControlListDataObject rgh)
+        private bool Equals(AccessControlListDataObject other)
         {
-            if (rgh == null)
+            if (other == null)
                 return false;
 
             // Equality is by trustee Id and type only; rights and name are ignored.
             if (Id != null)
-                return Id.Equals(rgh.Id) && TrusteeType == rgh.TrusteeType;
+                return Id.Equals(other.Id) && TrusteeType == other.TrusteeType;
 
-            return rgh.Id == null;
+            return other.Id == null;
         }
 
-        /// <summary>Equalses the specified RGH.</summary>
-        /// <param name="rgh">The RGH.</param>
+        /// <summary>Compares this entry with the other one.</summary>
+        /// <param name="other">The other entry.</param>
         /// <returns></returns>
-        private bool Equals(AccessControlListDTO rgh)
+        private bool Equals(AccessControlListDTO other)
         {
-            if (rgh == null)
+            if (other == null)
                 return false;
 
             if (Id != null)
-                return Id.Equals(rgh.TrusteeId) && TrusteeType == rgh.Type;
+                return Id.Equals(other.TrusteeId) && TrusteeType == other.Type;
 
-            return rgh.TrusteeId == null;
+            return other.TrusteeId == null;
         }
 
         /// <summary>Returns a hash code for this instance.</summary>

@@ -25,22 +25,22 @@ namespace Workstation.Model.DTO
         /// Copy constructor. ShouldRememberProjects is not copied, so it stays false. A null source
         /// leaves every field at its default.
         /// </summary>
-        public EnvironmentDTO(EnvironmentDTO rgh)
+        public EnvironmentDTO(EnvironmentDTO other)
         {
-            if (rgh != null)
+            if (other != null)
             {
-                DateCreated = rgh.DateCreated;
-                DateModified = rgh.DateModified;
-                Id = rgh.Id;
-                UserName = rgh.UserName;
-                Port = rgh.Port;
-                IServerName = rgh.IServerName;
-                EncryptedPassword = rgh.EncryptedPassword;
-                EnvironmentName = rgh.EnvironmentName;
-                DossierServerURL = rgh.DossierServerURL;
-                AuthenticationMode = rgh.AuthenticationMode;
-                Status = rgh.Status;
-                IsRememberMeChecked = rgh.IsRememberMeChecked;
+                DateCreated = other.DateCreated;
+                DateModified = other.DateModified;
+                Id = other.Id;
+                UserName = other.UserName;
+                Port = other.Port;
+                IServerName = other.IServerName;
+                EncryptedPassword = other.EncryptedPassword;
+                EnvironmentName = other.EnvironmentName;
+                DossierServerURL = other.DossierServerURL;
+                AuthenticationMode = other.AuthenticationMode;
+                Status = other.Status;
+                IsRememberMeChecked = other.IsRememberMeChecked;
             }
         }
 
