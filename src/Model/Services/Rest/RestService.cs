@@ -157,7 +157,7 @@ namespace Workstation.Model.Services.Rest
         private bool ShouldRetry(HttpStatusCode httpCode, RestError restError, HttpMethod httpVerb, EnvironmentDTO environmentDTO)
         {
             //If the connection was dropped, it should not retry
-            if (environmentDTO.Status == ConnectionStatus.Disconnected || environmentDTO.Status == 0)
+            if (environmentDTO.Status == ConnectionStatus.Disconnected || environmentDTO.Status == ConnectionStatus.NotApplicable)
                 return false;
 
             // Only GET is retried on a gateway timeout; other verbs are not retried because they

@@ -233,7 +233,7 @@ namespace Workstation.ViewModel.Services.Operations
                 var result =
                     await _apiServiceActions.UnpublishObject(project.EnvironmentDTO, project.ProjectDTO, restDossier.Id)
                                             .RunModal(windowToken, _messenger);
-                if (result == null || result.Status != 0)
+                if (result == null || result.Status != Model.Services.Rest.RestStatus.Error)
                 {
                     var m = new CreateMessageBoxMessage(windowToken, string.Format(_localizedConstantsService.UNPUBLISH_SUCCEED, restDossier.Name),
                                                         _localizedConstantsService.INFO_CAPTION, WorkstationMessageBoxButton.OK,
