@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -125,18 +126,8 @@ namespace Workstation.Utils.Extensions
 
         private static string GetBoundary(MultipartContent content)
         {
-            var parameters = content?.Headers.ContentType?.Parameters;
-            if (parameters != null)
-            {
-                foreach (var parameter in parameters)
-                {
-                    if (string.Equals(parameter.Name, "boundary", StringComparison.OrdinalIgnoreCase))
-                    {
-                        return parameter.Value?.Trim('"');
-                    }
-                }
-            }
-            return null;
+            return content?.Headers.ContentType?.Parameters
+                .FirstOrDefault(p => string.Equals(p.Name, "boundary", StringComparison.OrdinalIgnoreCase))?.Value?.Trim('"');
         }
 
         /// <summary>
