@@ -350,8 +350,7 @@ namespace Workstation.ViewModel
             set
             {
                 // Folder is a mode marker rather than a smart folder, so it switches to folder
-                // mode and leaves the stored smart folder unchanged. The ViewMode setter relies on
-                // this to restore it when it leaves folder mode.
+                // mode and is not stored.
                 var mode = Enums.ViewMode.SmartMode;
                 if (value == Enums.SmartFolder.Folder)
                 {
@@ -361,12 +360,15 @@ namespace Workstation.ViewModel
                 {
                     _smartFolder = value;
                 }
-                // Whenever the mode flips, the stored smart folder resets to Dossiers, including a
-                // value just assigned above. A value takes effect only if it arrives while the
-                // dialog is already in smart mode.
+                // Entering folder mode resets the stored smart folder to Dossiers, the one the
+                // ViewMode setter reports when it leaves folder mode; a smart folder assigned above
+                // is kept.
                 if (_viewMode != mode)
                 {
-                    _smartFolder = Enums.SmartFolder.Dossiers;
+                    if (mode == Enums.ViewMode.FolderMode)
+                    {
+                        _smartFolder = Enums.SmartFolder.Dossiers;
+                    }
                     _viewMode = mode;
                     RaisePropertyChanged("ViewMode");
                 }
@@ -780,9 +782,12 @@ namespace Workstation.ViewModel
             // populate child view models for initialization
             PopulateChildViewModels();
             PopulateAvailableEnvironmentsForObject(environments, originalObject, operationAuthorization);
-            // This runs before the initial status is read, so the current sort, arrange and
-            // container go into settings first and the getter reads them back.
-            SaveSettings();
+            // With nothing saved yet, the current sort, arrange and container go into settings
+            // before the initial status is read; saved ones are kept for the getter to read.
+            if (_saveFileDialogSetting?.IsInitialized != true)
+            {
+                SaveSettings();
+            }
             MainViewModelStatus newStatus = await GetInitialMainViewModelStatus(originalObject, operationAuthorization);
             // initialize child view models
             await InitializeChildViewModels(operationAuthorization, newStatus);
