@@ -108,11 +108,12 @@ namespace Workstation.View.EventHandlers
         };
 
         /// <summary>
-        /// These caches are per instance of the dictionary, so every ListBox using the style shares
-        /// them; the first ListBox inspected fixes the wrap-panel answer.
+        /// These caches are per instance of the dictionary, which every ListBox using the style
+        /// shares, so they hold the answers for the last ListBox inspected.
         /// </summary>
         private bool? _isWrapPanelAsItemPanel;
         private int? _itemCountPerRow;
+        private ListBox _cachedListBox;
 
         private bool MoveToNextItem(ListBox listBox, KeyEventArgs e)
         {
@@ -138,10 +139,12 @@ namespace Workstation.View.EventHandlers
 
         private bool HasWrapPanel(ListBox listBox)
         {
-            // Computed once and cached; later ListBoxes reuse the first answer even if their item
-            // panel differs.
-            if (_isWrapPanelAsItemPanel == null)
+            // Computed once per ListBox and cached; another ListBox recomputes it and drops the
+            // cached row count.
+            if (_isWrapPanelAsItemPanel == null || _cachedListBox != listBox)
             {
+                _cachedListBox = listBox;
+                _itemCountPerRow = null;
                 var wrapPanel = listBox.GetDescendant<WrapPanel>();
                 _isWrapPanelAsItemPanel = wrapPanel != null;
             }
