@@ -195,8 +195,8 @@ namespace Workstation.View.EventHandlers
 
         private int? GetItemCountPerRow(ListBox listBox)
         {
-            // Cached until the next SizeChanged clears it, because the row width depends on the
-            // layout width.
+            // Cached until the next SizeChanged, or HasWrapPanel for another ListBox, clears it,
+            // because the row width depends on the layout width.
             if (_itemCountPerRow == null)
             {
                 _itemCountPerRow = CalculateItemCountPerRow(listBox);
